@@ -1,0 +1,10 @@
+namespace Eclr
+{
+  /// <summary>
+  /// Carries only the marker attribute and has no members.
+  /// </summary>
+  [Managed]
+  class NamespaceDoc
+  {
+  }
+}

@@ -1,0 +1,41 @@
+using System;
+using Ade.CommonRemoting;
+using Arp.System.Rsc.Services;
+
+namespace Arp.Device.Interface.Services
+{
+	/// <summary>
+	/// IDeviceStatusService.
+	/// Provides information about target device.
+	/// </summary>
+	[Secure]
+	[RemotingService("Arp")]
+	public interface IDeviceStatusService
+	{
+		/// <summary>
+		/// Return state of an item with the specified identifier.
+		/// </summary>
+		/// <param name="identifier">Item identifier.</param>
+		/// <returns>State of the specified item computed at the time of call or <see langword="null"/> if not available or access is denied.</returns>
+		[RemotingMethod(1)]
+		[return: AdeMarshalAs(AdeMarshalType.ByFixedLengthValue, 512)]
+		object GetItem(
+			[AdeMarshalAs(AdeMarshalType.ByFixedLengthValue, 512)]
+			string identifier
+			);
+
+		/// <summary>
+		/// Return states of items with the specified identifiers.
+		/// </summary>
+		/// <param name="identifiers">Array of item identifiers.</param>
+		/// <returns>Array of item states computed at the time of call or <see langword="null"/> if not available or access is denied.</returns>
+		[RemotingMethod(2)]
+		[return: AdeMarshalAs(AdeMarshalType.ByFixedLengthValue, 512)]
+		[return: GenerateAs(typeof(global::System.Collections.Generic.IEnumerator<object>))]
+		object[] GetItems(
+			[AdeMarshalAs(AdeMarshalType.ByFixedLengthValue, 512)]
+			[GenerateAs(typeof(global::System.Collections.Generic.IEnumerator<string>))]
+			string[] identifiers
+			);
+	}
+}

@@ -1,0 +1,3 @@
+namespace System.ComponentModel {
+    class NamespaceDoc { }
+}

@@ -1,0 +1,19 @@
+namespace PLCnextBase.Commons.Types
+{
+	using Iec61131.Engineering.Prototypes.Types;
+	
+	
+	[Enumeration()]
+	public enum PBCL_enExecutionMode
+	{
+		
+		/// <summary>
+		/// ReadWrite equals Read plus Write, 1 + 2 = 3.
+		/// </summary>
+		Read = 1,
+		
+		Write = 2,
+		
+		ReadWrite = 3,
+	}
+}
