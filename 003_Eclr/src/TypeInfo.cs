@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Eclr
@@ -10,7 +14,12 @@ namespace Eclr
   {
     public static Type GetTypeFromHandle(nuint rtthandle)
     {
-      return null;
+      // Desktop: the handle is a .NET RuntimeTypeHandle (see GetHandleFromType).
+      if (rtthandle == 0)
+      {
+        return null;
+      }
+      return Type.GetTypeFromHandle(RuntimeTypeHandle.FromIntPtr((IntPtr)rtthandle));
     }
 
     [Managed]
@@ -29,7 +38,41 @@ namespace Eclr
 
     public static ushort GetType(nuint rtihndl)
     {
-      return 0;
+      Type type = GetTypeFromHandle(rtihndl);
+      if (type == null)
+      {
+        return (ushort)TypeCode.None;
+      }
+      if (type.IsEnum)
+      {
+        type = Enum.GetUnderlyingType(type);
+      }
+      switch (System.Type.GetTypeCode(type))
+      {
+        case System.TypeCode.Boolean: return (ushort)TypeCode.Boolean;
+        case System.TypeCode.Char: return (ushort)TypeCode.Char;
+        case System.TypeCode.SByte: return (ushort)TypeCode.SByte;
+        case System.TypeCode.Byte: return (ushort)TypeCode.Byte;
+        case System.TypeCode.Int16: return (ushort)TypeCode.Int16;
+        case System.TypeCode.UInt16: return (ushort)TypeCode.UInt16;
+        case System.TypeCode.Int32: return (ushort)TypeCode.Int32;
+        case System.TypeCode.UInt32: return (ushort)TypeCode.UInt32;
+        case System.TypeCode.Int64: return (ushort)TypeCode.Int64;
+        case System.TypeCode.UInt64: return (ushort)TypeCode.UInt64;
+        case System.TypeCode.Single: return (ushort)TypeCode.Single;
+        case System.TypeCode.Double: return (ushort)TypeCode.Double;
+        case System.TypeCode.String: return (ushort)TypeCode.String;
+      }
+      if (type.IsPointer || type == typeof(IntPtr) || type == typeof(UIntPtr))
+      {
+        return (ushort)TypeCode.Ptr;
+      }
+      if (!type.IsValueType)
+      {
+        return (ushort)TypeCode.ClassType;
+      }
+      // IEC strings are plain value types; IEC arrays and structures are IEC structures.
+      return (ushort)(Pcos.TypeInfo.IsIecString(rtihndl) ? TypeCode.ValueType : TypeCode.iecSTRUCT);
     }
 
     [Managed]
@@ -63,12 +106,34 @@ namespace Eclr
 
     public unsafe static byte* GetName(nuint rtihndl)
     {
-      return null;
+      Type type = GetTypeFromHandle(rtihndl);
+      return type == null ? null : GetAnsi(type.Name);
     }
 
     public unsafe static byte* GetNameSpace(nuint rtihndl)
     {
-      return null;
+      Type type = GetTypeFromHandle(rtihndl);
+      return type == null ? null : GetAnsi(type.Namespace);
+    }
+
+    /// <summary>
+    /// Names handed out as zero-terminated UTF-8 in memory that lives as long as the process,
+    /// as the runtime's type names do.
+    /// </summary>
+    private static readonly Dictionary<string, IntPtr> names = new Dictionary<string, IntPtr>();
+
+    private unsafe static byte* GetAnsi(string name)
+    {
+      lock (names)
+      {
+        IntPtr text;
+        if (!names.TryGetValue(name ?? "", out text))
+        {
+          text = Marshal.StringToCoTaskMemUTF8(name ?? "");
+          names[name ?? ""] = text;
+        }
+        return (byte*)text;
+      }
     }
 
     internal static nuint GetMainEntryType(nuint appDomain)
@@ -116,7 +181,17 @@ namespace Eclr
 
     public static int GetSize(nuint rtihndl)
     {
-      return 0;
+      Type type = GetTypeFromHandle(rtihndl);
+      if (type == null)
+      {
+        return 0;
+      }
+      if (!type.IsValueType)
+      {
+        return IntPtr.Size;
+      }
+      MethodInfo sizeOf = typeof(Unsafe).GetMethod(nameof(Unsafe.SizeOf)).MakeGenericMethod(type);
+      return (int)sizeOf.Invoke(null, null);
     }
   }
 }

@@ -1,0 +1,10 @@
+namespace Eclr
+{
+  /// <summary>
+  /// Culture a domain starts with (see Environment.SetInitialCulture).
+  /// </summary>
+  public enum CultureId
+  {
+    Invariant = 0
+  }
+}

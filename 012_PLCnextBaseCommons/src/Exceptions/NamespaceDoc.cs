@@ -1,0 +1,9 @@
+namespace PLCnextBase.Commons.Exceptions
+{
+    /// <summary>
+    /// Documents the namespace that the serializers import; it has no members.
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Globalization;
+using PLCnextBase.Services.CommandLine;
+using Stubs.Runtime;
+
+namespace Host
+{
+    /// <summary>
+    /// The program's start: does the controller runtime's part (stand-ins, then the example PLC
+    /// program for a given number of cycles)
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// One FB instance of the example program
+        /// </summary>
+        private class Step
+        {
+            public string Name;
+            public Action Init;
+            public Action Process;
+            public Func<string> Outputs;
+        }
+
+        /// <summary>
+        /// Run the example program
+        /// </summary>
+        /// <param name="args">args[0] = number of cycles, default = 5</param>
+        /// <returns>Exit code</returns>
+        public static int Main(string[] args)
+        {
+            int cycles = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 5;
+
+            CommandLineService.Start();
+
+            // The example PLC program: one instance per library, __Init once, __Process every cycle.
+            string shellOutput = null;
+            Step[] program =
+            {
+                new Step
+                {
+                    Name = "Shell",
+                    Init = () => { },
+                    Process = () => ShellInterfaceClient.Local.Execute("echo hello from the shell", out shellOutput),
+                    Outputs = () => shellOutput,
+                },
+            };
+
+            string[] shown = new string[program.Length];
+            foreach (Step step in program)
+            {
+                step.Init();
+            }
+            for (int cycle = 1; cycle <= cycles; cycle++)
+            {
+                for (int i = 0; i < program.Length; i++)
+                {
+                    program[i].Process();
+                    string outputs = program[i].Outputs();
+                    if (outputs != shown[i])
+                    {
+                        shown[i] = outputs;
+                        Console.WriteLine("[cycle " + cycle + "] " + program[i].Name + ": " + outputs);
+                    }
+                }
+            }
+            return 0;
+        }
+    }
+}
