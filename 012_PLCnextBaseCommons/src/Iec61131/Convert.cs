@@ -37,11 +37,11 @@ namespace PLCnextBase.Commons.Iec61131
         {
             bool success = false;
 
-            // With the default DINT, and every code other than Empty or TIME, parsing fails with
-            // result 0. Only Empty parses plain integers.
+            // Empty and the default DINT parse plain integers; every code other than these and TIME
+            // fails with result 0.
             switch (typeCode)
             {
-                case TypeCode.Empty: success = int.TryParse(value, out result); break;
+                case TypeCode.Empty: case TypeCode.DINT: success = int.TryParse(value, out result); break;
                 case TypeCode.TIME: success = TryParseTimespan(value, out result); break;
                 default: result = 0; break;
             }
@@ -55,12 +55,11 @@ namespace PLCnextBase.Commons.Iec61131
 
             switch (typeCode)
             {
-                case TypeCode.Empty: success = long.TryParse(value, out result); break;
+                case TypeCode.Empty: case TypeCode.LINT: success = long.TryParse(value, out result); break;
                 case TypeCode.LTIME: success = TryParseTimespan(value, out result); break;
                 case TypeCode.TIME_OF_DAY: success = TryParseTimeOfDay(value, out result); break;
                 case TypeCode.LDATE: success = TryParseDate(value, out result); break;
                 case TypeCode.LDATE_AND_TIME: success = TryParseDateTime(value, out result); break;
-                // The default LINT also falls through to failure here.
                 default: result = 0; break;
             }
 

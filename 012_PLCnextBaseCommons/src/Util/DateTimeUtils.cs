@@ -45,19 +45,19 @@ namespace PLCnextBase.Commons.Util
         /// </summary>
         private static string[] DateTimeFormats = new string[]
         {
-            "yyyy-MM-dd hh:mm:ss.ffffff",
-            "dd.MM.yyyy hh:mm:ss.ffffff",
-            "yyyy-MM-dd hh:mm:ss.fffff",
-            "dd.MM.yyyy hh:mm:ss.fffff",
-            "yyyy-MM-dd hh:mm:ss.ffff",
-            "dd.MM.yyyy hh:mm:ss.ffff",
-            "yyyy-MM-dd hh:mm:ss.fff",
-            "dd.MM.yyyy hh:mm:ss.fff",
-            "yyyy-MM-dd hh:mm:ss.ff",
-            "dd.MM.yyyy hh:mm:ss.ff",
-            "yyyy-MM-dd hh:mm:ss.f",
-            "dd.MM.yyyy hh:mm:ss.f",
-            "dd.MM.yyyy hh:mm:ss"
+            "yyyy-MM-dd HH:mm:ss.ffffff",
+            "dd.MM.yyyy HH:mm:ss.ffffff",
+            "yyyy-MM-dd HH:mm:ss.fffff",
+            "dd.MM.yyyy HH:mm:ss.fffff",
+            "yyyy-MM-dd HH:mm:ss.ffff",
+            "dd.MM.yyyy HH:mm:ss.ffff",
+            "yyyy-MM-dd HH:mm:ss.fff",
+            "dd.MM.yyyy HH:mm:ss.fff",
+            "yyyy-MM-dd HH:mm:ss.ff",
+            "dd.MM.yyyy HH:mm:ss.ff",
+            "yyyy-MM-dd HH:mm:ss.f",
+            "dd.MM.yyyy HH:mm:ss.f",
+            "dd.MM.yyyy HH:mm:ss"
         };
 
         /// <summary>

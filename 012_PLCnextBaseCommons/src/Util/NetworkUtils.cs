@@ -309,7 +309,7 @@ namespace PLCnextBase.Commons.Util
                             calculator[0] = calculator[0]<<8;
                         }
                     }
-                    for (int i = 0; i < 32; ++i)
+                    for (int i = 0; i <= 32; ++i)
                     {
                         if ((calculator[0] & calculator[1]) > 0)
                         {                            

@@ -17,9 +17,7 @@ namespace PLCnextBase.Commons.Util
 		/// <returns>new pointer</returns>
 		public static unsafe UIntPtr Add(UIntPtr pointer, uint offset)
 		{
-			// Truncates the pointer to 32 bits before adding, so this overload assumes a 32-bit
-			// address space.
-			return new UIntPtr((void*)((UInt32)pointer.ToPointer() + offset));
+			return new UIntPtr((void*)((Byte*)pointer.ToPointer() + offset));
 		}
 
 		/// <summary>
@@ -42,7 +40,7 @@ namespace PLCnextBase.Commons.Util
 		/// <returns>new pointer</returns>
 		public static unsafe IntPtr Add(IntPtr pointer, uint offset)
 		{
-			return new IntPtr((void*)((UInt32)pointer.ToPointer() + offset));
+			return new IntPtr((void*)((Byte*)pointer.ToPointer() + offset));
 		}
 
 		/// <summary>

@@ -289,7 +289,7 @@ namespace PLCnextBase.Commons.Serialization.Json {
                         } else if (b[0] == '[') {
                             jumpFowardLine = false;
                             state = State.ArrayStart;
-                        } else if (b[0] == 'n') {
+                        } else if (b[0] == 'n' || b[0] == 't' || b[0] == 'f') {
                             jumpFowardLine = false;
                             state = State.ValueNull;
                         } else if (b[0] == '"') {
@@ -306,18 +306,19 @@ namespace PLCnextBase.Commons.Serialization.Json {
                         break;
 
                     case State.ValueNull:
-                        // Writes the buffer directly; four chars are always collected before any
-                        // check, so 'nul}' fails only at its fourth char.
+                        // Also reads true and false. Writes the buffer directly; four chars are always
+                        // collected before any check, so 'nul}' fails only at its fourth char.
                         stringBuffer[stringBufferLength++] = b[0];
 
                         if (stringBufferLength >= 4) {
-                            if (new string(stringBuffer, 0, stringBufferLength) == "null") {
-                                Value?.Invoke(this, null);
+                            string word = new string(stringBuffer, 0, stringBufferLength);
+                            if (word == "null" || word == "true" || word == "false") {
+                                Value?.Invoke(this, word == "null" ? null : (object)(word == "true"));
                                 // The state is taken without popping, as a scalar value does not
                                 // push a frame.
                                 state = stack[stackPointer-1];
                                 stringBufferLength = 0;
-                            } else {
+                            } else if (word != "fals") {
                                 // Column points back to the token start, e.g. a mismatch at column
                                 // 14 with 4 chars reports 10.
                                 throw new JsonFormatException(line, column - stringBufferLength);

@@ -47,9 +47,9 @@ namespace PLCnextBase.Commons.Serialization.Xml
         public void WriteStartElement(string name, string ns)
         {
             this.WriteStartElement(name);
-            // The map is never filled in this class, so no xmlns attribute is written unless
-            // entries are added.
-            if (this.namespaces.ContainsKey(ns))
+            // The map is never filled in this class, so the xmlns attribute is written on every
+            // element given a namespace.
+            if (!this.namespaces.ContainsKey(ns))
             {
                 this.WriteAttributeString("xmlns", ns);
             }

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using PLCnextBase.Commons.Serialization.Csv;
+using PLCnextBase.Commons.Serialization.Json;
+using PLCnextBase.Commons.Serialization.Xml;
+using Xunit;
+
+namespace Tests
+{
+    public class SerializationTests
+    {
+        [Fact]
+        public void CsvWriterOutputReadsBack()
+        {
+            string[][] rows = { new[] { "id", "a;b" }, new[] { "1", "say \"hi\";" }, new[] { "2", "two\nlines" } };
+            StringWriter text = new StringWriter();
+            CsvWriter writer = new CsvWriter(text);
+            foreach (string[] row in rows)
+            {
+                foreach (string cell in row)
+                {
+                    writer.Write(cell);
+                }
+                writer.WriteDatasetEnd();
+            }
+            writer.Flush();
+
+            List<string> cells = new List<string>();
+            int datasets = 0;
+            CsvReader reader = new CsvReader(new StringReader(text.ToString()));
+            reader.CellData += (sender, value) => cells.Add(value);
+            reader.DatasetCompleted += sender => datasets++;
+            reader.ReadAll();
+            Assert.Equal(rows.SelectMany(row => row), cells);
+            Assert.Equal(3, datasets);
+        }
+
+        [Fact]
+        public void JsonReaderRaisesEvents()
+        {
+            List<string> events = new List<string>();
+            JsonReader reader = new JsonReader(new StringReader("{\"a\": {\"b\": [1, -2.5, \"x\"]}, \"c\": [true, false, null]}"));
+            reader.ObjectStart += (sender, e) => events.Add("{");
+            reader.ObjectEnd += (sender, e) => events.Add("}");
+            reader.ArrayStart += (sender, e) => events.Add("[");
+            reader.ArrayEnd += (sender, e) => events.Add("]");
+            reader.ArrayElementCompleted += (sender, e) => events.Add(",");
+            reader.Key += (sender, key) => events.Add(key + ":");
+            reader.Value += (sender, value) => events.Add(value == null ? "null" : string.Format(CultureInfo.InvariantCulture, "{0} {1}", value.GetType().Name, value));
+            reader.ReadAll();
+            Assert.Equal(new[] { "{", "a:", "{", "b:", "[", "Int64 1", ",", "Double -2.5", ",", "String x", ",", "]", "}",
+                "c:", "[", "Boolean True", ",", "Boolean False", ",", "null", ",", "]", "}" }, events);
+        }
+
+        [Fact]
+        public void XmlWriterWritesDefaultNamespace()
+        {
+            MemoryStream stream = new MemoryStream();
+            XmlWriter writer = new XmlWriter(stream);
+            writer.WriteStartDocument();
+            writer.WriteStartElement("Root", "urn:test");
+            writer.WriteAttributeString("a", "1 < 2");
+            writer.WriteStartElement("Child");
+            writer.WriteEndDocument();
+
+            stream.Position = 0;
+            XElement root = XDocument.Load(stream).Root;
+            Assert.Equal("{urn:test}Root", root.Name.ToString());
+            Assert.Equal("1 < 2", (string)root.Attribute("a"));
+            Assert.Equal("{urn:test}Child", root.Elements().Single().Name.ToString());
+        }
+    }
+}
