@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Eclr
@@ -15,9 +17,8 @@ namespace Eclr
     {
       this.m_parent = parent;
 
-      // GetBytes does not add a terminator, but the AccessPath and Name getters read up to a zero
-      // byte.
-      this.m_utf8Path = Encoding.UTF8.GetBytes(accessPath);
+      // Adds the terminating zero byte, since the AccessPath and Name getters read up to it.
+      this.m_utf8Path = Encoding.UTF8.GetBytes(accessPath + "\0");
 
       Init(Environment.AppDomainHandle);
     }
@@ -365,50 +366,98 @@ namespace Eclr
       return SetValueRef(value, valueType);
     }
 
-    public object GetValue()
+    /// <summary>
+    /// Desktop: a boxed copy of the variable's value; null when the path is unknown.
+    /// </summary>
+    public unsafe object GetValue()
     {
+      m_value = m_address == null ? null : RuntimeHelpers.Box(ref *m_address, m_type.TypeHandle);
       return m_value;
     }
 
     public unsafe void* GetValueReference()
     {
-      return null;
+      return m_address;
     }
 
-    public bool SetValue(object value)
+    /// <summary>
+    /// Desktop: writes a boxed value of the variable's own type.
+    /// </summary>
+    public unsafe bool SetValue(object value)
     {
-      return false;
+      if (m_address == null || value?.GetType() != m_type)
+      {
+        return false;
+      }
+      typeof(Unsafe).GetMethod(nameof(Unsafe.Write)).MakeGenericMethod(m_type).Invoke(null, new object[] { Pointer.Box(m_address, typeof(void*)), value });
+      return true;
     }
 
-    public bool IsValid()
+    public unsafe bool IsValid()
     {
-      return false;
+      return m_address != null;
     }
 
-    public bool IsChanged()
+    /// <summary>
+    /// Desktop: whether the value differs from the one seen at Init or at the previous call.
+    /// </summary>
+    public unsafe bool IsChanged()
     {
-      return false;
+      if (m_address == null)
+      {
+        return false;
+      }
+      ReadOnlySpan<byte> value = new ReadOnlySpan<byte>(m_address, m_lastValue.Length);
+      bool changed = !value.SequenceEqual(m_lastValue);
+      m_lastValue = value.ToArray();
+      return changed;
     }
 
     private unsafe void* GetValueReference(out int typeCode)
     {
-      typeCode = 0;
-      return null;
+      typeCode = m_address == null ? 0 : TypeInfo.GetType(TypeInfo.GetHandleFromType(m_type));
+      return m_address;
     }
 
     private unsafe bool SetValueRef(void* pValue, object valueType)
     {
-      return false;
+      if (m_address == null || !m_type.Equals(valueType))
+      {
+        return false;
+      }
+      int size = TypeInfo.GetSize(TypeInfo.GetHandleFromType(m_type));
+      Buffer.MemoryCopy(pValue, m_address, size, size);
+      return true;
     }
 
     private unsafe bool GetValueRef(void* pValue, object valueType)
     {
-      return false;
+      if (m_address == null || !m_type.Equals(valueType))
+      {
+        return false;
+      }
+      int size = TypeInfo.GetSize(TypeInfo.GetHandleFromType(m_type));
+      Buffer.MemoryCopy(m_address, pValue, size, size);
+      return true;
     }
 
     private unsafe void Init(void* appDomainHandle)
     {
-
+      // Desktop: the path is looked up among the declared PLC variables (Pcos.PlcVariables). A
+      // value without parent names a root by its type's full name; a child's path leads on from
+      // its parent's variable.
+      if (m_parent == null)
+      {
+        Pcos.PlcVariables.FindRoot(Name, out m_address, out m_type);
+      }
+      else
+      {
+        Pcos.PlcVariables.Find(m_parent.m_address, m_parent.m_type, Name, out m_address, out m_type);
+      }
+      if (m_address != null)
+      {
+        m_lastValue = new ReadOnlySpan<byte>(m_address, TypeInfo.GetSize(TypeInfo.GetHandleFromType(m_type))).ToArray();
+      }
     }
 
     /// <summary>
@@ -432,5 +481,8 @@ namespace Eclr
     private DataAccessValue m_parent;
     private byte[] m_utf8Path;
     private object m_value;
+    private unsafe byte* m_address;
+    private Type m_type;
+    private byte[] m_lastValue;
   }
 }

@@ -49,7 +49,8 @@ namespace Eclr
 
     internal static unsafe bool IsPrimaryDomain2(void* domainHandle, object o)
     {
-      return false;
+      // On the desktop the process that runs the start is the only domain, so it is the primary one.
+      return true;
     }
 
     internal static bool SetCPUAffinity(int threadId, int coreId)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Eclr
 {
   /// <summary>
@@ -15,7 +17,26 @@ namespace Eclr
 
     internal unsafe static void SetError2(ushort errorQualifier, ushort errorIdentifier, ushort uModuleHandle, string message)
     {
+      // The message goes to the log output; the list keeps the entry, dropping the oldest one when
+      // it is full.
+      if (errorQualifier == 0x8000)
+        Log.Error("{0}", message);
+      else
+        Log.Warning("{0}", message);
+
+      ErrorMessage entry = new ErrorMessage();
+      entry.SetErrorNumber(errorIdentifier, errorQualifier);
+      entry.uErrorTimeStamp = Environment.GetMicroTickCount();
+      entry.wErrorModul = uModuleHandle;
+      lock (errors)
+      {
+        if (errors.Count == GetMaximumErrorListSize())
+          errors.RemoveAt(0);
+        errors.Add(entry);
+      }
     }
+
+    private static readonly List<ErrorMessage> errors = new List<ErrorMessage>();
 
     [Managed]
     public static void SetError(string message)
@@ -33,6 +54,10 @@ namespace Eclr
 
     public static void ClearErrorLog()
     {
+      lock (errors)
+      {
+        errors.Clear();
+      }
     }
 
     public static int GetMaximumErrorListSize()
@@ -43,12 +68,22 @@ namespace Eclr
 
     public static int GetCurrentNumberOfErrors()
     {
-      return 0;
+      lock (errors)
+      {
+        return errors.Count;
+      }
     }
 
     public static int GetError(int nErrorNumber, ref ErrorMessage zErrMsg)
     {
-      return 0;
+      // Entry 0 is the oldest. Returns 0 when the entry exists and -1 otherwise.
+      lock (errors)
+      {
+        if (nErrorNumber < 0 || nErrorNumber >= errors.Count)
+          return -1;
+        zErrMsg = errors[nErrorNumber];
+        return 0;
+      }
     }
   }
 }

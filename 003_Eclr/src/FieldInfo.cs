@@ -1,4 +1,5 @@
 using System;
+using System.Reflection.Emit;
 
 namespace Eclr
 {
@@ -9,17 +10,50 @@ namespace Eclr
   {
     public static nuint GetTypeInfo(nuint rfihndl)
     {
-      return new UIntPtr(0);
+      System.Reflection.FieldInfo field = GetField(rfihndl);
+      return field == null ? 0 : TypeInfo.GetHandleFromType(field.FieldType);
     }
 
-    public static int GetOffset(nuint rfihndl)
+    public unsafe static int GetOffset(nuint rfihndl)
     {
-      return 0;
+      System.Reflection.FieldInfo field = GetField(rfihndl);
+      if (field == null)
+      {
+        return 0;
+      }
+      // Desktop: the offset in memory, as the field address minus the struct address (ldflda),
+      // which also holds for bool and char fields, where Marshal.OffsetOf gives the marshalled
+      // layout instead.
+      DynamicMethod offsetOf = new DynamicMethod("OffsetOf", typeof(nint), new Type[] { typeof(nint) }, typeof(FieldInfo).Module, true);
+      ILGenerator il = offsetOf.GetILGenerator();
+      il.Emit(OpCodes.Ldarg_0);
+      il.Emit(OpCodes.Ldflda, field);
+      il.Emit(OpCodes.Ldarg_0);
+      il.Emit(OpCodes.Sub);
+      il.Emit(OpCodes.Ret);
+      byte[] data = new byte[TypeInfo.GetSize(TypeInfo.GetHandleFromType(field.DeclaringType))];
+      fixed (byte* pData = data)
+      {
+        return (int)(nint)offsetOf.Invoke(null, new object[] { (nint)pData });
+      }
     }
 
     public unsafe static byte* GetName(nuint rfihndl)
     {
-      return null;
+      System.Reflection.FieldInfo field = GetField(rfihndl);
+      return field == null ? null : TypeInfo.GetAnsi(field.Name);
+    }
+
+    /// <summary>
+    /// Desktop: the handle is a .NET RuntimeFieldHandle (see TypeInfo.GetFieldInfo).
+    /// </summary>
+    private static System.Reflection.FieldInfo GetField(nuint rfihndl)
+    {
+      if (rfihndl == 0)
+      {
+        return null;
+      }
+      return System.Reflection.FieldInfo.GetFieldFromHandle(RuntimeFieldHandle.FromIntPtr((IntPtr)rfihndl));
     }
 
     public static bool HasAttributes(nuint rfihndl)

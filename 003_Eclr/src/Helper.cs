@@ -38,8 +38,21 @@ namespace Eclr
 
     public static unsafe void Move(void* dst, void* src, uint size)
     {
-      // Calls Copy, so it has the same forward byte-by-byte behaviour.
-      Copy(dst, src, size);
+      // Copies backward when dst is past src, so overlapping regions keep the source bytes; any
+      // other case goes forward through Copy.
+      if (dst > src)
+      {
+        byte* pDst = (byte*)dst + size;
+        byte* pSrc = (byte*)src + size;
+        for (uint i = 0; i < size; ++i)
+        {
+          *--pDst = *--pSrc;
+        }
+      }
+      else
+      {
+        Copy(dst, src, size);
+      }
     }
 
     public static unsafe void Memset(void* dst, int val, uint size)

@@ -122,7 +122,7 @@ namespace Eclr
     /// </summary>
     private static readonly Dictionary<string, IntPtr> names = new Dictionary<string, IntPtr>();
 
-    private unsafe static byte* GetAnsi(string name)
+    internal unsafe static byte* GetAnsi(string name)
     {
       lock (names)
       {
@@ -149,15 +149,16 @@ namespace Eclr
 
     public static int GetFieldAmount(nuint rtthandle)
     {
-      return 0;
+      Type type = GetTypeFromHandle(rtthandle);
+      return type == null ? 0 : type.GetFields(InstanceFields).Length;
     }
 
     [Managed]
     public unsafe static nuint GetField(nuint rtthndl, string name)
     {
-      // Encodes the name as UTF-8. GetBytes does not add a terminator, and the buffer is pinned
-      // only for the duration of the call.
-      byte[] buffer = Encoding.UTF8.GetBytes(name);
+      // Encodes the name as zero-terminated UTF-8; the buffer is pinned only for the duration of
+      // the call.
+      byte[] buffer = Encoding.UTF8.GetBytes(name + "\0");
       fixed (byte* pName = buffer)
       {
         return GetField(rtthndl, pName);
@@ -166,18 +167,33 @@ namespace Eclr
 
     public static nuint GetFieldAnsi(nuint rtthndl, string ansiName)
     {
-      return new UIntPtr(0);
+      // Desktop: the handle is the .NET RuntimeFieldHandle of the instance field of that name.
+      Type type = GetTypeFromHandle(rtthndl);
+      System.Reflection.FieldInfo field = type == null ? null : type.GetField(ansiName, InstanceFields);
+      return field == null ? 0 : (nuint)field.FieldHandle.Value;
     }
 
     public static unsafe nuint GetField(nuint rtthndl, byte* utf8Name)
     {
-      return new UIntPtr(0);
+      return GetFieldAnsi(rtthndl, Marshal.PtrToStringUTF8((IntPtr)utf8Name));
     }
 
     public static nuint GetFieldInfo(nuint rthndl, int index)
     {
-      return new UIntPtr(0);
+      // Desktop: the instance fields in their declaration order.
+      Type type = GetTypeFromHandle(rthndl);
+      if (type == null)
+      {
+        return 0;
+      }
+      System.Reflection.FieldInfo[] fields = type.GetFields(InstanceFields);
+      return index < 0 || index >= fields.Length ? 0 : (nuint)fields[index].FieldHandle.Value;
     }
+
+    /// <summary>
+    /// Desktop: the fields a type handle lists are the type's instance fields.
+    /// </summary>
+    private const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     public static int GetSize(nuint rtihndl)
     {

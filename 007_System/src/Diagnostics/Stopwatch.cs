@@ -101,9 +101,9 @@ namespace System.Diagnostics
 
         public void Stop()
         {
-            // Stop while stopped adds the current absolute tick count, because m_startTicks is
-            // then 0.
-            m_deltaTicks += (DateTime.UtcNow.Ticks - m_startTicks);
+            // Stop while stopped adds nothing.
+            if (m_startTicks != 0)
+                m_deltaTicks += (DateTime.UtcNow.Ticks - m_startTicks);
             m_startTicks = 0;
         }
 
