@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.Threading;
+using Eclr;
 using PLCnextBase.Services.CommandLine;
 using Stubs.Runtime;
 
@@ -32,9 +34,11 @@ namespace Host
             int cycles = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 5;
 
             CommandLineService.Start();
+            RscRuntime.Start();
 
             // The example PLC program: one instance per library, __Init once, __Process every cycle.
             string shellOutput = null;
+            HostnameBlock hostname = new HostnameBlock { REQ = true };
             Step[] program =
             {
                 new Step
@@ -44,7 +48,18 @@ namespace Host
                     Process = () => ShellInterfaceClient.Local.Execute("echo hello from the shell", out shellOutput),
                     Outputs = () => shellOutput,
                 },
+                new Step
+                {
+                    Name = "Hostname",
+                    Init = hostname.Init,
+                    Process = hostname.Process,
+                    Outputs = () => "BUSY=" + hostname.BUSY + " DONE=" + hostname.DONE + " ERROR=" + hostname.ERROR + " Hostname=" + hostname.Hostname,
+                },
             };
+
+            // The program is loaded and set up: service consumers subscribe their services.
+            ArpDomain.Instance.RaiseLoadPlc(false);
+            ArpDomain.Instance.RaiseSetupPlc(false);
 
             string[] shown = new string[program.Length];
             foreach (Step step in program)
@@ -63,6 +78,7 @@ namespace Host
                         Console.WriteLine("[cycle " + cycle + "] " + program[i].Name + ": " + outputs);
                     }
                 }
+                Thread.Sleep(10); // task cycle
             }
             return 0;
         }

@@ -8,6 +8,7 @@ namespace Arp.System.Rsc.Services
   {
     public AsyncServiceConsumerBase()
     {
+      ServiceConsumerManager.Instance.AddServiceConsumer(this);
     }
 
     public abstract void SubscribeServices(ServiceManager serviceManager);
@@ -20,6 +21,9 @@ namespace Arp.System.Rsc.Services
     {
       SubscribeServices(ServiceManager.Instance);
       ExecuteAsync();
+      var serviceFunctionBlock = this as ServiceFunctionBlockBase;
+      if (serviceFunctionBlock != null)
+        serviceFunctionBlock.SetServiceExecuted(true);
     }
 
     public abstract void ExecuteAsync();

@@ -12,6 +12,7 @@ namespace Arp.System.Rsc.Services
   {
     public ServiceConsumerBase()
     {
+      ServiceConsumerManager.Instance.AddServiceConsumer(this);
     }
 
     public abstract void SubscribeServices(ServiceManager serviceManager);

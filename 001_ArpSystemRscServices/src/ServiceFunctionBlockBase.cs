@@ -220,6 +220,7 @@ namespace Arp.System.Rsc.Services
       // Waiting state.
       if (serviceExecuted)
       {
+        SetOutputs();
         SetNextState(State.Done);
       }
     }
