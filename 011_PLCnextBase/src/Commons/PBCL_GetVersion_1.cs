@@ -1,8 +1,8 @@
 namespace PLCnextBase.Commons
 {
-	using Iec61131.Engineering.Prototypes.Methods;
-	using Iec61131.Engineering.Prototypes.Types;
-	using Iec61131.Engineering.Prototypes.Variables;
+	using global::Iec61131.Engineering.Prototypes.Methods;
+	using global::Iec61131.Engineering.Prototypes.Types;
+	using global::Iec61131.Engineering.Prototypes.Variables;
 	using PLCnextBase.Internals.PLCnext;
 	using System.Iec61131Lib;
 	
@@ -15,16 +15,16 @@ namespace PLCnextBase.Commons
 	public class PBCL_GetVersion_1
 	{
 		
-		[Iec61131.Engineering.Prototypes.Variables.Output()]
-		[Iec61131.Engineering.Prototypes.Common.DataType("STRING")]
+		[global::Iec61131.Engineering.Prototypes.Variables.Output()]
+		[global::Iec61131.Engineering.Prototypes.Common.DataType("STRING")]
 		public System.Iec61131Lib.IecString80 strLibraryVersion;
 		
-		[Iec61131.Engineering.Prototypes.Variables.Output()]
-		[Iec61131.Engineering.Prototypes.Common.DataType("STRING")]
+		[global::Iec61131.Engineering.Prototypes.Variables.Output()]
+		[global::Iec61131.Engineering.Prototypes.Common.DataType("STRING")]
 		public System.Iec61131Lib.IecString80 strServiceVersion;
 		
 		
-		[Iec61131.Engineering.Prototypes.Methods.Initialization()]
+		[global::Iec61131.Engineering.Prototypes.Methods.Initialization()]
 		public void __Init()
 		{
 			// The string fields are value types and must be constructed before Init can fill them.
@@ -32,7 +32,7 @@ namespace PLCnextBase.Commons
 			this.strServiceVersion.ctor();
 		}
 		
-		[Iec61131.Engineering.Prototypes.Methods.Execution()]
+		[global::Iec61131.Engineering.Prototypes.Methods.Execution()]
 		public void __Process()
 		{
 			this.strLibraryVersion.Init("1.7.1.1");

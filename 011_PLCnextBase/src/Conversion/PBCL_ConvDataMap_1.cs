@@ -176,7 +176,7 @@ public class PBCL_ConvDataMap_1 : AbstractStatemachinePou
 			
 			// Map builds the layout with no alignment argument, while Align1..8 pack structure
 			// members to 1, 2, 4 or 8 bytes.
-			if(mode == PBCL_enDataMapMode.Map) 
+			if(mode == PBCL_enDataMapMode.Naturally) 
 			{
 				DataMapAligned dm = new DataMapAligned(datamap);
 				dm.Create();

@@ -10,6 +10,8 @@ namespace PLCnextBase.DateAndTime
 	internal enum DateTimeErrorFlags
 	{
 		
+		NoError = 0,
+		
 		YearOutOfRange = 1,
 		
 		MonthOutOfRange = 2,

@@ -8,6 +8,7 @@ using Iec61131.Engineering.Prototypes.Variables;
 using PLCnextBase.Internals.PLCnext;
 using PLCnextBase.Internals.Iec61131;
 using Arp.Device.Interface.Services;
+using PLCnextBase.Commons.Types;
 //------------------------------------------------------------------------------
 
 namespace PLCnextBase.DateAndTime
@@ -84,7 +85,7 @@ public class PBCL_DateTimeSet_1 : AbstractServicePou
     	}
 
 		DeviceSettingItem dsi = new DeviceSettingItem();
-		AccessErrorCode ec = AccessErrorCode._OK;
+		AccessErrorCode ec = AccessErrorCode.None;
 
 		try 
 		{
@@ -103,7 +104,7 @@ public class PBCL_DateTimeSet_1 : AbstractServicePou
 			/* write to device */
 			ec = RscServiceProvider.DeviceSetting.WriteValue(dsi);
 			
-			if (ec == AccessErrorCode._OK) 
+			if (ec == AccessErrorCode.None) 
 			{
 				Done();
 			}

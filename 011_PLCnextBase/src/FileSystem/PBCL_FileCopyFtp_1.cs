@@ -79,11 +79,11 @@ namespace PLCnextBase.FileSystem
             string shellScriptFile = "ftpCommandFile.sh";
 
             //Translate IecString to .net string.
-            FtpIp = new string(strFtpHostAddress.s.GetIecString());
-            User = new string(strUser.s.GetIecString());
-            Password = new string(strPassword.s.GetIecString());
-            Path = new string(strPath.s.GetIecString());
-            Filter = new string(strFilter.s.GetIecString());
+            FtpIp = new string((sbyte*)strFtpHostAddress.s.GetIecString());
+            User = new string((sbyte*)strUser.s.GetIecString());
+            Password = new string((sbyte*)strPassword.s.GetIecString());
+            Path = new string((sbyte*)strPath.s.GetIecString());
+            Filter = new string((sbyte*)strFilter.s.GetIecString());
 
             if (string.IsNullOrEmpty(Filter.Trim()))
             {

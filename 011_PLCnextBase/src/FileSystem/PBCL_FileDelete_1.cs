@@ -92,19 +92,19 @@ namespace PLCnextBase.FileSystem
 					case Eclr.TypeCode.UInt64	:
 						// Signed sources are reinterpreted as unsigned, so a negative age becomes
 						// a very large number.
-						age = (UInt64)*(Int64*)uiAge.pValue;
+						age = (UInt64)(*(Int64*)uiAge.pValue);
 						break;
 					
 					case Eclr.TypeCode.Int16	:
-						age = (UInt64)*(Int16*)uiAge.pValue;
+						age = (UInt64)(*(Int16*)uiAge.pValue);
 						break;
 					
 					case Eclr.TypeCode.Int32	:
-						age = (UInt64)*(Int32*)uiAge.pValue;
+						age = (UInt64)(*(Int32*)uiAge.pValue);
 						break;
 					
 					case Eclr.TypeCode.Int64	:
-						age = (UInt64)*(Int64*)uiAge.pValue;
+						age = (UInt64)(*(Int64*)uiAge.pValue);
 						break;
 					
 					case Eclr.TypeCode.Empty	:

@@ -181,8 +181,8 @@ namespace PLCnextBase.Internals
 				case ReaderState.MapEntry:
 					// Each side may be an integer offset or a string path resolved against the
 					// struct; the four combinations pick the matching Add overload.
-					bool source_integer = readerBuffer.source.IsInteger();
-					bool dest_integer = readerBuffer.destination.IsInteger();
+					bool source_integer = NumberUtils.IsInteger(readerBuffer.source);
+					bool dest_integer = NumberUtils.IsInteger(readerBuffer.destination);
 					bool source_string = readerBuffer.source.GetType() == typeof(string);
 					bool dest_string = readerBuffer.destination.GetType() == typeof(string);
 					if (source_integer && dest_integer)
@@ -330,7 +330,7 @@ namespace PLCnextBase.Internals
 					readerBuffer.state = ReaderState.MapEntry;
 					break;
 				case ReaderState.MapEntrySize:
-					if (e.IsInteger())
+					if (NumberUtils.IsInteger(e))
 					{
 						readerBuffer.size = Convert.ToUInt32(e);
 					}
@@ -341,7 +341,7 @@ namespace PLCnextBase.Internals
 					readerBuffer.state = ReaderState.MapEntry;
 					break;
 				case ReaderState.MapEntryLength:
-					if (e.IsInteger())
+					if (NumberUtils.IsInteger(e))
 					{
 						readerBuffer.length = Convert.ToUInt32(e);
 					}

@@ -49,8 +49,8 @@ namespace PLCnextBase.Internals
 			{
 				// Each link points at the value start plus the view offset and copies the smaller
 				// of the two lengths.
-				pointerMap[i++] = new PointerLink((byte*)entry.Source.GetValueReference().ToPointer() + entry.Source.Offset,
-				                                  (byte*)entry.Destination.GetValueReference().ToPointer() + entry.Destination.Offset,
+				pointerMap[i++] = new PointerLink((byte*)entry.Source.GetValueReference() + entry.Source.Offset,
+				                                  (byte*)entry.Destination.GetValueReference() + entry.Destination.Offset,
 				                                  (uint)Math.Min(entry.Source.DataLength, entry.Destination.DataLength));
 			}
 

@@ -66,7 +66,7 @@ namespace PLCnextBase.Internals
                 // The byte offset is counted from LBound, not from zero: with LBound 1 and 4-byte
                 // elements, index 3 lies at offset 8.
                 uint offset = (uint)(elementSize * (index - LBound));
-                nuint data = this.variable.Data.Add(offset);
+                nuint data = PointerUtils.Add(this.variable.Data, offset);
                 value = new SymbolAccess(data, this.elementTypeHnd);
                 return true;
             }

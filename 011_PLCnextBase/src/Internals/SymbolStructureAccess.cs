@@ -92,7 +92,7 @@ namespace PLCnextBase.Internals
                 // The child's address is the parent's data address plus the field offset inside
                 // the structure.
                 uint offset = (uint)FieldInfo.GetOffset(fieldHnd);
-                nuint data = variable.Data.Add(offset);
+                nuint data = PointerUtils.Add(variable.Data, offset);
                 uint size = (uint)TypeInfo.GetSize(typeHnd);
 
                 value = new SymbolAccess(data, typeHnd);

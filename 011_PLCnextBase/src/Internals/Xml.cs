@@ -447,13 +447,13 @@ namespace PLCnextBase.Internals
                         }
                         sw.Write(">");
                         sw.Write(node.value);
-                        if (run_point + 1 < NodeList.Count && NodeList[run_point + 1].tagType == TagType.ShortEndTag) sw.Write(Environment.NewLine);
+                        if (run_point + 1 < NodeList.Count && NodeList[run_point + 1].tagType == TagType.ShortEndTag) sw.Write(System.Environment.NewLine);
 
                     }
                     else if (node.tagType == TagType.EndTag)
                     {
                         sw.Write("</" + node.name + ">");
-                        sw.Write(Environment.NewLine);
+                        sw.Write(System.Environment.NewLine);
                     }
                 }
                 sw.Close();

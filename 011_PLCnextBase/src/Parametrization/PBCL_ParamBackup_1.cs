@@ -106,7 +106,7 @@ namespace PLCnextBase.Parametrization
         {
             // Read every cycle, not only at init, because the switch below picks the copy method
             // from it.
-            this.eClrType = TypeInfo.GetType(this.anyVar.pRuntimeTypeHandle);// get type from any poitner
+            this.eClrType = (TypeCode)Eclr.TypeInfo.GetType(this.anyVar.pRuntimeTypeHandle);// get type from any poitner
             // First cycle only: resolve the variable's symbol name, which becomes the key in the
             // file, and append this instance's entry to the shared list.
             if (this.init == false)
@@ -116,7 +116,7 @@ namespace PLCnextBase.Parametrization
                 {
                     // With no bound variable the symbol lookup is skipped, so the name stays empty
                     // and the entry is still added.
-                    if (anyVar.pValue != 0)
+                    if (anyVar.pValue != null)
                     {
                         PcosDomain.PddGetSym(anyVar.pValue, anyVar.pRuntimeTypeHandle, (IecStringHead*)ps_str);
                     }
@@ -190,7 +190,7 @@ namespace PLCnextBase.Parametrization
                         // The buffer size follows the variable's declared length, so the hex text
                         // in the file has two characters per byte of that length.
                         myByteArr = new byte[this.anyVar.nLength];// cresate new array with size if variable
-                        if(this.anyVar.pValue != 0 && arrData.Count  > myPos)
+                        if(this.anyVar.pValue != null && arrData.Count  > myPos)
                         {
                             // copy value from Any to byte[] to backup
                             byte* pnt = (byte*)(this.anyVar.pValue);
@@ -243,7 +243,7 @@ namespace PLCnextBase.Parametrization
                     }
                    // Write chagned value to Backu
                     if((this.myDataSet.varValue != null )
-                        && (this.anyVar.pValue != 0 && arrData.Count  > myPos))
+                        && (this.anyVar.pValue != null && arrData.Count  > myPos))
                     {
                       byte* pntr = (byte*)(this.anyVar.pValue);
                         // Compares byte by byte. At the first difference the whole buffer is
@@ -707,7 +707,7 @@ namespace PLCnextBase.Parametrization
         internal unsafe bool CreateLocalDataSet(Any data, int myPos, ref PBCL_PbBackupData myDataSet, TypeCode typeCode)
         {
             // check local variable
-            if (data.pValue != 0 && arrData.Count > myPos)
+            if (data.pValue != null && arrData.Count > myPos)
             {
                 switch (typeCode)
                 {
@@ -762,7 +762,7 @@ namespace PLCnextBase.Parametrization
         internal unsafe bool CopyBackupToVariable(Any obj, int myPos, ref PBCL_PbBackupData myDataSet,
                             TypeCode typeCode)
         {
-            if (obj.pValue != 0)
+            if (obj.pValue != null)
             {
                 if (arrData.Count > myPos)
                 {
@@ -826,7 +826,7 @@ namespace PLCnextBase.Parametrization
         internal unsafe bool CopyDataToBackup(Any data, int myPos, ref PBCL_PbBackupData myDataSet,
                     TypeCode typeCode)
         {
-            if (myDataSet.varValue != null && data.pValue != 0 && arrData.Count > myPos)
+            if (myDataSet.varValue != null && data.pValue != null && arrData.Count > myPos)
             {
                 switch (typeCode)
                 {

@@ -71,7 +71,7 @@ namespace PLCnextBase.Parametrization
 
         protected override void AsyncExecute(object stateInfo)
         {
-            if (enSetParaMode == PBCL_enParameterMode.Read)
+            if (enSetParaMode == PBCL_enParameterMode.ReadAll)
                 ReadAll();
         }
 
@@ -91,10 +91,10 @@ namespace PLCnextBase.Parametrization
             string prefix = "";
             bool skipNode = false;
 
-            xmlDataPath = new string(this.strPathToParameterList.s.GetIecString());
-            variableName = new string(this.strPropertyName.s.GetIecString());
-            variableValue = new string(this.strPropertyValue.s.GetIecString());
-            variableType = new string(this.strPropertyType.s.GetIecString());
+            xmlDataPath = new string((sbyte*)this.strPathToParameterList.s.GetIecString());
+            variableName = new string((sbyte*)this.strPropertyName.s.GetIecString());
+            variableValue = new string((sbyte*)this.strPropertyValue.s.GetIecString());
+            variableType = new string((sbyte*)this.strPropertyType.s.GetIecString());
 
             if (xmlDataPath == "")
             {
@@ -385,7 +385,7 @@ namespace PLCnextBase.Parametrization
 
         unsafe Status ParseXmlFile()
         {
-            Path = new string(this.strPath.s.GetIecString());
+            Path = new string((sbyte*)this.strPath.s.GetIecString());
             if (XML.Load(Path) == Status.Error)
             {
                 SetErrorState(XML.Result.DiagCodes[0], XML.Result.DiagCodes[1], XML.Result.message);

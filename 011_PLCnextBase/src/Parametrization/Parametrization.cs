@@ -12,6 +12,7 @@ namespace PLCnextBase.Parametrization
 {
     #region enum type definitions
 
+#if false // PBCL_enParamBackupDiag_1 is built from PBCL_enParamBackupDiag_1.cs, which has every member its callers use
     [DataType("DWORD"), EnumTypeSerialization(Attributes = TypeSerializationAttributes.Extended)]
     public enum PBCL_enParamBackupDiag_1 : uint
     {
@@ -21,6 +22,7 @@ namespace PLCnextBase.Parametrization
         ErrorLoadValue  = 63,
         ErrorUnkown     = 127,
     }
+#endif
 
     #endregion
 

@@ -412,22 +412,22 @@ namespace PLCnextBase.SystemFunctions
 
             // Each field is updated only when its read succeeded; fields that failed keep their
             // earlier values.
-            if (results[0].ErrorCode == AccessErrorCode.AccessNoError)
+            if (results[0].ErrorCode == AccessErrorCode.None)
             {
                 udtGetNetworkSettings.dwIpAddress = NetworkUtils.IPv4ToUint32((string)results[0].Value);
                 udtGetNetworkSettings.strIpAddress.Init((string)results[0].Value);
             }
-            if (results[1].ErrorCode == AccessErrorCode.AccessNoError)
+            if (results[1].ErrorCode == AccessErrorCode.None)
             {
                 udtGetNetworkSettings.dwSubnetMask = NetworkUtils.IPv4ToUint32((string)results[1].Value);
                 udtGetNetworkSettings.strSubnetMask.Init((string)results[1].Value);
             }
-            if (results[2].ErrorCode == AccessErrorCode.AccessNoError)
+            if (results[2].ErrorCode == AccessErrorCode.None)
             {
                 udtGetNetworkSettings.dwGatewayAddress = NetworkUtils.IPv4ToUint32((string)results[2].Value);
                 udtGetNetworkSettings.strGatewayAddress.Init((string)results[2].Value);
             }
-            if (results[3].ErrorCode == AccessErrorCode.AccessNoError)
+            if (results[3].ErrorCode == AccessErrorCode.None)
             {
                 udtGetNetworkSettings.strDnsNameServers.Init((string)results[3].Value);
             }
@@ -534,10 +534,10 @@ namespace PLCnextBase.SystemFunctions
             deviceSettingsServiceIf.WriteValues(values);
 
             // A setting whose current value could not be read does not count as changed.
-            changed |= results[0].ErrorCode == AccessErrorCode.AccessNoError && (string)results[0].Value != ip;
-            changed |= results[1].ErrorCode == AccessErrorCode.AccessNoError && (string)results[1].Value != subnetMask;
-            changed |= results[2].ErrorCode == AccessErrorCode.AccessNoError && (string)results[2].Value != gateway;
-            changed |= results[3].ErrorCode == AccessErrorCode.AccessNoError && (string)results[3].Value != dnsServers;
+            changed |= results[0].ErrorCode == AccessErrorCode.None && (string)results[0].Value != ip;
+            changed |= results[1].ErrorCode == AccessErrorCode.None && (string)results[1].Value != subnetMask;
+            changed |= results[2].ErrorCode == AccessErrorCode.None && (string)results[2].Value != gateway;
+            changed |= results[3].ErrorCode == AccessErrorCode.None && (string)results[3].Value != dnsServers;
 
             if (changed)
                 restartRequired = true;

@@ -38,8 +38,8 @@ namespace PLCnextBase.SystemFunctions
             // Initialize or Execute behaviour.
             if (Eclr.Environment.IsPrimaryDomain(this))
             {
-    			Initialize += new StateHandler(PBCL_SysDataAccess_Initialize);
-    			Execute += new StateHandler(PBCL_SysDataAccess_Execute);
+    			Initialize += new Internals.StateHandler(PBCL_SysDataAccess_Initialize);
+    			Execute += new Internals.StateHandler(PBCL_SysDataAccess_Execute);
             }
 		}
 

@@ -70,17 +70,17 @@ namespace PLCnextBase.SystemFunctions
                 // Read value from firmware
                 if (this.enExecutionMode == PBCL_enExecutionMode.Read || this.enExecutionMode == PBCL_enExecutionMode.ReadWrite)
                 {
-                    result = PLCnext.RscServiceProvider.DeviceSetting.ReadValue(setting);
+                    result = Internals.PLCnext.RscServiceProvider.DeviceSetting.ReadValue(setting);
 
 
                     // An unknown identifier gets its own diagnosis. Any other error is reported as
                     // a firmware error with the error code as detail.
-                    if (result.ErrorCode == Arp.Device.Interface.Services.AccessErrorCode.IdentificationNotFound)
+                    if (result.ErrorCode == Arp.Device.Interface.Services.AccessErrorCode.UnknownSetting)
                     {
                         SetState(PBCL_enDiagPou.DevSettingSettingNotAvailable, 0);
                         return;
                     }
-                    else if (result.ErrorCode != Arp.Device.Interface.Services.AccessErrorCode.NoError)
+                    else if (result.ErrorCode != Arp.Device.Interface.Services.AccessErrorCode.None)
                     {
                         SetState(PBCL_enDiagFirmware.CpuControl, (ushort)result.ErrorCode);
                         return;
@@ -102,8 +102,8 @@ namespace PLCnextBase.SystemFunctions
                         return;
                     }
 
-                    var error = PLCnext.RscServiceProvider.DeviceSetting.WriteValue(item);
-                    if (error != Arp.Device.Interface.Services.AccessErrorCode.NoError)
+                    var error = Internals.PLCnext.RscServiceProvider.DeviceSetting.WriteValue(item);
+                    if (error != Arp.Device.Interface.Services.AccessErrorCode.None)
                     {
                         SetState(PBCL_enDiagFirmware.CpuControl, (ushort)error);
                         return;

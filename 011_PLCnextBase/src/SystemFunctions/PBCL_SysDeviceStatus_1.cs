@@ -57,7 +57,7 @@ namespace PLCnextBase.SystemFunctions
             }
             else
             {
-                object value = PLCnext.RscServiceProvider.DeviceStatus.GetItem(setting);
+                object value = Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem(setting);
                 // A null item means the firmware has no status under this identifier.
                 if (value == null)
                 {

@@ -267,13 +267,13 @@ namespace PLCnextBase.SystemFunctions
         {
             // The casts unbox, so each item must be boxed with exactly this type or an
             // InvalidCastException is raised.
-            this.udtFanState.xDefect = (bool)(PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Defect"));
-            this.udtFanState.xMaintance = (bool)(PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Maintenance"));
-            this.udtFanState.iTemperature = (sbyte)(PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Board.Temperature.Centigrade"));
+            this.udtFanState.xDefect = (bool)(Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Defect"));
+            this.udtFanState.xMaintance = (bool)(Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Maintenance"));
+            this.udtFanState.iTemperature = (sbyte)(Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Board.Temperature.Centigrade"));
 
             // The raw level is 0..255 and maps as 0–128 Off, 129–231 Low, 232–242 Mid, 243–255
             // High. For example, 240 gives Mid.
-            short iSpeedLevel = (byte)(PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Speed.Level"));
+            short iSpeedLevel = (byte)(Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Speed.Level"));
 
             if (iSpeedLevel <= 128)
             {
@@ -299,7 +299,7 @@ namespace PLCnextBase.SystemFunctions
 
             // A null or unparsable string leaves both lastCalibrationTimestamp and
             // strLastCalibration unchanged.
-            string calibrationTimestampStr = (string)(PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Timestamp"));
+            string calibrationTimestampStr = (string)(Internals.PLCnext.RscServiceProvider.DeviceStatus.GetItem("Status.Fan.Timestamp"));
             DateTime calibrationTimestamp;
             if (DateTime.TryParseExact(calibrationTimestampStr, possibleTimestampFormats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out calibrationTimestamp))
             {
@@ -332,7 +332,7 @@ namespace PLCnextBase.SystemFunctions
 
             // The write result is not checked. Completion is detected only through a newer
             // timestamp.
-            PLCnext.RscServiceProvider.DeviceSetting.WriteValue(fanCalibrationSettingItem);
+            Internals.PLCnext.RscServiceProvider.DeviceSetting.WriteValue(fanCalibrationSettingItem);
 
             for (int sec = 0; sec < calibrationTimeout; sec++)
             {

@@ -51,9 +51,9 @@ namespace PLCnextBase.SystemFunctions
             {
                 try
                 {
-                    var error = PLCnext.RscServiceProvider.DeviceControl.StartFirmwareUpdate((ushort)this.enUpdateKind);
+                    var error = Internals.PLCnext.RscServiceProvider.DeviceControl.StartFirmwareUpdate((ushort)this.enUpdateKind);
 
-                    if (error != Arp.Device.Interface.Services.AccessErrorCode.NoError)
+                    if (error != Arp.Device.Interface.Services.AccessErrorCode.None)
                     {
                         // The error code becomes the detail, and Done is still called afterwards.
                         SetState(PBCL_enDiagPou.UpdateStartError, (ushort)error);

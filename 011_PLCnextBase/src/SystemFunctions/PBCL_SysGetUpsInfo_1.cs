@@ -41,7 +41,7 @@ namespace PLCnextBase.SystemFunctions
             if (articleNumber == null)
             {
                 // Selects the diagnosis detail used when the tool cannot run.
-                articleNumber = (string)PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.ArticleNumber");
+                articleNumber = (string)Internals.PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.ArticleNumber");
             }
 
             // options in old command line tool
@@ -65,8 +65,8 @@ namespace PLCnextBase.SystemFunctions
             if (firmwareVersion == null)
             {
                 // These casts unbox, so both items must be boxed bytes.
-                byte major = (byte)PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.Firmware.VersionMajor");
-                byte minor = (byte)PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.Firmware.VersionMinor");
+                byte major = (byte)Internals.PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.Firmware.VersionMajor");
+                byte minor = (byte)Internals.PLCnext.RscServiceProvider.DeviceInfo.GetItem("General.Firmware.VersionMinor");
                 firmwareVersion = new Version(major, minor);
             }
 
@@ -165,19 +165,19 @@ namespace PLCnextBase.SystemFunctions
                     // A failed TryParse leaves 0. The unsigned copy clamps negative values to 0,
                     // so -12 mV gives 0.
                     short.TryParse(line.Split(new char[] { ':' }, StringSplitOptions.None)[1].Replace(" mV", ""), out udtUpsInfo.iInputVoltage);
-                    udtUpsInfo.uiInputVoltage = (ushort)Math.Max(0, udtUpsInfo.iInputVoltage); // Limit to positive number
+                    udtUpsInfo.uiInputVoltage = (ushort)Math.Max(0, (int)udtUpsInfo.iInputVoltage); // Limit to positive number
                 }
                 else if (line.Contains("Buffer Voltage"))
                 {
                     // The unit texts are removed before parsing. TryParse accepts the leading and
                     // trailing blanks that remain.
                     short.TryParse(line.Split(new char[] { ':' }, StringSplitOptions.None)[1].Replace(" mV", "").Replace(" Ucap ", ""), out udtUpsInfo.iBufferVoltage);
-                    udtUpsInfo.uiBufferVoltage = (ushort)Math.Max(0, udtUpsInfo.iBufferVoltage); // Limit to positive number
+                    udtUpsInfo.uiBufferVoltage = (ushort)Math.Max(0, (int)udtUpsInfo.iBufferVoltage); // Limit to positive number
                 }
                 else if (line.Contains("Buffer Current"))
                 {
                     short.TryParse(line.Split(new char[] { ':' }, StringSplitOptions.None)[1].Replace(" mA", "").Replace(" Icap ", ""), out udtUpsInfo.iBufferCurrent);
-                    udtUpsInfo.uiBufferCurrent = (ushort)Math.Max(0, udtUpsInfo.iBufferCurrent); // Limit to positive number
+                    udtUpsInfo.uiBufferCurrent = (ushort)Math.Max(0, (int)udtUpsInfo.iBufferCurrent); // Limit to positive number
                 }
                 else if (line.Contains("Temperature"))
                 {
@@ -193,7 +193,7 @@ namespace PLCnextBase.SystemFunctions
                     {
                         udtUpsInfo.iCapacitor1 = 0;
                     } // Limit to positive number
-                    udtUpsInfo.uiCapacitor1 = (ushort)Math.Max(0, udtUpsInfo.iCapacitor1);
+                    udtUpsInfo.uiCapacitor1 = (ushort)Math.Max(0, (int)udtUpsInfo.iCapacitor1);
                 }
                 else if (line.Contains("VC4"))
                 {
@@ -201,7 +201,7 @@ namespace PLCnextBase.SystemFunctions
                     {
                         udtUpsInfo.iCapacitor2 = 0;
                     } // Limit to positive number
-                    udtUpsInfo.uiCapacitor2 = (ushort)Math.Max(0, udtUpsInfo.iCapacitor2);
+                    udtUpsInfo.uiCapacitor2 = (ushort)Math.Max(0, (int)udtUpsInfo.iCapacitor2);
                 }
                 else if (line.Contains("VC3"))
                 {
@@ -209,7 +209,7 @@ namespace PLCnextBase.SystemFunctions
                     {
                         udtUpsInfo.iCapacitor3 = 0;
                     }// Limit to positive number
-                    udtUpsInfo.uiCapacitor3 = (ushort)Math.Max(0, udtUpsInfo.iCapacitor3);
+                    udtUpsInfo.uiCapacitor3 = (ushort)Math.Max(0, (int)udtUpsInfo.iCapacitor3);
                 }
                 else if (line.Contains("VC2"))
                 {
@@ -217,7 +217,7 @@ namespace PLCnextBase.SystemFunctions
                     {
                         udtUpsInfo.iCapacitor4 = 0;
                     }// Limit to positive number
-                    udtUpsInfo.uiCapacitor4 = (ushort)Math.Max(0, udtUpsInfo.iCapacitor4);
+                    udtUpsInfo.uiCapacitor4 = (ushort)Math.Max(0, (int)udtUpsInfo.iCapacitor4);
                 }
                 else if (line.Contains("VC1"))
                 {
@@ -225,7 +225,7 @@ namespace PLCnextBase.SystemFunctions
                     {
                         udtUpsInfo.iCapacitor5 = 0;
                     }// Limit to positive number
-                    udtUpsInfo.uiCapacitor5 = (ushort)Math.Max(0, udtUpsInfo.iCapacitor5);
+                    udtUpsInfo.uiCapacitor5 = (ushort)Math.Max(0, (int)udtUpsInfo.iCapacitor5);
                 }
             }
 

@@ -57,7 +57,7 @@ namespace PLCnextBase.SystemFunctions
             isIecArray = Eclr.Pcos.TypeInfo.GetIecArrayProperty(anyResult.pRuntimeTypeHandle, out sizeCategory, out arrayRank, out arrayDimensions);
             // A byte array receives the raw output bytes, an IEC string receives the decoded text,
             // and any other type raises error 4.
-            if (Eclr.Pcos.TypeInfo.IsArray(anyResult.pRuntimeTypeHandle) & isIecArray && Eclr.TypeInfo.GetTypeCode(sizeCategory) == Eclr.TypeCode.Byte) {
+            if (Eclr.Pcos.TypeInfo.IsArray(anyResult.pRuntimeTypeHandle) & isIecArray && (Eclr.TypeCode)Eclr.TypeInfo.GetTypeCode(sizeCategory) == Eclr.TypeCode.Byte) {
                 // write results to array of byte
                 num_bytes = (uint) Math.Min(anyResult.nLength, result.BaseStream.Length);
 

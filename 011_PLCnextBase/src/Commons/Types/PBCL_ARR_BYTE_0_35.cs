@@ -1,7 +1,7 @@
 namespace PLCnextBase.Commons.Types
 {
-	using Iec61131.Engineering.Prototypes.Common;
-	using Iec61131.Engineering.Prototypes.Types;
+	using global::Iec61131.Engineering.Prototypes.Common;
+	using global::Iec61131.Engineering.Prototypes.Types;
 	using System.Runtime.InteropServices;
 	
 	

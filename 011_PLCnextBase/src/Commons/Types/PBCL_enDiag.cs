@@ -1,6 +1,6 @@
 namespace PLCnextBase.Commons.Types
 {
-	using Iec61131.Engineering.Prototypes.Types;
+	using global::Iec61131.Engineering.Prototypes.Types;
 	
 	
 	/// <summary>
@@ -123,6 +123,62 @@ namespace PLCnextBase.Commons.Types
 		ReferencedPou = 50448,
 		
 		InternalPou = 50464,
+		/// <summary>
+		/// The codes below have both top bits set, so AbstractDiagnosticPou reads them as errors.
+		/// Invalid symbol, type, length and value of a data access: 0xC101 to 0xC104, as in
+		/// PBCL_enDataAccessErrors.
+		/// </summary>
+		DataAccessSymbolUnknown = 49409,
+		
+		DataAccessDataTypeError = 49410,
+		
+		DataAccesDataLengthError = 49411,
+		
+		DataAccessicValue = 49412,
+		
+		/// <summary>
+		/// Faulty inputs, outputs and arguments of a block: 0xC120 to 0xC122.
+		/// </summary>
+		InputError = 49440,
+		
+		OutputError = 49441,
+		
+		BadArgument = 49442,
+		
+		/// <summary>
+		/// Device settings and device status: 0xC130 to 0xC132 and 0xC140 to 0xC142.
+		/// </summary>
+		DevSettingNoIdentifier = 49456,
+		
+		DevSettingSettingNotAvailable = 49457,
+		
+		DevSettingSettingConvertError = 49458,
+		
+		DevStatusNoIdentifier = 49472,
+		
+		DevStatusStatusNotAvailable = 49473,
+		
+		DevStatusStatusConvertError = 49474,
+		
+		/// <summary>
+		/// Failures while the block runs its job: 0xC530 to 0xC533.
+		/// </summary>
+		Exception = 50480,
+		
+		ProcessExecution = 50481,
+		
+		ProcessNotExecuted = 50482,
+		
+		InternalError = 50483,
+		
+		/// <summary>
+		/// Missing device parts and failed device requests: 0xC540 to 0xC542.
+		/// </summary>
+		ClassNotFound = 50496,
+		
+		FanNotConnected = 50497,
+		
+		UpdateStartError = 50498,
 	}
 	
 	/// <summary>

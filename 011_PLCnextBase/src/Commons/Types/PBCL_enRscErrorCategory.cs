@@ -1,6 +1,6 @@
 namespace PLCnextBase.Commons.Types
 {
-	using Iec61131.Engineering.Prototypes.Types;
+	using global::Iec61131.Engineering.Prototypes.Types;
 	
 	
 	[Enumeration()]

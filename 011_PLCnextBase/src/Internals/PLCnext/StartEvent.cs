@@ -31,7 +31,7 @@ namespace PLCnextBase.Internals.PLCnext
                 startEvent = new StartEvent();
 
                 // Add `AppStart` method to the application start event list.
-                Pcos.Resource.AddStartEvent(new ThreadStart(startEvent.AppStart));             
+                Eclr.Pcos.Resource.AddStartEvent(new ThreadStart(startEvent.AppStart));             
             }
         }
         public StartEvent() { }
@@ -73,7 +73,7 @@ namespace PLCnextBase.Internals.PLCnext
         /// </summary>
         private void SendVersionNotification()
         {
-            INotificationManagerService notification = ServiceManager.Instance.GetService<INotificationManagerService>();
+            INotificationManagerService notification = (INotificationManagerService)ServiceManager.Instance.GetService(typeof(INotificationManagerService), typeof(NotificationManagerServiceProxy));
             // Reuses an already registered id for the version notification name, so repeated
             // starts do not register it again; if the name appears more than once, the last match
             // wins.
@@ -91,7 +91,7 @@ namespace PLCnextBase.Internals.PLCnext
                 notificationId = notification.RegisterNotification("PLCnextBase.Iec.Version", "Eclr", Severity.Trace, typeof(VersionInformationPayload).FullName);
             }
 
-            notification.SendNotification(notificationId, DateTime.Now, new VersionInformationPayload(BuildInfo.Version).ToString());
+            notification.SendNotification(notificationId, DateTime.Now, new VersionInformationPayload(LibraryInfo.AssemblyFileVersion).ToString());
         }
         
         uint notificationId = 0;
