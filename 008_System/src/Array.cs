@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 using GCHandlePool = Eclr.Internal.GCHandlePool;
-using SkipBoundaryCheck = Eclr.Internal.SkipBoundaryCheck;
+using SkipBoundaryCheck = Eclr.Internal.SkipBoundaryCheckAttribute;
 
 namespace System {
 

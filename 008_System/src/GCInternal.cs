@@ -2,7 +2,7 @@ namespace System {
     using Eclr.Internal;
 
     [Native]
-    internal static class GCInternal {
+    internal static partial class GCInternal {
         [Managed]
         static object nullBox40;
 

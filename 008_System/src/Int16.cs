@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 namespace System
 {
-	public struct Int16 : IFormattable, IConvertible, IComparable, IComparable<short>, IEquatable<short>
+	public partial struct Int16 : IFormattable, IConvertible, IComparable, IComparable<short>, IEquatable<short>
 	{
 		private short m_value;
 		public const short MaxValue = 32767;

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace System 
 {
-	public struct Int32 : IFormattable, IConvertible, IComparable, IComparable<int>, IEquatable<int>
+	public partial struct Int32 : IFormattable, IConvertible, IComparable, IComparable<int>, IEquatable<int>
 	{
 		private int m_value;
 		public const int MaxValue = 2147483647;

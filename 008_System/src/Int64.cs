@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 namespace System
 {
-	public struct Int64 : IFormattable, IConvertible, IComparable, IComparable<long>, IEquatable<long>
+	public partial struct Int64 : IFormattable, IConvertible, IComparable, IComparable<long>, IEquatable<long>
 	{
 		private long m_value;
 		public const long MaxValue = 9223372036854775807L;

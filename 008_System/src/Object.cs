@@ -7,7 +7,7 @@ namespace System {
     /// The first field of every object is the runtime type handle; type names, GetType and the
     /// boxing helpers all read it.
     /// </summary>
-    public class Object 
+    public partial class Object 
     {
         internal unsafe void *m_rttHandle;
         //

@@ -314,7 +314,7 @@ namespace System {
   }
 
   [Eclr.Internal.Native]
-  internal static class TypeInternal {
+  internal static partial class TypeInternal {
       public static unsafe Type GetTypeFromHandle(void* rtthandle) {
           return null;
       }

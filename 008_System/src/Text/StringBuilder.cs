@@ -99,7 +99,7 @@ namespace System.Text {
 	    m_pBuffer = GCInternal.charbuffer(m_buffer);
 	    
 	    // Now, copy the actual chars into the correct place.
-            GCInternal.memcpy(m_pBuffer,value.begin()+ startIndex,length*2);
+            GCInternal.memcpy(m_pBuffer,value.begin()+ startIndex,(uint)(length*2));
 
         }
 
@@ -182,7 +182,7 @@ namespace System.Text {
                 AppDomain.ThrowArgumentOutOfRangeException();
             }
             // memcpy takes a byte count, and each char is 2 bytes.
-            GCInternal.memcpy(((short *)destination.Begin())+destinationIndex,m_pBuffer+ sourceIndex, count*2);
+            GCInternal.memcpy(((short *)destination.Begin())+destinationIndex,m_pBuffer+ sourceIndex, (uint)(count*2));
         }
         public override unsafe String ToString() {
             // Copies the used chars, so the builder stays usable afterwards.
@@ -235,7 +235,7 @@ namespace System.Text {
             char* dst = m_pBuffer + startIndex;
             // Shift the tail left over the removed range: for length 10, removing 2 at index 3
             // moves 5 chars from index 5 to 3.
-            GCInternal.memmove(dst, dst+length, (m_length-(startIndex + length))*2);
+            GCInternal.memmove(dst, dst+length, (uint)((m_length-(startIndex + length))*2));
             m_length -= length;
             
             return this;
@@ -304,8 +304,8 @@ namespace System.Text {
         char* buff = m_pBuffer + startIndex;
         // Move the tail before copying the replacement in; memmove is used because the old and new
         // tail positions can overlap.
-        GCInternal.memmove(buff + newLen, buff + count, (m_length-startIndex-count)*2);
-        GCInternal.memcpy(buff, replacement.begin(), newLen*2);
+        GCInternal.memmove(buff + newLen, buff + count, (uint)((m_length-startIndex-count)*2));
+        GCInternal.memcpy(buff, replacement.begin(), (uint)(newLen*2));
 
         m_length = newLen + (m_length - count);
 
@@ -350,7 +350,7 @@ namespace System.Text {
             int newLength = m_length + length;
             InternalEnsureCapacity(newLength);
             char* dst = m_pBuffer + m_length;
-            GCInternal.memcpy(dst, value, length * 2);
+            GCInternal.memcpy(dst, value, (uint)(length * 2));
             m_length = newLength;
             return this;
         }
@@ -426,7 +426,7 @@ namespace System.Text {
             InternalEnsureCapacity(newLength);
             char* dst = m_pBuffer + m_length;
             char* src = (char*)value.Begin();
-            GCInternal.memcpy(dst, src + startIndex, charCount * 2);
+            GCInternal.memcpy(dst, src + startIndex, (uint)(charCount * 2));
             m_length = newLength;
             return this;
         }
@@ -447,7 +447,7 @@ namespace System.Text {
             InternalEnsureCapacity(newLength);
             char* dst = m_pBuffer + m_length;
             char* src = GCInternal.charbuffer(value) + startIndex;
-            GCInternal.memcpy(dst, src, count * 2);
+            GCInternal.memcpy(dst, src, (uint)(count * 2));
             m_length = newLength;
             return this;
         }
@@ -500,8 +500,8 @@ namespace System.Text {
             InternalEnsureCapacity(m_length + insertLength);
             char* dst = m_pBuffer + index;
             // Open a gap by moving the tail right first, then copy the value into it.
-            GCInternal.memmove(dst + insertLength, dst, (m_length - index) * 2);
-            GCInternal.memcpy(dst, GCInternal.charbuffer(value), insertLength*2);
+            GCInternal.memmove(dst + insertLength, dst, (uint)((m_length - index) * 2));
+            GCInternal.memcpy(dst, GCInternal.charbuffer(value), (uint)(insertLength*2));
             m_length += insertLength;
             return this;
         }
@@ -515,7 +515,7 @@ namespace System.Text {
             InternalEnsureCapacity(m_length + 1);
             char* dst = m_pBuffer + index;
             
-            GCInternal.memmove(dst + 1, dst, (m_length - index) * 2);
+            GCInternal.memmove(dst + 1, dst, (uint)((m_length - index) * 2));
             *dst = value;
             m_length++;
             return this;
@@ -571,7 +571,7 @@ namespace System.Text {
 	    	char* tempPtr = GCInternal.charbuffer(tempString);
 	    	// Only the used chars are copied. Both fields are replaced together so the pointer
 	    	// always matches the buffer.
-	    	GCInternal.memcpy(tempPtr, m_pBuffer,m_length*2);
+	    	GCInternal.memcpy(tempPtr, m_pBuffer,(uint)(m_length*2));
 		m_pBuffer = tempPtr;
 		m_buffer = tempString;        
         }

@@ -101,7 +101,7 @@ namespace System.Threading
         public unsafe int WaitingReadCount
         {
             get {
-                IntPtr waitHandle = m_waitHandle.waitHandleInternal;
+                void* waitHandle = m_waitHandle.waitHandleInternal;
                 int reader = 0;
                 int writer = 0;
                 int upgrade = 0;
@@ -116,7 +116,7 @@ namespace System.Threading
         public unsafe int WaitingWriteCount
         {
             get {
-                IntPtr waitHandle = m_waitHandle.waitHandleInternal;
+                void* waitHandle = m_waitHandle.waitHandleInternal;
                 int reader = 0;
                 int writer = 0;
                 int upgrade = 0;
@@ -130,7 +130,7 @@ namespace System.Threading
         public unsafe int WaitingUpgradeCount
         {
             get {
-                IntPtr waitHandle = m_waitHandle.waitHandleInternal;
+                void* waitHandle = m_waitHandle.waitHandleInternal;
                 int reader = 0;
                 int writer = 0;
                 int upgrade = 0;

@@ -365,7 +365,7 @@ namespace System.Threading
      {
       callback(state);
       // Restores normal priority after each job, in case the job changed it.
-      this.workerThread.SetPriority(ThreadPriority.Normal);
+      this.workerThread.SetPriority((int)ThreadPriority.Normal);
      }
      catch (Exception) { }
     }

@@ -1,0 +1,5 @@
+namespace System {
+    public struct Boolean {
+        private bool m_value;
+    }
+}

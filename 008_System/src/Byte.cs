@@ -1,0 +1,5 @@
+namespace System {
+    public struct Byte {
+        private byte m_value;
+    }
+}

@@ -1,0 +1,5 @@
+namespace System.Collections.Generic {
+    public interface IEnumerable<T> : IEnumerable {
+        new IEnumerator<T> GetEnumerator();
+    }
+}

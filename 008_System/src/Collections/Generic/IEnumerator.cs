@@ -1,0 +1,4 @@
+namespace System.Collections.Generic {
+    public interface IEnumerator<T> : IDisposable, IEnumerator {
+    }
+}

@@ -1,0 +1,6 @@
+namespace System.Collections.Generic {
+    public class KeyNotFoundException : SystemException {
+        public KeyNotFoundException() {
+        }
+    }
+}

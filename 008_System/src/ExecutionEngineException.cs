@@ -1,0 +1,8 @@
+using System;
+
+namespace System {
+	public sealed class ExecutionEngineException : SystemException {
+		public ExecutionEngineException() {
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace System {
+	public class FormatException : SystemException {
+		public FormatException() {
+		}
+	}
+}

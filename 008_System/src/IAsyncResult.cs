@@ -1,0 +1,7 @@
+namespace System {
+    using System.Threading;
+
+    public interface IAsyncResult {
+        WaitHandle AsyncWaitHandle { get; }
+    }
+}

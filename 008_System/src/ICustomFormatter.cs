@@ -1,0 +1,5 @@
+namespace System {
+    public interface ICustomFormatter {
+        string Format(string format, object arg, IFormatProvider formatProvider);
+    }
+}

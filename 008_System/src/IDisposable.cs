@@ -1,0 +1,5 @@
+namespace System {
+    public interface IDisposable {
+        void Dispose();
+    }
+}

@@ -1,0 +1,5 @@
+namespace System {
+    public interface IFormattable {
+        string ToString(string format, IFormatProvider formatProvider);
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace System.IO {
+	public class IOException : SystemException {
+		public IOException() {
+		}
+	}
+}

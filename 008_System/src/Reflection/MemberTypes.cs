@@ -1,0 +1,5 @@
+namespace System.Reflection {
+    public enum MemberTypes {
+        Method = 8,
+    }
+}

@@ -1,0 +1,5 @@
+namespace System.Runtime.InteropServices {
+    public enum LayoutKind {
+        Sequential = 0,
+    }
+}

@@ -1,0 +1,4 @@
+namespace System.Runtime.Remoting.Channels {
+    public interface IChannel {
+    }
+}

@@ -1,0 +1,5 @@
+namespace System.Runtime.Serialization {
+    [Flags]
+    public enum StreamingContextStates {
+    }
+}

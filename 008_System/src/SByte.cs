@@ -1,0 +1,5 @@
+namespace System {
+    public struct SByte {
+        private sbyte m_value;
+    }
+}

@@ -1,0 +1,5 @@
+namespace System {
+    public struct Single {
+        private float m_value;
+    }
+}

@@ -1,0 +1,5 @@
+namespace System.Threading {
+    public enum LockRecursionPolicy {
+        SupportsRecursion = 1,
+    }
+}
