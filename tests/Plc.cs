@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using PLCnextBase.Internals.Iec61131;
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs blocks as the controller runtime does, against the stand-ins of stubs/Runtime: __Init
+    /// once, then __Process once per cycle
+    /// </summary>
+    internal static class Plc
+    {
+        /// <summary>
+        /// Starts the stand-ins (once per test run) and runs the block's __Init
+        /// </summary>
+        internal static T Init<T>(T block) where T : AbstractDiagnosticPou
+        {
+            Stubs.Runtime.CommandLineService.Start();
+            Stubs.Runtime.RscRuntime.Start();
+            block.__Init();
+            return block;
+        }
+
+        /// <summary>
+        /// Runs cycles until done() holds; fails after timeoutMs
+        /// </summary>
+        internal static void RunUntil(AbstractDiagnosticPou block, Func<bool> done, int timeoutMs = 10000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            do
+            {
+                block.__Process();
+                if (done())
+                {
+                    return;
+                }
+                Thread.Sleep(1);
+            }
+            while (watch.ElapsedMilliseconds < timeoutMs);
+            throw new TimeoutException(block.GetType().Name + " did not finish");
+        }
+
+        /// <summary>
+        /// Raises xExecute and runs cycles until xDone or xError
+        /// </summary>
+        internal static T Execute<T>(T block, int timeoutMs = 10000) where T : AbstractServicePou
+        {
+            block.xExecute = true;
+            RunUntil(block, () => block.xDone || block.xError, timeoutMs);
+            return block;
+        }
+    }
+}
