@@ -1,7 +1,11 @@
 using System;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Eclr;
+using Eclr.Pcos;
+using PLCnextBase.Commons;
+using PLCnextBase.Internals.PLCnext;
 using PLCnextBase.Services.CommandLine;
 using Stubs.Runtime;
 
@@ -36,9 +40,14 @@ namespace Host
             CommandLineService.Start();
             RscRuntime.Start();
 
+            // The libraries' start-up: the [Export] static constructors, then the start events they queued.
+            RuntimeHelpers.RunClassConstructor(typeof(StartEvent).TypeHandle);
+            Resource.RunStartEvents();
+
             // The example PLC program: one instance per library, __Init once, __Process every cycle.
             string shellOutput = null;
             HostnameBlock hostname = new HostnameBlock { REQ = true };
+            PBCL_GetVersion_1 version = new PBCL_GetVersion_1();
             Step[] program =
             {
                 new Step
@@ -54,6 +63,13 @@ namespace Host
                     Init = hostname.Init,
                     Process = hostname.Process,
                     Outputs = () => "BUSY=" + hostname.BUSY + " DONE=" + hostname.DONE + " ERROR=" + hostname.ERROR + " Hostname=" + hostname.Hostname,
+                },
+                new Step
+                {
+                    Name = "GetVersion",
+                    Init = version.__Init,
+                    Process = version.__Process,
+                    Outputs = () => "strLibraryVersion=" + version.strLibraryVersion + " strServiceVersion=" + version.strServiceVersion,
                 },
             };
 

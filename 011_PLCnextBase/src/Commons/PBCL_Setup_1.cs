@@ -31,7 +31,7 @@ namespace PLCnextBase.Commons
 
 			string PBLibLoaded = shl.Response.Trim();
 
-			int llastDot = PBLibNeeded.IndexOf('.');
+			int llastDot = PBLibNeeded.LastIndexOf('.');
 
 			if (llastDot >= 0)
 			{
