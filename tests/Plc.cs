@@ -12,6 +12,17 @@ namespace Tests
     internal static class Plc
     {
         /// <summary>
+        /// Creates an instance as the runtime does, whatever its constructor's access, and sets
+        /// its inputs
+        /// </summary>
+        internal static T Create<T>(Action<T> inputs)
+        {
+            T block = (T)Activator.CreateInstance(typeof(T), true);
+            inputs(block);
+            return block;
+        }
+
+        /// <summary>
         /// Starts the stand-ins (once per test run) and runs the block's __Init
         /// </summary>
         internal static T Init<T>(T block) where T : AbstractDiagnosticPou

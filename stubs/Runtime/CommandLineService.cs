@@ -34,6 +34,12 @@ namespace Stubs.Runtime
         /// </summary>
         public string WorkingDirectory { get; set; }
 
+        /// <summary>
+        /// Stand-ins for the device's tools that this machine lacks (stubs/Runtime/tools, copied
+        /// next to this assembly); they come first on the PATH of the commands
+        /// </summary>
+        private static readonly string toolsDirectory = Path.Combine(Path.GetDirectoryName(typeof(CommandLineService).Assembly.Location), "tools");
+
         private static readonly object startLock = new object();
         private static CommandLineService running;
         private TcpListener listener;
@@ -180,7 +186,8 @@ namespace Stubs.Runtime
         }
 
         /// <summary>
-        /// Run the command with /bin/sh -c, stdout and stderr merged, "OK" appended on exit code 0
+        /// Run the command with /bin/sh -c, the stand-in tools first on the PATH, stdout and stderr
+        /// merged, "OK" appended on exit code 0
         /// </summary>
         private string Run(string command)
         {
@@ -189,6 +196,7 @@ namespace Stubs.Runtime
             // stderr goes into the same pipe as stdout, so both keep their order
             info.ArgumentList.Add("exec 2>&1\n" + command);
             info.WorkingDirectory = WorkingDirectory ?? Directory.GetCurrentDirectory();
+            info.Environment["PATH"] = toolsDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
