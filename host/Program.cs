@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Eclr;
 using Eclr.Pcos;
+using IIoT_Library_5;
+using IIoT_Library_5.CertFunctionBlocks;
 using PLCnextBase.Commons;
 using PLCnextBase.Internals.PLCnext;
 using PLCnextBase.Services.CommandLine;
@@ -43,11 +46,13 @@ namespace Host
             // The libraries' start-up: the [Export] static constructors, then the start events they queued.
             RuntimeHelpers.RunClassConstructor(typeof(StartEvent).TypeHandle);
             Resource.RunStartEvents();
+            RuntimeHelpers.RunClassConstructor(Type.GetType("IIoT_Library_5.AssemblyInitialize, IIoT_Library_5", true).TypeHandle);
 
             // The example PLC program: one instance per library, __Init once, __Process every cycle.
             string shellOutput = null;
             HostnameBlock hostname = new HostnameBlock { REQ = true };
             PBCL_GetVersion_1 version = new PBCL_GetVersion_1();
+            IIoT_AliCertificateInfo_2 credentials = new IIoT_AliCertificateInfo_2 { xEnable = true };
             Step[] program =
             {
                 new Step
@@ -70,6 +75,37 @@ namespace Host
                     Init = version.__Init,
                     Process = version.__Process,
                     Outputs = () => "strLibraryVersion=" + version.strLibraryVersion + " strServiceVersion=" + version.strServiceVersion,
+                },
+                new Step
+                {
+                    Name = "AliCredentials",
+                    Init = () =>
+                    {
+                        credentials.strProductKey.Init("a1B2c3");
+                        credentials.strDeviceName.Init("plc1");
+                        credentials.strDeviceSecret.Init("secret");
+                        unsafe
+                        {
+                            // The InOut strings are variables of the program: STRING[200] in memory that does not move.
+                            IIoTLibraryString200* strings = (IIoTLibraryString200*)NativeMemory.AllocZeroed(3, (nuint)sizeof(IIoTLibraryString200));
+                            for (int i = 0; i < 3; i++)
+                            {
+                                strings[i].Init();
+                            }
+                            credentials.strClientId = &strings[0].s;
+                            credentials.strUserName = &strings[1].s;
+                            credentials.strPassWord = &strings[2].s;
+                        }
+                        credentials.__Init();
+                    },
+                    Process = credentials.__Process,
+                    Outputs = () =>
+                    {
+                        unsafe
+                        {
+                            return "xValid=" + credentials.xValid + " wDiag=" + credentials.wDiag + " strClientId=" + credentials.strClientId->ToString() + " strUserName=" + credentials.strUserName->ToString();
+                        }
+                    },
                 },
             };
 

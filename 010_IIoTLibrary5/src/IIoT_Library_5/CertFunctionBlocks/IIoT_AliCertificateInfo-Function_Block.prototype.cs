@@ -89,8 +89,38 @@ namespace IIoT_Library_5.CertFunctionBlocks
 		#region Execution // #KEEP
 		// Function block execution
 		[ExecutionAttribute()]
-		public void __Process()
+		public unsafe void __Process()
 		{
+			// While xEnable is set, the MQTT credentials of the device follow its triple (direct
+			// TCP connection, HMAC-SHA1 signature without timestamp): client id
+			// "<productKey>.<deviceName>|securemode=3,signmethod=hmacsha1|", user name
+			// "<deviceName>&<productKey>", password the hex HMAC-SHA1 over
+			// "clientId<id>deviceName<deviceName>productKey<productKey>" keyed with the device
+			// secret. An empty input gives xError with wDiag 1.
+			xValid = false;
+			xError = false;
+			wDiag = 0;
+			if (!xEnable)
+			{
+				return;
+			}
+			if (strProductKey.s.IsEmpty || strDeviceName.s.IsEmpty || strDeviceSecret.s.IsEmpty)
+			{
+				xError = true;
+				wDiag = 1;
+				return;
+			}
+			string productKey = strProductKey.ToString();
+			string deviceName = strDeviceName.ToString();
+			string clientId = productKey + "." + deviceName;
+			string content = "clientId" + clientId + "deviceName" + deviceName + "productKey" + productKey;
+			using (System.Security.Cryptography.HMACSHA1 hmac = new System.Security.Cryptography.HMACSHA1(System.Text.Encoding.UTF8.GetBytes(strDeviceSecret.ToString())))
+			{
+				strPassWord->Init(Convert.ToHexString(hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes(content))));
+			}
+			strClientId->Init(clientId + "|securemode=3,signmethod=hmacsha1|");
+			strUserName->Init(deviceName + "&" + productKey);
+			xValid = true;
 		}
 		#endregion // #KEEP
 

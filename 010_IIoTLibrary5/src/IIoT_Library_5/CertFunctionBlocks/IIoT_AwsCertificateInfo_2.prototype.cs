@@ -106,6 +106,53 @@ namespace IIoT_Library_5.CertFunctionBlocks
 		}
 		#endregion // #KEEP
 
+		#region Execution // #KEEP
+		// Function block execution
+		[ExecutionAttribute()]
+		public unsafe void __Process()
+		{
+			// On a rising xEnable the inputs are checked and the MQTT settings for the AWS IoT
+			// endpoint (TLS on port 8883, client certificate authentication) are set; a low
+			// xEnable clears the outputs.
+			if (xEnable && !enable_pre)
+			{
+				xValid = false;
+				xError = false;
+				wDiag = (UInt16)DiagnosisValues.OK;
+				if (strHostName->IsEmpty || strDeviceID->IsEmpty || strCAPath->IsEmpty || strCertPath->IsEmpty || strKeyPath->IsEmpty)
+				{
+					xError = true;
+					wDiag = (UInt16)DiagnosisValues.ErrorEmptyString;
+				}
+				else if (!System.IO.File.Exists(strCAPath->ToString()) || !System.IO.File.Exists(strCertPath->ToString()) || !System.IO.File.Exists(strKeyPath->ToString()))
+				{
+					xError = true;
+					wDiag = (UInt16)DiagnosisValues.ErrorFileNotExist;
+				}
+				else
+				{
+					strMqttHostName->Init("ssl://" + strHostName->ToString() + ":8883");
+					strMqttClientID->Init(strDeviceID->ToString());
+					// The user name is optional (strUserStr may be empty); the certificate
+					// authenticates, so there is no password.
+					strMqttUserName->Init(strUserStr->ToString());
+					strMqttPassword->Empty();
+					strMqttCA->Init(strCAPath->ToString());
+					strMqttCert->Init(strCertPath->ToString());
+					strMqttKey->Init(strKeyPath->ToString());
+					xValid = true;
+				}
+			}
+			else if (!xEnable)
+			{
+				xValid = false;
+				xError = false;
+				wDiag = (UInt16)DiagnosisValues.OK;
+			}
+			enable_pre = xEnable;
+		}
+		#endregion // #KEEP
+
 
 		// function member declaration
 		private enum DiagnosisValues : ushort

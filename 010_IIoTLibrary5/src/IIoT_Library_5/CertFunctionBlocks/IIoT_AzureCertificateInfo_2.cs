@@ -79,5 +79,52 @@ namespace IIoT_Library_5.CertFunctionBlocks
 
         }
         #endregion
+
+        #region Execution
+        /// <summary>
+        /// On a rising xEnable, checks the inputs and sets the MQTT settings for the IoT Hub (TLS
+        /// on port 8883, client certificate authentication, user name
+        /// "host/deviceId/?api-version=..." followed by strUserStr); a low xEnable clears the
+        /// outputs.
+        /// </summary>
+        [Execution]
+        public unsafe void __Process()
+        {
+            if (xEnable && !enable_pre)
+            {
+                xValid = false;
+                xError = false;
+                wDiag = (UInt16)DiagnosisValues.OK;
+                if (strHostName->IsEmpty || strDeviceID->IsEmpty || strCAPath->IsEmpty || strCertPath->IsEmpty || strKeyPath->IsEmpty)
+                {
+                    xError = true;
+                    wDiag = (UInt16)DiagnosisValues.ErrorEmptyString;
+                }
+                else if (!System.IO.File.Exists(strCAPath->ToString()) || !System.IO.File.Exists(strCertPath->ToString()) || !System.IO.File.Exists(strKeyPath->ToString()))
+                {
+                    xError = true;
+                    wDiag = (UInt16)DiagnosisValues.ErrorFileNotExist;
+                }
+                else
+                {
+                    strMqttHostName->Init("ssl://" + strHostName->ToString() + ":8883");
+                    strMqttClientID->Init(strDeviceID->ToString());
+                    strMqttUserName->Init(strHostName->ToString() + "/" + strDeviceID->ToString() + "/" + dflt_fix_string + strUserStr->ToString());
+                    strMqttPassword->Empty();
+                    strMqttCA->Init(strCAPath->ToString());
+                    strMqttCert->Init(strCertPath->ToString());
+                    strMqttKey->Init(strKeyPath->ToString());
+                    xValid = true;
+                }
+            }
+            else if (!xEnable)
+            {
+                xValid = false;
+                xError = false;
+                wDiag = (UInt16)DiagnosisValues.OK;
+            }
+            enable_pre = xEnable;
+        }
+        #endregion
     }
 }

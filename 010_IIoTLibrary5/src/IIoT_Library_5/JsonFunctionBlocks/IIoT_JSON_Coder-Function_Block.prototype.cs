@@ -7,6 +7,8 @@ using Iec61131.Engineering.Prototypes.Variables;
 using Iec61131.Engineering.Prototypes.Custom;
 using System;
 using System.Iec61131Lib;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using Pcos;
 using ctypes = System.Iec61131Lib;
 using DotnetTypes = System;
@@ -51,6 +53,7 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			#region Automatic code generation // #KEEP
 
 			#endregion // #KEEP
+			strValue.ctor();
 		}
 		#endregion // #KEEP
 		
@@ -102,6 +105,7 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			#region Automatic code generation // #KEEP
 
 			#endregion // #KEEP
+			strDiagMsg.ctor();
 		}
 		#endregion // #KEEP
 		
@@ -177,6 +181,7 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			#region Automatic code generation // #KEEP
 
 			#endregion // #KEEP
+			udtStatusFB.Init();
 		}
 		#endregion // #KEEP
 
@@ -185,6 +190,18 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 		[ExecutionAttribute()]
 		public void __Process()
 		{
+			// A rising EN starts a new, empty document; the methods add to it while ENO is TRUE.
+			if (EN && !ENO)
+			{
+				jsonDocument = new JsonObject();
+				IIoT_JSON_Natives.SetStatus(ref udtStatusFB, JSON_EN_ERROR.NoError);
+			}
+			else if (!EN)
+			{
+				jsonDocument = null;
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusFB);
+			}
+			ENO = EN;
 		}
 		#endregion // #KEEP
 
@@ -267,6 +284,13 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 		public Any anyJsonData;	// ANY #LOCATION_VARIABLES
 
 		#endregion
+
+		/// <summary>
+		/// The document parsed on the last rising EN; null while EN is FALSE or parsing failed.
+		/// </summary>
+		private JsonNode jsonDocument;
+
+		private bool enable_pre = false;
 		#region VBFA-compatible Arrays // #KEEP
 		#endregion // #KEEP
 
@@ -278,6 +302,7 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			#region Automatic code generation // #KEEP
 
 			#endregion // #KEEP
+			udtStatusFB.Init();
 		}
 		#endregion // #KEEP
 
@@ -286,6 +311,20 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 		[ExecutionAttribute()]
 		public void __Process()
 		{
+			// A rising EN parses anyJsonData (the file it names when x_IsPath is set); ENO tells
+			// whether a document is there for the methods.
+			if (EN && !enable_pre)
+			{
+				JSON_EN_ERROR error = IIoT_JSON_Natives.Parse(ref anyJsonData, x_IsPath, out jsonDocument);
+				ENO = IIoT_JSON_Natives.SetStatus(ref udtStatusFB, error);
+			}
+			else if (!EN)
+			{
+				jsonDocument = null;
+				ENO = false;
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusFB);
+			}
+			enable_pre = EN;
 		}
 		#endregion // #KEEP
 
@@ -300,25 +339,92 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 		[UserAttribute()]
 		public bool Get_value (bool xEN, ref Any anyJsonKey, ref JSON_UDT_VALUE udtValue, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			JsonNode value;
+			JSON_EN_ERROR error = IIoT_JSON_Natives.Find(jsonDocument, ref anyJsonKey, x_GetTree, out value);
+			udtValue.enType = JSON_EN_DATA_TYPE.ERR_KEY_VALUE;
+			if (error == JSON_EN_ERROR.NoError)
+			{
+				switch (value == null ? JsonValueKind.Null : value.GetValueKind())
+				{
+					case JsonValueKind.String:
+						// Longer texts are cut to STRING[80]; Get_any_string gives them whole.
+						udtValue.strValue.s.Init(value.GetValue<string>());
+						udtValue.enType = JSON_EN_DATA_TYPE.STRING_VALUE;
+						break;
+					case JsonValueKind.Number:
+						// Whole numbers are LINT, or ULINT above its range; the others LREAL.
+						if (value.AsValue().TryGetValue(out udtValue.liValue))
+						{
+							udtValue.enType = JSON_EN_DATA_TYPE.LINT_VALUE;
+						}
+						else if (value.AsValue().TryGetValue(out udtValue.uliValue))
+						{
+							udtValue.enType = JSON_EN_DATA_TYPE.ULINT_VALUE;
+						}
+						else
+						{
+							udtValue.lrValue = value.GetValue<double>();
+							udtValue.enType = JSON_EN_DATA_TYPE.LREAL_VALUE;
+						}
+						break;
+					case JsonValueKind.True:
+					case JsonValueKind.False:
+						udtValue.xValue = value.GetValue<bool>();
+						udtValue.enType = JSON_EN_DATA_TYPE.BOOL_VALUE;
+						break;
+					case JsonValueKind.Null:
+						udtValue.enType = JSON_EN_DATA_TYPE.JSON_NULL;
+						break;
+					default:
+						udtValue.enType = JSON_EN_DATA_TYPE.NO_JSON_TYPE;
+						break;
+				}
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, error);
 		}
 		
 		[UserAttribute()]
 		public bool Get_any_string (bool xEN, ref Any anyJsonKey, ref IecStringEx strAny, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			JsonNode value;
+			JSON_EN_ERROR error = IIoT_JSON_Natives.Find(jsonDocument, ref anyJsonKey, x_GetTree, out value);
+			if (error == JSON_EN_ERROR.NoError)
+			{
+				error = IIoT_JSON_Natives.PrintToString(IIoT_JSON_Natives.Print(value), ref strAny);
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, error);
 		}
 
 		[UserAttribute()]
 		public bool Print_to_file (bool xEN, ref IecStringEx strJsonPath, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, IIoT_JSON_Natives.PrintToFile(jsonDocument, ref strJsonPath));
 		}
 
 		[UserAttribute()]
 		public bool Print_to_buf (bool xEN, ref Any anyJsonBuffer, ref Any anyBufCnt, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, IIoT_JSON_Natives.PrintToBuffer(jsonDocument, ref anyJsonBuffer, ref anyBufCnt));
 		}
 
 		#endregion // #KEEP

@@ -6,6 +6,7 @@ using Iec61131.Engineering.Prototypes.Types;
 using Iec61131.Engineering.Prototypes.Variables;
 using System;
 using System.Iec61131Lib;
+using System.Text.Json.Nodes;
 using ctypes = System.Iec61131Lib;
 using DotnetTypes = System;
 
@@ -16,6 +17,11 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 	// User defined functionality 	// #LOCATION_METHOD
 	public partial class IIoT_JSON_Coder_2 
 	{
+		/// <summary>
+		/// The document the methods build; a new one on each rising EN, null while EN is FALSE.
+		/// </summary>
+		private JsonObject jsonDocument;
+
 		/// <summary>
 		/// Accepts only IEC arrays and reads their element count and element type. Any failure logs
 		/// a message and returns false. udtStatusMethod is never written here.
@@ -62,9 +68,45 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			}
 		}
 		
-		private bool Add_array (bool xEN, ref IecStringEx strJsonKey, ref Any anyArray, ref JSON_UDT_STATUS udtStatusMethod, int diArrayLenght, UInt16 wArrayElementType)
+		private unsafe bool Add_array (bool xEN, ref IecStringEx strJsonKey, ref Any anyArray, ref JSON_UDT_STATUS udtStatusMethod, int diArrayLenght, UInt16 wArrayElementType)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			// An element type of code 17 (a value type) is taken when it is an IEC string.
+			UIntPtr elementType;
+			Int32 elementCount, arrayStart;
+			if (wArrayElementType == 17 && Eclr.Pcos.TypeInfo.GetIecArrayProperty(anyArray.pRuntimeTypeHandle, out elementType, out elementCount, out arrayStart) && Eclr.Pcos.TypeInfo.IsIecString(elementType))
+			{
+				wArrayElementType = 256;
+			}
+			JSON_EN_ERROR error = JSON_EN_ERROR.NoError;
+			string key = strJsonKey.ToString();
+			if (jsonDocument == null)
+			{
+				error = JSON_EN_ERROR.InternalError;
+			}
+			else if (key.Length == 0)
+			{
+				error = JSON_EN_ERROR.Invalid_Key;
+			}
+			else if (!IIoT_JSON_Natives.IsElementary(wArrayElementType))
+			{
+				error = JSON_EN_ERROR.TypeIsNotElementary;
+			}
+			else
+			{
+				// The elements follow each other in the array's memory, each nLength / count bytes.
+				JsonArray array = new JsonArray();
+				for (int i = 0; i < diArrayLenght; i++)
+				{
+					array.Add(IIoT_JSON_Natives.ReadValue((byte*)anyArray.pValue + i * (anyArray.nLength / diArrayLenght), wArrayElementType));
+				}
+				jsonDocument[key] = array;
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, error);
 		}
 		
 		[ManagedAttribute]
@@ -117,21 +159,55 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			return Add_element(xEN,ref strJsonKey, ref anyJsonValue, ref udtStatusMethod,wJsonType); 
 		}
 		
-		private bool Add_element (bool xEN,ref IecStringEx strJsonKey, ref Any anyJsonValue, ref JSON_UDT_STATUS udtStatusMethod,UInt16 jsonType)
+		private unsafe bool Add_element (bool xEN,ref IecStringEx strJsonKey, ref Any anyJsonValue, ref JSON_UDT_STATUS udtStatusMethod,UInt16 jsonType)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			// A key that is already there gets the new value.
+			JSON_EN_ERROR error = JSON_EN_ERROR.NoError;
+			string key = strJsonKey.ToString();
+			if (jsonDocument == null)
+			{
+				error = JSON_EN_ERROR.InternalError;
+			}
+			else if (key.Length == 0)
+			{
+				error = JSON_EN_ERROR.Invalid_Key;
+			}
+			else if (!IIoT_JSON_Natives.IsElementary(jsonType))
+			{
+				error = JSON_EN_ERROR.TypeIsNotElementary;
+			}
+			else
+			{
+				jsonDocument[key] = IIoT_JSON_Natives.ReadValue((byte*)anyJsonValue.pValue, jsonType);
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, error);
 		}
 		
 		[UserAttribute()]
 		public bool Print_to_file (bool xEN, ref IecStringEx strJsonPath, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, IIoT_JSON_Natives.PrintToFile(jsonDocument, ref strJsonPath));
 		}
 
 		[UserAttribute()]
 		public bool Print_to_buf (bool xEN, ref Any anyJsonBuffer, ref Any anyBufCnt, ref JSON_UDT_STATUS udtStatusMethod)
 		{
-			return false;
+			if (!xEN)
+			{
+				IIoT_JSON_Natives.ClearStatus(ref udtStatusMethod);
+				return false;
+			}
+			return IIoT_JSON_Natives.SetStatus(ref udtStatusMethod, IIoT_JSON_Natives.PrintToBuffer(jsonDocument, ref anyJsonBuffer, ref anyBufCnt));
 		}
 
 	}
