@@ -9,12 +9,40 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// The PLC variables of the whole test run, declared once as the runtime declares them: each
+    /// test class has its own program under the task root
+    /// </summary>
+    internal static unsafe class TestVariables
+    {
+        internal struct Tasks
+        {
+            public VariableAccessTests.Prog Main;
+            public SymbolAccessTests.Prog Sym;
+        }
+
+#pragma warning disable CS0649
+        internal struct Globals
+        {
+            public int gCount;
+        }
+#pragma warning restore CS0649
+
+        internal static readonly Tasks* Root;
+
+        static TestVariables()
+        {
+            PlcVariables.Declare(typeof(Globals), typeof(Tasks));
+            Root = (Tasks*)PlcVariables.ProgramTaskRoot;
+        }
+    }
+
     public unsafe class VariableAccessTests
     {
         // The variables are written through their addresses, which the compiler does not see.
 #pragma warning disable CS0649
         [Structure]
-        private struct Point
+        internal struct Point
         {
             public bool xValid;
             public short iX;
@@ -24,7 +52,7 @@ namespace Tests
         [StructLayout(LayoutKind.Explicit, Size = 12)]
         [Array(1)]
         [ArrayDimension(0, 1, 3)]
-        private struct ArrDint
+        internal struct ArrDint
         {
             [FieldOffset(0)]
             public int first;
@@ -32,7 +60,7 @@ namespace Tests
 
         [StructLayout(LayoutKind.Explicit, Size = 26)]
         [String(20)]
-        private struct Str20
+        internal struct Str20
         {
             [FieldOffset(0)]
             public short maximumLength;
@@ -40,30 +68,19 @@ namespace Tests
             public short currentLength;
         }
 
-        private struct Prog
+        internal struct Prog
         {
             public Point pt;
             public ArrDint arr;
             public Str20 name;
         }
-
-        private struct Tasks
-        {
-            public Prog Main;
-        }
-
-        private struct Globals
-        {
-            public int gCount;
-        }
 #pragma warning restore CS0649
 
-        private static readonly Tasks* tasks;
+        private static readonly TestVariables.Tasks* tasks;
 
         static VariableAccessTests()
         {
-            PlcVariables.Declare(typeof(Globals), typeof(Tasks));
-            tasks = (Tasks*)PlcVariables.ProgramTaskRoot;
+            tasks = TestVariables.Root;
         }
 
         [Fact]

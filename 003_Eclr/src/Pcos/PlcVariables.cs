@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 
 namespace Eclr.Pcos
@@ -8,7 +11,8 @@ namespace Eclr.Pcos
   /// There are two roots, the global variables and the program/task variables, each a struct
   /// whose fields are the variables, laid out in zeroed unmanaged memory that does not move. A
   /// variable is reached from a root by a dotted path of field names with IEC array indices in
-  /// brackets, such as "Prog.var.arr[3]", and its address leads back to that path.
+  /// brackets, such as "Prog.var.arr[3]", and its address leads back to that path. An FB
+  /// instance stays a managed object, declared with its path; its variables are its fields.
   /// </summary>
   internal static class PlcVariables
   {
@@ -17,8 +21,11 @@ namespace Eclr.Pcos
     internal static unsafe byte* GlobalRoot { get; private set; }
     internal static unsafe byte* ProgramTaskRoot { get; private set; }
 
+    private static readonly List<KeyValuePair<string, object>> instances = new List<KeyValuePair<string, object>>();
+
     /// <summary>
-    /// Declares the variables: both roots are allocated zeroed and never freed.
+    /// Declares the variables: both roots are allocated zeroed and never freed. This is a
+    /// download, so the download-change counter changes.
     /// </summary>
     internal static unsafe void Declare(Type globalRootType, Type programTaskRootType)
     {
@@ -26,6 +33,18 @@ namespace Eclr.Pcos
       GlobalRootType = globalRootType;
       ProgramTaskRoot = (byte*)NativeMemory.AllocZeroed((nuint)Eclr.TypeInfo.GetSize(Eclr.TypeInfo.GetHandleFromType(programTaskRootType)));
       ProgramTaskRootType = programTaskRootType;
+      Resource.ChangeDownload();
+    }
+
+    /// <summary>
+    /// Declares an FB instance under its path, such as "Prog.fb".
+    /// </summary>
+    internal static void DeclareInstance(string path, object instance)
+    {
+      lock (instances)
+      {
+        instances.Add(new KeyValuePair<string, object>(path, instance));
+      }
     }
 
     /// <summary>
@@ -96,13 +115,48 @@ namespace Eclr.Pcos
 
     /// <summary>
     /// Gives the path of the variable of the given type at an address (of the outermost one when
-    /// type is null), searched under the program/task root, then under the global root; null when
-    /// there is none.
+    /// type is null), searched under the program/task root, then under the global root, then in
+    /// the FB instances; null when there is none.
     /// </summary>
     internal static unsafe string GetPath(byte* address, Type type)
     {
       return GetPath(ProgramTaskRoot, ProgramTaskRootType, "", address, type) ??
-             GetPath(GlobalRoot, GlobalRootType, "", address, type);
+             GetPath(GlobalRoot, GlobalRootType, "", address, type) ??
+             GetInstancePath(address, type);
+    }
+
+    /// <summary>
+    /// Searches the value fields of the FB instances. The caller holds the instance that contains
+    /// the address pinned, so its fields stay where they are while they are compared.
+    /// </summary>
+    private static unsafe string GetInstancePath(byte* address, Type type)
+    {
+      lock (instances)
+      {
+        foreach (KeyValuePair<string, object> instance in instances)
+        {
+          foreach (System.Reflection.FieldInfo field in instance.Value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+          {
+            if (!field.FieldType.IsValueType)
+            {
+              continue;
+            }
+            // The field's address, read from the object with ldflda.
+            DynamicMethod addressOf = new DynamicMethod("AddressOf", typeof(nint), new Type[] { typeof(object) }, typeof(PlcVariables).Module, true);
+            ILGenerator il = addressOf.GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldflda, field);
+            il.Emit(OpCodes.Conv_U);
+            il.Emit(OpCodes.Ret);
+            byte* data = (byte*)(nint)addressOf.Invoke(null, new object[] { instance.Value });
+            if (data <= address && address < data + Eclr.TypeInfo.GetSize(Eclr.TypeInfo.GetHandleFromType(field.FieldType)))
+            {
+              return GetPath(data, field.FieldType, instance.Key + "." + field.Name, address, type);
+            }
+          }
+        }
+      }
+      return null;
     }
 
     private static unsafe string GetPath(byte* data, Type dataType, string path, byte* address, Type type)

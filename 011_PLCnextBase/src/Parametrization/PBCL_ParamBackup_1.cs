@@ -58,8 +58,8 @@ namespace PLCnextBase.Parametrization
         /// </summary>
         internal static bool activateBackup = false; // is fb instance is using autostore
         /// <summary>
-        /// IecString80 is a struct. The constructor assigns it so the fixed buffer exists before
-        /// the first cycle takes its address.
+        /// IecString80 is a struct. The constructor assigns it and sets its capacity, so the
+        /// symbol name fits into it when the first cycle takes its address.
         /// </summary>
         internal IecString80 InstancePath;// this is a struct, need to init in constructor, unless you want cils to crash
         private bool init = false;
@@ -94,6 +94,7 @@ namespace PLCnextBase.Parametrization
       public PBCL_ParamBackup_1()
       {
          InstancePath = new IecString80();
+         InstancePath.ctor();
       }
 
         [Initialization]
@@ -319,8 +320,8 @@ namespace PLCnextBase.Parametrization
             str_2 = "";
             // open streamwriter at the beginig
             System.IO.StreamWriter sw = new System.IO.StreamWriter(Path, false);
-            // write data to files
-            foreach (PBCL_PbBackupData d in arrData)
+            // write data to files, from a copy, since the cycles change the list meanwhile
+            foreach (PBCL_PbBackupData d in arrData.ToArray())
             {
                 if (d.isUsed == true)
                 {// starts writing with objectname
@@ -464,10 +465,10 @@ namespace PLCnextBase.Parametrization
             }
             sr.Close();// close stream
             sr.Dispose();
-            //// arrData contains all data sets, should be available at the point
+            //// arrData contains all data sets; it is null while no backup block has run
             // serach saved variable instance in data file, and match on instance
             // reload back up
-            for (int i = 0; i < arrData.Count; i++)
+            for (int i = 0; arrData != null && i < arrData.Count; i++)
             {
                 if (arrData[i].isUsed)
                 {

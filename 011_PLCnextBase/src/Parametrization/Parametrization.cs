@@ -139,10 +139,12 @@ namespace PLCnextBase.Parametrization
                 {
                     ReloadBackup = new Thread(PBCL_ParamBackup_1.ReloadBackupThread);
                     ReloadBackup.Priority = ThreadPriority.Lowest;
-                    ReloadBackup.Start();
-                    // Set here by the caller right after Start, not inside the thread, so the next
-                    // cycle already sees the reload as running.
+                    // Set here by the caller before Start, not inside the thread, which clears it
+                    // when done, possibly before Start returns. This block's own flag is set too,
+                    // so a reload that ends within this cycle still reports xDoneRecover.
                     PBCL_ParamBackup_1.ReloadThreadIsRunning = true;
+                    ReloadThreadIsRunning = true;
+                    ReloadBackup.Start();
                 }
                 reloadExecuteReq = false;
             }

@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using System.Iec61131Lib;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Eclr.Pcos;
+using Iec61131.Engineering.Prototypes.Types;
+using PLCnextBase.Commons.Types;
+using PLCnextBase.Conversion;
+using PLCnextBase.Internals.Iec61131;
+using PLCnextBase.Parametrization;
+using PLCnextBase.SystemFunctions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Blocks that reach PLC variables by name or address, on the program "Sym" of TestVariables
+    /// </summary>
+    public unsafe class SymbolAccessTests : IDisposable
+    {
+        // The variables are written through their addresses, which the compiler does not see.
+#pragma warning disable CS0649
+        /// <summary>
+        /// Members at the natural offsets 0, 4, 8 and 16; 24 bytes
+        /// </summary>
+        [Structure]
+        internal struct Record
+        {
+            public bool xFlag;
+            public int diCount;
+            public short iLevel;
+            public double lrValue;
+        }
+
+        [StructLayout(LayoutKind.Explicit, Size = 32)]
+        [Array(1)]
+        [ArrayDimension(0, 0, 31)]
+        internal struct ArrByte
+        {
+            [FieldOffset(0)]
+            public byte first;
+        }
+
+        internal struct Prog
+        {
+            public int daPath;
+            public int daValue;
+            public Record mapSrc;
+            public ArrByte mapDst;
+            public int psCount;
+            public IecString80 psText;
+            public int pbValue;
+        }
+#pragma warning restore CS0649
+
+        private static readonly Prog* sym;
+
+        private readonly string folder = Directory.CreateTempSubdirectory().FullName;
+
+        static SymbolAccessTests()
+        {
+            sym = &TestVariables.Root->Sym;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static Any AnyOf<T>(T* variable) where T : unmanaged
+        {
+            return new Any { pValue = variable, nLength = (uint)sizeof(T), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
+        }
+
+        private static PBCL_SysDataAccess_1 DataAccess(string path)
+        {
+            PBCL_SysDataAccess_1 block = Plc.Init(new PBCL_SysDataAccess_1());
+            block.strAccessPath.s.Init(path);
+            block.anyValue = AnyOf(&sym->daValue);
+            block.xActivate = true;
+            return block;
+        }
+
+        [Fact]
+        public void SysDataAccessReadsWritesAndSwapsAVariableByPath()
+        {
+            sym->daPath = 5;
+            PBCL_SysDataAccess_1 block = DataAccess("Arp.Plc.Eclr/Sym.daPath");
+
+            Plc.RunUntil(block, () => sym->daValue == 5);
+            block.enExecutionMode = PBCL_enExecutionMode.Write;
+            sym->daValue = 7;
+            Plc.RunUntil(block, () => sym->daPath == 7);
+            block.enExecutionMode = PBCL_enExecutionMode.ReadWrite;
+            sym->daValue = 9;
+            block.__Process();
+
+            Assert.Equal((9, 7), (sym->daPath, sym->daValue));
+            Assert.False(block.xError);
+        }
+
+        [Fact]
+        public void SysDataAccessReportsAnUnknownSymbol()
+        {
+            PBCL_SysDataAccess_1 block = DataAccess("Sym.none");
+
+            Plc.RunUntil(block, () => block.xError);
+
+            Assert.Equal((ushort)PBCL_enDiagPou.DataAccessSymbolUnknown, block.wDiagCode);
+        }
+
+        private static PBCL_ConvDataMap_1 DataMap(PBCL_enDataMapMode mode)
+        {
+            PBCL_ConvDataMap_1 block = Plc.Init(new PBCL_ConvDataMap_1());
+            block.enMode = mode;
+            block.anySrc = AnyOf(&sym->mapSrc);
+            block.anyDst = AnyOf(&sym->mapDst);
+            sym->mapDst = default;
+            block.xActivate = true;
+            return block;
+        }
+
+        [Theory]
+        [InlineData(PBCL_enDataMapMode.Naturally, 16, 24u)]
+        [InlineData(PBCL_enDataMapMode.Align1, 7, 15u)]
+        [InlineData(PBCL_enDataMapMode.Align2, 8, 16u)]
+        [InlineData(PBCL_enDataMapMode.Align4, 12, 20u)]
+        [InlineData(PBCL_enDataMapMode.Align8, 16, 24u)]
+        public void ConvDataMapLaysAStructureOutInAnArray(PBCL_enDataMapMode mode, int lrValueOffset, uint length)
+        {
+            sym->mapSrc.lrValue = 2.5;
+            PBCL_ConvDataMap_1 block = DataMap(mode);
+
+            Plc.RunUntil(block, () => *(double*)(&sym->mapDst.first + lrValueOffset) == 2.5);
+
+            Assert.Equal(length, block.udiDstLengthRequired);
+        }
+
+        [Fact]
+        public void ConvDataMapSavesItsMapAndLoadsItFromTheFile()
+        {
+            IecString80 file = new IecString80();
+            file.Init(Path.Combine(folder, "map.json"));
+            IecString80 error = new IecString80();
+            error.ctor();
+            PBCL_ConvDataMap_1 saver = DataMap(PBCL_enDataMapMode.Align1);
+
+            Plc.RunUntil(saver, () => saver.SaveAsync(ref file.s, false) == PBCL_AsyncMethodState.Done);
+            Assert.Equal(0u, saver.GetLastError(ref error.s));
+            Assert.Equal("", error.ToString());
+
+            PBCL_ConvDataMap_1 loader = DataMap(PBCL_enDataMapMode.MapFile);
+            loader.strMapFilePath.Init(file.ToString());
+            sym->mapSrc.diCount = 3;
+            Plc.RunUntil(loader, () => *(int*)(&sym->mapDst.first + 1) == 3);
+            Assert.Equal(15u, loader.udiDstLengthRequired);
+        }
+
+        [Fact]
+        public void ConvDataMapReportsAMissingMapFile()
+        {
+            PBCL_ConvDataMap_1 block = DataMap(PBCL_enDataMapMode.MapFile);
+            block.strMapFilePath.Init(Path.Combine(folder, "missing.json"));
+
+            Plc.RunUntil(block, () => block.xError);
+
+            Assert.Equal((ushort)PBCL_enDiagFirmware.FileOpen, block.wDiagCode);
+        }
+
+        private static PBCL_ParamSet_1 ParamSet(string file)
+        {
+            PBCL_ParamSet_1 block = Plc.Init(new PBCL_ParamSet_1());
+            block.strPath.s.Init(file);
+            return Plc.Execute(block);
+        }
+
+        [Fact]
+        public void ParamSetWritesTheValuesOfAParameterFileIntoVariables()
+        {
+            string file = Path.Combine(folder, "parameters.xml");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ParameterInformation><Based><ParameterList>\n" +
+                "<Parameter VariableName=\"Sym.psCount\" Value=\"DINT#42\" DataType=\"DINT\"/>\n" +
+                "<Parameter VariableName=\"Sym.psText\" Value=\"Hello\" DataType=\"STRING\"/>\n" +
+                "</ParameterList></Based></ParameterInformation>");
+            sym->psText.ctor();
+
+            PBCL_ParamSet_1 block = ParamSet(file);
+
+            Assert.True(block.xDone);
+            Assert.Equal((42, "Hello"), (sym->psCount, sym->psText.ToString()));
+        }
+
+        [Fact]
+        public void ParamSetReportsAMissingParameterFile()
+        {
+            PBCL_ParamSet_1 block = ParamSet(Path.Combine(folder, "missing.xml"));
+
+            Assert.Equal((true, (ushort)0xC340, (ushort)7), (block.xError, block.wDiagCode, block.wAddDiagCode));
+        }
+
+        /// <summary>
+        /// Runs cycles of the management block and of the backup block, if any, until done() holds
+        /// </summary>
+        private static bool RunBackup(PBCL_ParamBackupMngt_1 mngt, PBCL_ParamBackup_1 backup, Func<bool> done)
+        {
+            return SpinWait.SpinUntil(() => { mngt.__Process(); backup?.__Process(); return done(); }, 10000);
+        }
+
+        private static PBCL_ParamBackupMngt_1 BackupMngt(string file)
+        {
+            PBCL_ParamBackupMngt_1 mngt = new PBCL_ParamBackupMngt_1();
+            mngt.__Init();
+            mngt.strPath.s.Init(file);
+            mngt.xActivate = true;
+            return mngt;
+        }
+
+        [Fact]
+        public void ParamBackupWritesAChangedVariableToTheFileAndReloadsIt()
+        {
+            string file = Path.Combine(folder, "backup.txt");
+            PBCL_ParamBackupMngt_1 mngt = BackupMngt(file);
+            mngt.xActivateBackupOnChange = true;
+            PBCL_ParamBackup_1 backup = new PBCL_ParamBackup_1();
+            backup.__Init();
+            backup.anyVar = AnyOf(&sym->pbValue);
+
+            Assert.True(RunBackup(mngt, backup, () => mngt.xActive));
+            sym->pbValue = 42;
+            Assert.True(RunBackup(mngt, backup, () => mngt.xDoneBackup));
+            Assert.Equal("Sym.pbValue=42", File.ReadAllText(file).Trim());
+
+            mngt.xActivateBackupOnChange = false;
+            RunBackup(mngt, backup, () => true);
+            sym->pbValue = 0;
+            mngt.xExecuteRecover = true;
+            Assert.True(RunBackup(mngt, backup, () => mngt.xDoneRecover));
+            Assert.Equal(42, sym->pbValue);
+        }
+
+        [Fact]
+        public void ParamBackupReloadWithoutABackupFileEndsQuietly()
+        {
+            PBCL_ParamBackupMngt_1 mngt = BackupMngt(Path.Combine(folder, "missing.txt"));
+
+            Assert.True(RunBackup(mngt, null, () => mngt.xActive));
+            mngt.xExecuteRecover = true;
+
+            Assert.True(RunBackup(mngt, null, () => mngt.xDoneRecover));
+            Assert.False(mngt.xError);
+        }
+
+        /// <summary>
+        /// Runs one cycle of an instance of the library's internal PBCL_SysGetInstanceName_1, declared
+        /// as an FB instance of the program under path when path is given
+        /// </summary>
+        private static string GetInstanceName(string path)
+        {
+            Type type = typeof(PBCL_SysDataAccess_1).Assembly.GetType("PLCnextBase.SystemFunctions.PBCL_SysGetInstanceName_1");
+            object block = Activator.CreateInstance(type);
+            if (path != null)
+            {
+                PlcVariables.DeclareInstance(path, block);
+            }
+            type.GetMethod("__Init").Invoke(block, null);
+            type.GetMethod("__Process").Invoke(block, null);
+            return type.GetField("strInstanceName").GetValue(block).ToString();
+        }
+
+        [Fact]
+        public void SysGetInstanceNameGivesTheInstanceHoldingIt()
+        {
+            Assert.Equal("Sym.user", GetInstanceName("Sym.user.getName"));
+        }
+
+        [Fact]
+        public void SysGetInstanceNameOfAnUndeclaredInstanceIsEmpty()
+        {
+            Assert.Equal("", GetInstanceName(null));
+        }
+    }
+}
