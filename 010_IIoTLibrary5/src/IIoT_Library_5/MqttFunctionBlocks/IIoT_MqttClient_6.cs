@@ -1,7 +1,17 @@
 using System;
 
 using Eclr;
+using System.Buffers;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using MQTTnet;
+using MQTTnet.Formatter;
+using MQTTnet.Protocol;
 using Iec61131.Engineering.Prototypes;
 using Iec61131.Engineering.Prototypes.Types;
 using Iec61131.Engineering.Prototypes.Variables;
@@ -117,12 +127,34 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         private MQTT_UDT_METHOD_STATUS processStatus;
         //Storage message information.
         private MQTT_UDT_MESSAGE_INFO tryComsumeMessageInfo;
+        /// The client made by createClient; null while there is none.
+        private IMqttClient mqttClient;
+        /// strServerUri as createClient read it, Paho's ssl:// given as mqtts://.
+        private string serverUri;
+        /// TRUE from startConsuming to stopConsuming; received messages are queued only then.
+        private bool consuming = false;
+        /// Received messages waiting for tryConsumeMessage.
+        private ConcurrentQueue<MqttApplicationMessage> messages = new ConcurrentQueue<MqttApplicationMessage>();
         #endregion
         #region init Method
         [Initialization]
         public unsafe new void __Init()
         {
-
+            strServerUri.ctor();
+            strClientId.Init();
+            strPersistDir.ctor();
+            udtDiag.Init();
+            isConnectedStatus.Init();
+            connectedStatus.Init();
+            publishStatus.Init();
+            startConsumingStatus.Init();
+            subscribeStatus.Init();
+            tryConsumeMessageStatus.Init();
+            unsubscribeStatus.Init();
+            stopConsumingStatus.Init();
+            disconnectStatus.Init();
+            reconnectStatus.Init();
+            processStatus.Init();
         }
         #endregion
         #region Operation_Method
@@ -210,13 +242,74 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         /// </summary>
         private void createClient()
         {
+            try
+            {
+                // The URI is checked here; connect makes the connection.
+                string uri = strServerUri.ToString();
+                if (uri.StartsWith("ssl://"))
+                {
+                    uri = "mqtts://" + uri.Substring(6);
+                }
+                new MqttClientOptionsBuilder().WithConnectionUri(uri).Build();
+                serverUri = uri;
+                mqttClient = new MqttClientFactory().CreateMqttClient();
+                mqttClient.ApplicationMessageReceivedAsync += queueMessage;
+                isClientCreated = true;
+                clientSituation = true;
+                processStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref processStatus, 0, e.Message);
+            }
         }
         /// <summary>
         /// When EN is false, this method will be send to queue to excuted as a thread.
         /// </summary>
         private void destroyClient(Object stateInfo)
         {
-
+            try
+            {
+                mqttClient.DisconnectAsync(new MqttClientDisconnectOptions()).GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                Log.Error("MQTT client not disconnected: {0}", e.Message);
+            }
+            mqttClient.Dispose();
+            mqttClient = null;
+            consuming = false;
+            messages.Clear();
+            // ENO falls first; busy is released last, so __Process queues no second destroy.
+            clientSituation = false;
+            isClientCreated = false;
+            destroyStatus = false;
+            processStatus.xBusy = false;
+        }
+        /// <summary>
+        /// Receives a message from the broker: queued while consuming, dropped otherwise.
+        /// </summary>
+        private Task queueMessage(MqttApplicationMessageReceivedEventArgs e)
+        {
+            if (consuming)
+            {
+                // The payload's buffer is the client's only until this returns.
+                e.ApplicationMessage.Payload = new ReadOnlySequence<byte>(e.ApplicationMessage.Payload.ToArray());
+                messages.Enqueue(e.ApplicationMessage);
+            }
+            return Task.CompletedTask;
+        }
+        /// <summary>
+        /// Reports a job that the MQTT client failed: wDiagCode 5, the MQTT reason code (0 when
+        /// there is none) and the client's message, then xError.
+        /// </summary>
+        private static void setError(ref MQTT_UDT_METHOD_STATUS status, int reasonCode, string message)
+        {
+            Log.Error("MQTT client: {0}", message);
+            status.udtDiag.wDiagCode = 5;
+            status.udtDiag.wAddDiagCode = (UInt16)reasonCode;
+            status.udtDiag.strDiagMsg.Init(message);
+            status.xError = true;
         }
 
         /// <summary>
@@ -302,7 +395,9 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void isConnected(Object stateInfo)
         {
-
+            IMqttClient client = mqttClient;
+            isConnect = client != null && client.IsConnected;
+            isConnectedStatus.xDone = true;
         }
 
         [Managed]
@@ -386,6 +481,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                     }
                                 }
                                 // The caller sees state 1 while the worker runs.
+                                connectedStatus.iState = 1;
                                 udtStatus.iState = 1;
                             }
                         }
@@ -469,10 +565,90 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         /// </summary>
         private void connect(IecStringEx* strUserName, IecStringEx* strPassword, ref MQTT_UDT_CONNECT_OPTIONS udtOptions)
         {
-
+            try
+            {
+                MqttClientOptionsBuilder options = new MqttClientOptionsBuilder()
+                    .WithConnectionUri(serverUri)
+                    .WithKeepAlivePeriod(TimeSpan.FromSeconds(udtOptions.diKeepAliveInterval))
+                    .WithCleanSession(udtOptions.xCleanSession);
+                if (!strClientId.s.IsEmpty)
+                {
+                    options.WithClientId(strClientId.s.ToString());
+                }
+                if (connectTimeout > 0)
+                {
+                    options.WithTimeout(TimeSpan.FromMilliseconds(connectTimeout));
+                }
+                // Paho's versions 3 (3.1), 4 (3.1.1) and 5 have the same numbers here; 0 keeps the
+                // default.
+                if (udtOptions.diMqttVersion >= 3 && udtOptions.diMqttVersion <= 5)
+                {
+                    options.WithProtocolVersion((MqttProtocolVersion)udtOptions.diMqttVersion);
+                }
+                if (!strUserName->IsEmpty)
+                {
+                    options.WithCredentials(strUserName->ToString(), strPassword->ToString());
+                }
+                if (udtOptions.xUseWillOptions)
+                {
+                    options.WithWillTopic(udtOptions.udtWill.strTopic.ToString())
+                        .WithWillPayload(udtOptions.udtWill.strPayload.ToString())
+                        .WithWillQualityOfServiceLevel((MqttQualityOfServiceLevel)udtOptions.udtWill.diQos)
+                        .WithWillRetain(udtOptions.udtWill.xRetained);
+                }
+                if (udtOptions.xUseSslOptions)
+                {
+                    options.WithTlsOptions(tlsOptions(ref udtOptions.udtSsl));
+                }
+                MqttClientConnectResult result = mqttClient.ConnectAsync(options.Build()).GetAwaiter().GetResult();
+                if (result.ResultCode != MqttClientConnectResultCode.Success)
+                {
+                    setError(ref connectedStatus, (int)result.ResultCode, result.ReasonString ?? result.ResultCode.ToString());
+                    return;
+                }
+                connectedStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref connectedStatus, 0, e.Message);
+            }
+        }
+        /// <summary>
+        /// TLS as Paho's SSL options give it: the trust store (CA certificates, PEM), the key store
+        /// (client certificate, PEM) with its private key and password, the ALPN protocol, and
+        /// whether the server's certificate is checked.
+        /// </summary>
+        private static MqttClientTlsOptions tlsOptions(ref MQTT_UDT_SSL_OPTIONS udtSsl)
+        {
+            MqttClientTlsOptionsBuilder tls = new MqttClientTlsOptionsBuilder().UseTls();
+            if (!udtSsl.strTrustStore.s.IsEmpty)
+            {
+                X509Certificate2Collection trustStore = new X509Certificate2Collection();
+                trustStore.ImportFromPemFile(udtSsl.strTrustStore.ToString());
+                tls.WithTrustChain(trustStore);
+            }
+            if (!udtSsl.strKeyStore.s.IsEmpty)
+            {
+                // Without strPrivateKey, the key is looked for in the key store.
+                string privateKey = udtSsl.strPrivateKey.s.IsEmpty ? null : udtSsl.strPrivateKey.ToString();
+                X509Certificate2 certificate = udtSsl.strPrivateKeyPassword.s.IsEmpty
+                    ? X509Certificate2.CreateFromPemFile(udtSsl.strKeyStore.ToString(), privateKey)
+                    : X509Certificate2.CreateFromEncryptedPemFile(udtSsl.strKeyStore.ToString(), udtSsl.strPrivateKeyPassword.ToString(), privateKey);
+                tls.WithClientCertificates(new X509Certificate2[] { certificate });
+            }
+            if (!udtSsl.anyAlpnPort.s.IsEmpty)
+            {
+                tls.WithApplicationProtocols(new List<SslApplicationProtocol> { new SslApplicationProtocol(udtSsl.anyAlpnPort.ToString()) });
+            }
+            if (!udtSsl.xEnableServerCertAuth)
+            {
+                tls.WithCertificateValidationHandler(e => true);
+            }
+            return tls.Build();
         }
         private void getConnectStatus()
         {
+            // Nothing to poll: connect waits for the broker on its pool thread and reports itself.
         }
 
         [Managed]
@@ -543,6 +719,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                     // also stay uint for the length and int for the QoS.
                                     ThreadPool.QueueUserWorkItem(this.PublishThread, new object[] { strTopPointer, anyPayload, udiLength, diQos, xRetained });
                                 }
+                                publishStatus.iState = 1;
                                 udtStatus.iState = 1;
                             }
                         }
@@ -616,9 +793,32 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void publish(IecStringEx* strTopic, ref Any anyPayload, uint udiLength, int diQos, bool xRetained)
         {
+            try
+            {
+                // The bytes of a STRING payload are its characters, after its header.
+                byte* payload = Eclr.Pcos.TypeInfo.IsIecString(anyPayload.pRuntimeTypeHandle) ? ((IecStringEx*)anyPayload.pValue)->GetIecString() : (byte*)anyPayload.pValue;
+                MqttApplicationMessage message = new MqttApplicationMessageBuilder()
+                    .WithTopic(strTopic->ToString())
+                    .WithPayload(new ReadOnlySpan<byte>(payload, (int)udiLength).ToArray())
+                    .WithQualityOfServiceLevel((MqttQualityOfServiceLevel)diQos)
+                    .WithRetainFlag(xRetained)
+                    .Build();
+                MqttClientPublishResult result = mqttClient.PublishAsync(message).GetAwaiter().GetResult();
+                if (!result.IsSuccess)
+                {
+                    setError(ref publishStatus, (int)result.ReasonCode, result.ReasonString ?? result.ReasonCode.ToString());
+                    return;
+                }
+                publishStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref publishStatus, 0, e.Message);
+            }
         }
         private void getpublishStatus()
         {
+            // Nothing to poll: publish reports itself.
         }
 
         [Managed]
@@ -674,6 +874,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                     // then QoS.
                                     ThreadPool.QueueUserWorkItem(this.SubscribeThread, new object[] { strTopFilPointer, diQos });
                                 }
+                                subscribeStatus.iState = 1;
                                 udtStatus.iState = 1;
                             }
                         }
@@ -740,10 +941,27 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void subscribe(IecStringEx* strTopicFilter, int diQos)
         {
-
+            try
+            {
+                MqttClientSubscribeResult result = mqttClient.SubscribeAsync(strTopicFilter->ToString(), (MqttQualityOfServiceLevel)diQos).GetAwaiter().GetResult();
+                foreach (MqttClientSubscribeResultItem item in result.Items)
+                {
+                    if (item.ResultCode > MqttClientSubscribeResultCode.GrantedQoS2)
+                    {
+                        setError(ref subscribeStatus, (int)item.ResultCode, item.ResultCode.ToString());
+                        return;
+                    }
+                }
+                subscribeStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref subscribeStatus, 0, e.Message);
+            }
         }
         private void getsubscribeStatus()
         {
+            // Nothing to poll: subscribe reports itself.
         }
 
         /// <summary>
@@ -820,7 +1038,8 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void startConsuming (Object stateInfo)
         {
-
+            consuming = true;
+            startConsumingStatus.xDone = true;
         }
 
         /// <summary>
@@ -925,7 +1144,29 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void tryConsumeMessage(IecStringEx* strTopic, ref Any anyPayload)
         {
-
+            MqttApplicationMessage message;
+            if (messages.TryDequeue(out message))
+            {
+                byte[] payload = message.Payload.ToArray();
+                strTopic->Init(message.Topic);
+                // A STRING gets the payload as its text, any other variable its bytes, each cut
+                // to its size.
+                if (Eclr.Pcos.TypeInfo.IsIecString(anyPayload.pRuntimeTypeHandle))
+                {
+                    ((IecStringEx*)anyPayload.pValue)->Init(Encoding.UTF8.GetString(payload));
+                }
+                else
+                {
+                    new ReadOnlySpan<byte>(payload, 0, Math.Min(payload.Length, (int)anyPayload.nLength)).CopyTo(new Span<byte>(anyPayload.pValue, (int)anyPayload.nLength));
+                }
+                tryComsumeMessageInfo.udiLength = (UInt32)payload.Length;
+                tryComsumeMessageInfo.diQos = (Int32)message.QualityOfServiceLevel;
+                tryComsumeMessageInfo.xDuplicate = message.Dup;
+                tryComsumeMessageInfo.xRetained = message.Retain;
+                newMessage = true;
+            }
+            // Set last: TryConsumeMessage takes the info and newMessage once it sees xDone.
+            tryConsumeMessageStatus.xDone = true;
         }
 
         [Managed]
@@ -981,6 +1222,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                     // 0.
                                     ThreadPool.QueueUserWorkItem(this.UnsubscribeThread, new object[] { strTopFilPointer});
                                 }
+                                unsubscribeStatus.iState = 1;
                                 udtStatus.iState = 1;
                             }
                         }
@@ -1047,9 +1289,28 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void unsubscribe(IecStringEx* strTopicFilter)
         {
+            try
+            {
+                MqttClientUnsubscribeResult result = mqttClient.UnsubscribeAsync(strTopicFilter->ToString()).GetAwaiter().GetResult();
+                foreach (MqttClientUnsubscribeResultItem item in result.Items)
+                {
+                    // Codes from 128 on are errors; NoSubscriptionExisted (17) is not.
+                    if ((int)item.ResultCode >= 128)
+                    {
+                        setError(ref unsubscribeStatus, (int)item.ResultCode, item.ResultCode.ToString());
+                        return;
+                    }
+                }
+                unsubscribeStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref unsubscribeStatus, 0, e.Message);
+            }
         }
         private void getunsubscribeStatus()
         {
+            // Nothing to poll: unsubscribe reports itself.
         }
 
         /// <summary>
@@ -1126,6 +1387,9 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void stopConsuming(Object stateInfo)
         {
+            consuming = false;
+            messages.Clear();
+            stopConsumingStatus.xDone = true;
         }
 
         [Managed]
@@ -1165,6 +1429,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                 // diTimeout is boxed as int, and DisconnectThread unboxes it with
                                 // an int cast.
                                 ThreadPool.QueueUserWorkItem(this.DisconnectThread, new object[] { diTimeout });
+                                disconnectStatus.iState = 1;
                                 udtStatus.iState = 1;
                             }
                         }
@@ -1230,11 +1495,23 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void disconnect(int diTimeout)
         {
-
+            try
+            {
+                // The timeout is in milliseconds, as in Paho; 0 waits without limit.
+                using (CancellationTokenSource timeout = new CancellationTokenSource(diTimeout > 0 ? diTimeout : Timeout.Infinite))
+                {
+                    mqttClient.DisconnectAsync(new MqttClientDisconnectOptions(), timeout.Token).GetAwaiter().GetResult();
+                }
+                disconnectStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref disconnectStatus, 0, e.Message);
+            }
         }
         private void getdisconnectStatus()
         {
-
+            // Nothing to poll: disconnect reports itself.
         }
 
         /// <summary>
@@ -1310,7 +1587,22 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void reconnect(Object stateInfo)
         {
-
+            try
+            {
+                // The options of the last connect are used again. The broker's refusal is not
+                // thrown, so the connection itself is checked.
+                mqttClient.ReconnectAsync().GetAwaiter().GetResult();
+                if (!mqttClient.IsConnected)
+                {
+                    setError(ref reconnectStatus, 0, "Not connected.");
+                    return;
+                }
+                reconnectStatus.xDone = true;
+            }
+            catch (Exception e)
+            {
+                setError(ref reconnectStatus, 0, e.Message);
+            }
         }
         #endregion
         #region native stuff

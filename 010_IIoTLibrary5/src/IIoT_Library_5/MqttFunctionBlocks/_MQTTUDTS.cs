@@ -20,7 +20,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         [Initialization()]
         public void Init()
         {
-
+            udtDiag.Init();
         }
 
         public bool xBusy;
@@ -41,7 +41,12 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         [Initialization()]
         public void Init()
         {
-
+            anyAlpnPort.ctor();
+            strTrustStore.ctor();
+            strKeyStore.ctor();
+            strPrivateKey.ctor();
+            strPrivateKeyPassword.ctor();
+            strEnabledCipherSuites.ctor();
         }
 
         /// <summary>
@@ -69,7 +74,8 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         [Initialization()]
         public void Init()
         {
-
+            strTopic.ctor();
+            strPayload.ctor();
         }
 
         public IecString80 strTopic;
@@ -91,7 +97,8 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         [Initialization()]
         public void Init()
         {
-
+            udtSsl.Init();
+            udtWill.Init();
         }
 
         /// <summary>
@@ -158,7 +165,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         [Initialization()]
         public void Init()
         {
-
+            strDiagMsg.ctor();
         }
 
         /// <summary>
