@@ -40,11 +40,6 @@ namespace Tests
             return path;
         }
 
-        private static Any AnyOf<T>(T* value) where T : unmanaged
-        {
-            return new Any { pValue = value, nLength = (uint)sizeof(T), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
-        }
-
         /// <summary>
         /// The block ended in an error with these codes
         /// </summary>
@@ -117,7 +112,7 @@ namespace Tests
             string young = Make("old/young.txt");
             File.SetLastWriteTime(old, DateTime.Now.AddHours(-2));
             ushort minutes = 30;
-            Assert.True(Delete(Path.Combine(folder, "old"), AnyOf(&minutes)).xDone);
+            Assert.True(Delete(Path.Combine(folder, "old"), Plc.AnyOf(&minutes)).xDone);
             Assert.False(File.Exists(old));
             Assert.True(File.Exists(young));
 
@@ -281,7 +276,7 @@ namespace Tests
             write.strDataTypes.s.Init("DINT;INT;BOOL;LREAL;STRING");
             write.strDelimiter.Init(";");
             write.udiRowCnt = 3;
-            write.anyTable = AnyOf(&written);
+            write.anyTable = Plc.AnyOf(&written);
             Assert.True(Plc.Execute(write).xDone);
             Assert.Equal("-1000;2;1;2.500000E+000;row 1", File.ReadAllLines(file)[1]);
 
@@ -291,7 +286,7 @@ namespace Tests
             reader.strDataTypes.Init();
             reader.strDataTypes.s.Init("DINT;INT;BOOL;LREAL;STRING");
             reader.strDelimiter.Init(";");
-            reader.anyTable = AnyOf(&read);
+            reader.anyTable = Plc.AnyOf(&read);
             Assert.True(Plc.Execute(reader).xDone);
             Assert.Equal(3u, reader.udiRowCnt);
             Assert.Equal(new Span<byte>(&written, sizeof(Table)).ToArray(), new Span<byte>(&read, sizeof(Table)).ToArray());
@@ -301,7 +296,7 @@ namespace Tests
             reader.strFileName = new PBCL_STR_500(Path.Combine(folder, "missing.csv"));
             reader.strDataTypes.Init();
             reader.strDataTypes.s.Init("DINT");
-            reader.anyTable = AnyOf(&read);
+            reader.anyTable = Plc.AnyOf(&read);
             AssertError(49984, 0, Plc.Execute(reader));
         }
 

@@ -52,27 +52,11 @@ namespace Tests
         private readonly string folder = Directory.CreateTempSubdirectory().FullName;
 
         /// <summary>
-        /// A variable of the PLC program, zeroed
-        /// </summary>
-        private static T* Variable<T>() where T : unmanaged
-        {
-            return (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
-        }
-
-        /// <summary>
-        /// The ANY the runtime passes for a variable
-        /// </summary>
-        private static Any AnyOf<T>(T* variable) where T : unmanaged
-        {
-            return new Any { pValue = variable, nLength = (uint)sizeof(T), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
-        }
-
-        /// <summary>
         /// A STRING[200] variable holding the text
         /// </summary>
         private static IIoTLibraryString200* Text(string text)
         {
-            IIoTLibraryString200* variable = Variable<IIoTLibraryString200>();
+            IIoTLibraryString200* variable = Plc.Variable<IIoTLibraryString200>();
             variable->Init();
             variable->s.Init(text);
             return variable;
@@ -80,7 +64,7 @@ namespace Tests
 
         private static TEST_UDT* Udt()
         {
-            TEST_UDT* udt = Variable<TEST_UDT>();
+            TEST_UDT* udt = Plc.Variable<TEST_UDT>();
             udt->strName.ctor();
             return udt;
         }
@@ -101,8 +85,8 @@ namespace Tests
             TEST_UDT* udt = Udt();
             IIoT_JSON_Parser_2 parser = new IIoT_JSON_Parser_2();
             parser.__Init();
-            parser.anyJsonString = AnyOf(Text("{\"xOn\":true,\"diCount\":-7,\"lrValue\":2.5,\"strName\":\"pump\",\"udtPoint\":{\"diX\":3,\"lrY\":0.5},\"arrValues\":[1,2,3],\"extra\":0}"));
-            parser.anyResult = AnyOf(udt);
+            parser.anyJsonString = Plc.AnyOf(Text("{\"xOn\":true,\"diCount\":-7,\"lrValue\":2.5,\"strName\":\"pump\",\"udtPoint\":{\"diX\":3,\"lrY\":0.5},\"arrValues\":[1,2,3],\"extra\":0}"));
+            parser.anyResult = Plc.AnyOf(udt);
             parser.xProcess = true;
             Cycle(parser.__Process, () => parser.xDone || parser.xError);
 
@@ -121,7 +105,7 @@ namespace Tests
         {
             IIoT_JSON_Parser_2 parser = new IIoT_JSON_Parser_2();
             parser.__Init();
-            parser.anyResult = AnyOf(Udt());
+            parser.anyResult = Plc.AnyOf(Udt());
             parser.xProcess = true;
             Cycle(parser.__Process, () => parser.wErrorCode != 0);
             Assert.True(parser.xError);
@@ -129,7 +113,7 @@ namespace Tests
 
             parser.xProcess = false;
             parser.__Process();
-            parser.anyJsonString = AnyOf(Text("{\"xOn\":"));
+            parser.anyJsonString = Plc.AnyOf(Text("{\"xOn\":"));
             parser.xProcess = true;
             Cycle(parser.__Process, () => parser.wErrorCode != 0);
             Assert.Equal(512, parser.wErrorCode);
@@ -149,8 +133,8 @@ namespace Tests
             IIoTLibraryString200* result = Text("");
             IIoT_JSON_Writer_2 writer = new IIoT_JSON_Writer_2 { xValueAsString = true, xBoolAsNum = true };
             writer.__Init();
-            writer.anyStruct = AnyOf(udt);
-            writer.anyResult = AnyOf(result);
+            writer.anyStruct = Plc.AnyOf(udt);
+            writer.anyResult = Plc.AnyOf(result);
             writer.xProcess = true;
             Cycle(writer.__Process, () => writer.xDone || writer.xError);
 
@@ -165,7 +149,7 @@ namespace Tests
         {
             IIoT_JSON_Writer_2 writer = new IIoT_JSON_Writer_2();
             writer.__Init();
-            writer.anyResult = AnyOf(Text(""));
+            writer.anyResult = Plc.AnyOf(Text(""));
             writer.xProcess = true;
             Cycle(writer.__Process, () => writer.wErrorCode != 0);
             Assert.True(writer.xError);
@@ -182,20 +166,20 @@ namespace Tests
             coder.__Process();
             JSON_UDT_STATUS status = default;
             status.Init();
-            int* count = Variable<int>();
+            int* count = Plc.Variable<int>();
             *count = 42;
-            Any value = AnyOf(count);
+            Any value = Plc.AnyOf(count);
             Assert.True(coder.Add_element(true, ref Text("count")->s, ref value, ref status));
-            value = AnyOf(Text("pump"));
+            value = Plc.AnyOf(Text("pump"));
             Assert.True(coder.Add_element(true, ref Text("name")->s, ref value, ref status));
-            TEST_ARR_INT_0_2* values = Variable<TEST_ARR_INT_0_2>();
+            TEST_ARR_INT_0_2* values = Plc.Variable<TEST_ARR_INT_0_2>();
             ((short*)values)[0] = 7;
-            value = AnyOf(values);
+            value = Plc.AnyOf(values);
             Assert.True(coder.Add_array(true, ref Text("values")->s, ref value, ref status));
 
-            Any buffer = AnyOf(Text(""));
-            uint* length = Variable<uint>();
-            Any bufferCount = AnyOf(length);
+            Any buffer = Plc.AnyOf(Text(""));
+            uint* length = Plc.Variable<uint>();
+            Any bufferCount = Plc.AnyOf(length);
             Assert.True(coder.Print_to_buf(true, ref buffer, ref bufferCount, ref status));
             string path = Path.Combine(folder, "coder.json");
             Assert.True(coder.Print_to_file(true, ref Text(path)->s, ref status));
@@ -215,7 +199,7 @@ namespace Tests
             coder.__Process();
             JSON_UDT_STATUS status = default;
             status.Init();
-            Any value = AnyOf(Udt());
+            Any value = Plc.AnyOf(Udt());
             Assert.False(coder.Add_element(true, ref Text("udt")->s, ref value, ref status));
             Assert.True(status.xError);
             Assert.Equal(10, status.wDiagCode); // TypeIsNotElementary
@@ -227,23 +211,23 @@ namespace Tests
         {
             IIoT_JSON_Decoder_2 decoder = new IIoT_JSON_Decoder_2 { EN = true };
             decoder.__Init();
-            decoder.anyJsonData = AnyOf(Text("{\"name\":\"pump\",\"count\":42,\"pos\":{\"x\":1.5}}"));
+            decoder.anyJsonData = Plc.AnyOf(Text("{\"name\":\"pump\",\"count\":42,\"pos\":{\"x\":1.5}}"));
             decoder.__Process();
             JSON_UDT_STATUS status = default;
             status.Init();
             JSON_UDT_VALUE value = default;
             value.Init();
-            Any key = AnyOf(Text("count"));
+            Any key = Plc.AnyOf(Text("count"));
             Assert.True(decoder.Get_value(true, ref key, ref value, ref status));
             Assert.Equal(JSON_EN_DATA_TYPE.LINT_VALUE, value.enType);
             Assert.Equal(42, value.liValue);
-            key = AnyOf(Text("pos"));
+            key = Plc.AnyOf(Text("pos"));
             IIoTLibraryString200* pos = Text("");
             Assert.True(decoder.Get_any_string(true, ref key, ref pos->s, ref status));
             Assert.Equal("{\"x\":1.5}", pos->s.ToString());
 
-            Any buffer = AnyOf(Text(""));
-            Any bufferCount = AnyOf(Variable<ushort>());
+            Any buffer = Plc.AnyOf(Text(""));
+            Any bufferCount = Plc.AnyOf(Plc.Variable<ushort>());
             Assert.True(decoder.Print_to_buf(true, ref buffer, ref bufferCount, ref status));
             Assert.Equal("{\"name\":\"pump\",\"count\":42,\"pos\":{\"x\":1.5}}", ((IIoTLibraryString200*)buffer.pValue)->s.ToString());
             string path = Path.Combine(folder, "decoder.json");
@@ -252,9 +236,9 @@ namespace Tests
             // The printed file, read back by path, with a key through the tree
             IIoT_JSON_Decoder_2 fromFile = new IIoT_JSON_Decoder_2 { EN = true, x_IsPath = true, x_GetTree = true };
             fromFile.__Init();
-            fromFile.anyJsonData = AnyOf(Text(path));
+            fromFile.anyJsonData = Plc.AnyOf(Text(path));
             fromFile.__Process();
-            key = AnyOf(Text("pos.x"));
+            key = Plc.AnyOf(Text("pos.x"));
             Assert.True(fromFile.Get_value(true, ref key, ref value, ref status));
             Assert.True(fromFile.ENO);
             Assert.Equal(JSON_EN_DATA_TYPE.LREAL_VALUE, value.enType);
@@ -266,13 +250,13 @@ namespace Tests
         {
             IIoT_JSON_Decoder_2 decoder = new IIoT_JSON_Decoder_2 { EN = true };
             decoder.__Init();
-            decoder.anyJsonData = AnyOf(Text("{\"count\":42}"));
+            decoder.anyJsonData = Plc.AnyOf(Text("{\"count\":42}"));
             decoder.__Process();
             JSON_UDT_STATUS status = default;
             status.Init();
             JSON_UDT_VALUE value = default;
             value.Init();
-            Any key = AnyOf(Text("cnt"));
+            Any key = Plc.AnyOf(Text("cnt"));
             Assert.False(decoder.Get_value(true, ref key, ref value, ref status));
             Assert.Equal(JSON_EN_DATA_TYPE.ERR_KEY_VALUE, value.enType);
             Assert.Equal(8, status.wDiagCode); // Invalid_Key

@@ -76,26 +76,16 @@ namespace Tests
             }
         }
 
-        private static T* Variable<T>() where T : unmanaged
-        {
-            return (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
-        }
-
         private static IecString80* Text(string text)
         {
-            IecString80* variable = Variable<IecString80>();
+            IecString80* variable = Plc.Variable<IecString80>();
             variable->Init(text);
             return variable;
         }
 
-        private static Any AnyOf(IecString80* variable)
-        {
-            return new Any { pValue = variable, nLength = (uint)sizeof(IecString80), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(IecString80)) };
-        }
-
         private static MQTT_UDT_METHOD_STATUS* Status()
         {
-            MQTT_UDT_METHOD_STATUS* status = Variable<MQTT_UDT_METHOD_STATUS>();
+            MQTT_UDT_METHOD_STATUS* status = Plc.Variable<MQTT_UDT_METHOD_STATUS>();
             status->Init();
             return status;
         }
@@ -130,7 +120,7 @@ namespace Tests
 
         private static MQTT_UDT_METHOD_STATUS Connect(IIoT_MqttClient_6 client, string password)
         {
-            MQTT_UDT_CONNECT_OPTIONS* options = Variable<MQTT_UDT_CONNECT_OPTIONS>();
+            MQTT_UDT_CONNECT_OPTIONS* options = Plc.Variable<MQTT_UDT_CONNECT_OPTIONS>();
             options->Init();
             options->diConnectTimeout = 5;
             options->xCleanSession = true;
@@ -166,7 +156,7 @@ namespace Tests
         {
             MQTT_UDT_METHOD_STATUS* status = Status();
             IecString80* topicText = Text(topic);
-            Any payloadAny = AnyOf(Text(payload));
+            Any payloadAny = Plc.AnyOf(Text(payload));
             return Request(client, status, x => client.Publish(x, ref topicText->s, ref payloadAny, length, 1, false, ref *status));
         }
 
@@ -185,8 +175,8 @@ namespace Tests
             MQTT_UDT_METHOD_STATUS* status = Status();
             IecString80* topic = Text("");
             IecString80* payloadText = Text("");
-            Any payloadAny = AnyOf(payloadText);
-            MQTT_UDT_MESSAGE_INFO* infoVariable = Variable<MQTT_UDT_MESSAGE_INFO>();
+            Any payloadAny = Plc.AnyOf(payloadText);
+            MQTT_UDT_MESSAGE_INFO* infoVariable = Plc.Variable<MQTT_UDT_MESSAGE_INFO>();
             bool received = false;
             SpinWait.SpinUntil(() =>
             {
@@ -224,9 +214,9 @@ namespace Tests
             Assert.True(SpinWait.SpinUntil(() => { client.__Process(); return !client.ENO && !client.xBusy; }, 10000));
             MQTT_UDT_METHOD_STATUS* status = Status();
             IecString80* text = Text("plc/test");
-            Any payload = AnyOf(Text("hello"));
-            MQTT_UDT_CONNECT_OPTIONS* options = Variable<MQTT_UDT_CONNECT_OPTIONS>();
-            MQTT_UDT_MESSAGE_INFO* info = Variable<MQTT_UDT_MESSAGE_INFO>();
+            Any payload = Plc.AnyOf(Text("hello"));
+            MQTT_UDT_CONNECT_OPTIONS* options = Plc.Variable<MQTT_UDT_CONNECT_OPTIONS>();
+            MQTT_UDT_MESSAGE_INFO* info = Plc.Variable<MQTT_UDT_MESSAGE_INFO>();
             Action<bool>[] methods =
             {
                 x => client.IsConnected(x, ref *status),

@@ -23,14 +23,6 @@ namespace Tests
     /// </summary>
     public unsafe class PLCnextBaseTests
     {
-        /// <summary>
-        /// The ANY descriptor the runtime passes for a variable of count elements of T
-        /// </summary>
-        private static Any AnyOf<T>(T* value, int count = 1) where T : unmanaged
-        {
-            return new Any { pValue = value, nLength = (uint)(sizeof(T) * count), pRuntimeTypeHandle = TypeInfo.GetHandleFromType(typeof(T)) };
-        }
-
         private static PBCL_STR_500 Str(string text)
         {
             PBCL_STR_500 str = new PBCL_STR_500();
@@ -104,7 +96,7 @@ namespace Tests
             uint copied = 99;
             fixed (byte* dst = array)
             {
-                Any src = AnyOf(&value), off = AnyOf(&offset), dstAny = AnyOf(dst, array.Length);
+                Any src = Plc.AnyOf(&value), off = Plc.AnyOf(&offset), dstAny = Plc.AnyOf(dst, array.Length);
                 PBCL_ConvAnyToArray_1.__Process(ref copied, ref src, ref off, ref dstAny);
                 Assert.Equal(4u, copied);
                 Assert.Equal(new byte[] { 0, 0, 0x11, 0x22, 0x33, 0x44, 0, 0 }, array);
@@ -126,7 +118,7 @@ namespace Tests
             uint copied = 99;
             fixed (byte* src = array)
             {
-                Any srcAny = AnyOf(src, array.Length), off = AnyOf(&offset), dst = AnyOf(&value);
+                Any srcAny = Plc.AnyOf(src, array.Length), off = Plc.AnyOf(&offset), dst = Plc.AnyOf(&value);
                 PBCL_ConvArrayToAny_1.__Process(ref copied, ref srcAny, ref off, ref dst);
                 Assert.Equal(4u, copied);
                 Assert.Equal(0x44332211u, value);
@@ -149,7 +141,7 @@ namespace Tests
             uint copied = 99;
             fixed (byte* dst = array)
             {
-                Any src = AnyOf(&value), off = AnyOf(&offset), dstAny = AnyOf(dst, array.Length);
+                Any src = Plc.AnyOf(&value), off = Plc.AnyOf(&offset), dstAny = Plc.AnyOf(dst, array.Length);
                 PBCL_ConvElementaryToArray_1.__Process(ref copied, ref src, ref endian, ref off, ref dstAny);
                 Assert.Equal(2u, copied);
                 Assert.Equal(new byte[] { 0, 0x12, 0x34, 0 }, array);

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Iec61131Lib;
+using System.Runtime.InteropServices;
 using System.Threading;
 using PLCnextBase.Internals.Iec61131;
 
@@ -9,8 +11,24 @@ namespace Tests
     /// Runs blocks as the controller runtime does, against the stand-ins of stubs/Runtime: __Init
     /// once, then __Process once per cycle
     /// </summary>
-    internal static class Plc
+    internal static unsafe class Plc
     {
+        /// <summary>
+        /// A variable of the program in memory that does not move, zeroed
+        /// </summary>
+        internal static T* Variable<T>() where T : unmanaged
+        {
+            return (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
+        }
+
+        /// <summary>
+        /// The ANY the runtime passes for a variable (count elements of T)
+        /// </summary>
+        internal static Any AnyOf<T>(T* value, int count = 1) where T : unmanaged
+        {
+            return new Any { pValue = value, nLength = (uint)(sizeof(T) * count), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
+        }
+
         /// <summary>
         /// Creates an instance as the runtime does, whatever its constructor's access, and sets
         /// its inputs

@@ -68,16 +68,11 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
-        private static Any AnyOf<T>(T* variable) where T : unmanaged
-        {
-            return new Any { pValue = variable, nLength = (uint)sizeof(T), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
-        }
-
         private static PBCL_SysDataAccess_1 DataAccess(string path)
         {
             PBCL_SysDataAccess_1 block = Plc.Init(new PBCL_SysDataAccess_1());
             block.strAccessPath.s.Init(path);
-            block.anyValue = AnyOf(&sym->daValue);
+            block.anyValue = Plc.AnyOf(&sym->daValue);
             block.xActivate = true;
             return block;
         }
@@ -114,8 +109,8 @@ namespace Tests
         {
             PBCL_ConvDataMap_1 block = Plc.Init(new PBCL_ConvDataMap_1());
             block.enMode = mode;
-            block.anySrc = AnyOf(&sym->mapSrc);
-            block.anyDst = AnyOf(&sym->mapDst);
+            block.anySrc = Plc.AnyOf(&sym->mapSrc);
+            block.anyDst = Plc.AnyOf(&sym->mapDst);
             sym->mapDst = default;
             block.xActivate = true;
             return block;
@@ -224,7 +219,7 @@ namespace Tests
             mngt.xActivateBackupOnChange = true;
             PBCL_ParamBackup_1 backup = new PBCL_ParamBackup_1();
             backup.__Init();
-            backup.anyVar = AnyOf(&sym->pbValue);
+            backup.anyVar = Plc.AnyOf(&sym->pbValue);
 
             Assert.True(RunBackup(mngt, backup, () => mngt.xActive));
             sym->pbValue = 42;

@@ -17,14 +17,6 @@ namespace Tests
     /// </summary>
     public unsafe class SystemFunctionsTests
     {
-        /// <summary>
-        /// The ANY the runtime hands over for a variable that does not move
-        /// </summary>
-        internal static Any AnyOf<T>(T* value) where T : unmanaged
-        {
-            return new Any { pValue = value, nLength = (uint)sizeof(T), pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(T)) };
-        }
-
         [Fact]
         public void CycletimeIsTheTimeBetweenCalls()
         {
@@ -114,8 +106,8 @@ namespace Tests
             text.Init();
             PBCL_ARR_BYTE_0_35 bytes = new PBCL_ARR_BYTE_0_35();
 
-            PBCL_SysLinuxShell_1 toText = Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = AnyOf(&command), anyResult = AnyOf(&text) });
-            PBCL_SysLinuxShell_1 toBytes = Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = AnyOf(&command), anyResult = AnyOf(&bytes) });
+            PBCL_SysLinuxShell_1 toText = Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = Plc.AnyOf(&command), anyResult = Plc.AnyOf(&text) });
+            PBCL_SysLinuxShell_1 toBytes = Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = Plc.AnyOf(&command), anyResult = Plc.AnyOf(&bytes) });
             Plc.Execute(toText);
             Plc.Execute(toBytes);
 
@@ -133,7 +125,7 @@ namespace Tests
             command.s.Init("echo hello");
             int number = 0;
 
-            PBCL_SysLinuxShell_1 block = Plc.Execute(Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = AnyOf(&command), anyResult = AnyOf(&number) }));
+            PBCL_SysLinuxShell_1 block = Plc.Execute(Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = Plc.AnyOf(&command), anyResult = Plc.AnyOf(&number) }));
 
             Assert.True(block.xError);
             Assert.Equal(0xC110, block.wDiagCode);
@@ -234,7 +226,7 @@ namespace Tests
         public void DeviceInfoItemIntoString()
         {
             PBCL_STR_512 host = Text("");
-            System.Iec61131Lib.Any result = SystemFunctionsTests.AnyOf(&host);
+            System.Iec61131Lib.Any result = Plc.AnyOf(&host);
             PBCL_SysDeviceInfo_1 block = Plc.Init(Plc.Create<PBCL_SysDeviceInfo_1>(b => b.anyResult = result));
             block.strIdent.s.Init("General.Hostname");
             Plc.Execute(block);
@@ -246,7 +238,7 @@ namespace Tests
         public void DeviceInfoWithoutIdentifierIsError()
         {
             PBCL_STR_512 host = Text("");
-            System.Iec61131Lib.Any result = SystemFunctionsTests.AnyOf(&host);
+            System.Iec61131Lib.Any result = Plc.AnyOf(&host);
             PBCL_SysDeviceInfo_1 block = Plc.Execute(Plc.Init(Plc.Create<PBCL_SysDeviceInfo_1>(b => b.anyResult = result)));
             Assert.True(block.xError);
             Assert.Equal(0xC110, block.wDiagCode);
@@ -256,7 +248,7 @@ namespace Tests
         public void DeviceStatusItemIntoInt()
         {
             short temperature = 0;
-            System.Iec61131Lib.Any result = SystemFunctionsTests.AnyOf(&temperature);
+            System.Iec61131Lib.Any result = Plc.AnyOf(&temperature);
             PBCL_SysDeviceStatus_1 block = Plc.Init(Plc.Create<PBCL_SysDeviceStatus_1>(b => b.anyResult = result));
             block.strIdent.s.Init("Status.Board.Temperature.Centigrade");
             Plc.Execute(block);
@@ -268,7 +260,7 @@ namespace Tests
         public void DeviceStatusOfUnknownItemIsError()
         {
             short temperature = 0;
-            System.Iec61131Lib.Any result = SystemFunctionsTests.AnyOf(&temperature);
+            System.Iec61131Lib.Any result = Plc.AnyOf(&temperature);
             PBCL_SysDeviceStatus_1 block = Plc.Init(Plc.Create<PBCL_SysDeviceStatus_1>(b => b.anyResult = result));
             block.strIdent.s.Init("Status.Board.Temperature.Kelvin");
             Plc.Execute(block);
@@ -281,8 +273,8 @@ namespace Tests
         {
             PBCL_STR_512 written = Text("127.0.0.53");
             PBCL_STR_512 read = Text("");
-            PBCL_SysDeviceSetting_1 write = Plc.Init(new PBCL_SysDeviceSetting_1 { enExecutionMode = PBCL_enExecutionMode.Write, anySetting = SystemFunctionsTests.AnyOf(&written) });
-            PBCL_SysDeviceSetting_1 reader = Plc.Init(new PBCL_SysDeviceSetting_1 { enExecutionMode = PBCL_enExecutionMode.Read, anySetting = SystemFunctionsTests.AnyOf(&read) });
+            PBCL_SysDeviceSetting_1 write = Plc.Init(new PBCL_SysDeviceSetting_1 { enExecutionMode = PBCL_enExecutionMode.Write, anySetting = Plc.AnyOf(&written) });
+            PBCL_SysDeviceSetting_1 reader = Plc.Init(new PBCL_SysDeviceSetting_1 { enExecutionMode = PBCL_enExecutionMode.Read, anySetting = Plc.AnyOf(&read) });
             write.strIdent.s.Init("Interfaces.Ethernet.1.DnsNameservers");
             reader.strIdent.s.Init("Interfaces.Ethernet.1.DnsNameservers");
 
@@ -297,7 +289,7 @@ namespace Tests
         public void DeviceSettingOfUnknownSettingIsError()
         {
             PBCL_STR_512 read = Text("");
-            PBCL_SysDeviceSetting_1 block = Plc.Init(new PBCL_SysDeviceSetting_1 { anySetting = SystemFunctionsTests.AnyOf(&read) });
+            PBCL_SysDeviceSetting_1 block = Plc.Init(new PBCL_SysDeviceSetting_1 { anySetting = Plc.AnyOf(&read) });
             block.strIdent.s.Init("Interfaces.Ethernet.1.Dns");
             Plc.Execute(block);
             Assert.True(block.xError);
