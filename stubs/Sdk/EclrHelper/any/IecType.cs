@@ -1,13 +1,10 @@
 // Part of the stand-in for the embedded CLR SDK's EclrHelper library: the IEC type behind a
-// runtime type handle, as the embedded CLR lays it out. On the desktop the handle is a .NET
-// RuntimeTypeHandle, an IEC STRING is a struct marked [String(n)] or one of the IecString types
-// (header, then the characters in place), and an IEC ARRAY is an explicit-size struct marked
-// [ArrayDimension(dim, lower, upper)] whose first element lies at offset 0.
+// runtime type handle, as the embedded CLR lays it out, read through Eclr's type information
+// (003: on the desktop the handle is a .NET RuntimeTypeHandle, an IEC STRING is a struct marked
+// [String(n)] or one of the IecString types, and an IEC ARRAY is an explicit-size struct marked
+// [ArrayDimension(dim, lower, upper)] whose first element lies at offset 0).
 using System;
-using System.Collections.Generic;
 using System.Reflection;
-using System.Reflection.Emit;
-using System.Runtime.CompilerServices;
 
 namespace EclrHelper.any
 {
@@ -16,19 +13,17 @@ namespace EclrHelper.any
     /// </summary>
     internal static class IecType
     {
-        private static readonly Dictionary<FieldInfo, int> offsets = new Dictionary<FieldInfo, int>();
-
         /// <summary>
         /// The type behind the handle, or null for none
         /// </summary>
         internal static Type FromHandle(nuint handle)
         {
-            return handle == 0 ? null : Type.GetTypeFromHandle(RuntimeTypeHandle.FromIntPtr((IntPtr)handle));
+            return Eclr.TypeInfo.GetTypeFromHandle(handle);
         }
 
         internal static bool IsString(Type type)
         {
-            return type != null && type.IsValueType && (GetAttribute(type, "StringAttribute") != null || type.Name.StartsWith("IecString"));
+            return type != null && Eclr.Pcos.TypeInfo.IsIecString(Eclr.TypeInfo.GetHandleFromType(type));
         }
 
         /// <summary>
@@ -39,13 +34,13 @@ namespace EclrHelper.any
             elementType = null;
             count = 0;
             elementSize = 0;
-            CustomAttributeData dimension = type == null || !type.IsValueType ? null : GetAttribute(type, "ArrayDimensionAttribute");
-            if (dimension == null)
+            nuint elementHandle;
+            int lowerBound;
+            if (type == null || !Eclr.Pcos.TypeInfo.GetIecArrayProperty(Eclr.TypeInfo.GetHandleFromType(type), out elementHandle, out count, out lowerBound))
             {
                 return false;
             }
-            count = (int)dimension.ConstructorArguments[2].Value - (int)dimension.ConstructorArguments[1].Value + 1;
-            elementType = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0].FieldType;
+            elementType = Eclr.TypeInfo.GetTypeFromHandle(elementHandle);
             elementSize = SizeOf(type) / count;
             return true;
         }
@@ -72,48 +67,15 @@ namespace EclrHelper.any
 
         internal static int SizeOf(Type type)
         {
-            return (int)typeof(Unsafe).GetMethod(nameof(Unsafe.SizeOf)).MakeGenericMethod(type).Invoke(null, null);
+            return Eclr.TypeInfo.GetSize(Eclr.TypeInfo.GetHandleFromType(type));
         }
 
         /// <summary>
-        /// Offset of the field in memory (the field's address minus the struct's, as ldflda gives
-        /// it; Marshal.OffsetOf would give the marshalled layout)
+        /// Offset of the field in memory
         /// </summary>
-        internal static unsafe int OffsetOf(FieldInfo field)
+        internal static int OffsetOf(FieldInfo field)
         {
-            lock (offsets)
-            {
-                int offset;
-                if (!offsets.TryGetValue(field, out offset))
-                {
-                    DynamicMethod offsetOf = new DynamicMethod("OffsetOf", typeof(nint), new Type[] { typeof(nint) }, typeof(IecType).Module, true);
-                    ILGenerator il = offsetOf.GetILGenerator();
-                    il.Emit(OpCodes.Ldarg_0);
-                    il.Emit(OpCodes.Ldflda, field);
-                    il.Emit(OpCodes.Ldarg_0);
-                    il.Emit(OpCodes.Sub);
-                    il.Emit(OpCodes.Ret);
-                    byte[] data = new byte[SizeOf(field.DeclaringType)];
-                    fixed (byte* pData = data)
-                    {
-                        offset = (int)(nint)offsetOf.Invoke(null, new object[] { (nint)pData });
-                    }
-                    offsets[field] = offset;
-                }
-                return offset;
-            }
-        }
-
-        private static CustomAttributeData GetAttribute(Type type, string name)
-        {
-            foreach (CustomAttributeData attribute in type.GetCustomAttributesData())
-            {
-                if (attribute.AttributeType.Name == name)
-                {
-                    return attribute;
-                }
-            }
-            return null;
+            return Eclr.FieldInfo.GetOffset((nuint)field.FieldHandle.Value);
         }
     }
 }
