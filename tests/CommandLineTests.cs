@@ -18,8 +18,8 @@ namespace Tests
         public void ExecuteReturnsOutput()
         {
             string response;
-            Assert.Equal(0, ShellInterfaceClient.Local.Execute("echo hello", out response, 5000));
-            Assert.Equal("hello\nOK", response);
+            Assert.Equal(0, ShellInterfaceClient.Local.Execute("echo hello grüße", out response, 5000));
+            Assert.Equal("hello grüße\nOK", response);
         }
 
         [Fact]

@@ -256,6 +256,37 @@ namespace Tests
             [FieldOffset(0)] public Row First;
         }
 
+        [StructLayout(LayoutKind.Explicit, Size = 2 * 8)]
+        [Array(1)]
+        [ArrayDimension(0, 0, 1)]
+        private struct LtimeTable
+        {
+            [FieldOffset(0)] public long First;
+        }
+
+        private static PBCL_FileCsvWrite_1 CsvWrite(string file, string types, Any table, uint rows)
+        {
+            PBCL_FileCsvWrite_1 write = Plc.Init(new PBCL_FileCsvWrite_1());
+            write.strFileName = new PBCL_STR_500(file);
+            write.strDataTypes.Init();
+            write.strDataTypes.s.Init(types);
+            write.strDelimiter.Init(";");
+            write.udiRowCnt = rows;
+            write.anyTable = table;
+            return Plc.Execute(write);
+        }
+
+        private static PBCL_FileCsvRead_1 CsvRead(string file, string types, Any table)
+        {
+            PBCL_FileCsvRead_1 reader = Plc.Init(new PBCL_FileCsvRead_1());
+            reader.strFileName = new PBCL_STR_500(file);
+            reader.strDataTypes.Init();
+            reader.strDataTypes.s.Init(types);
+            reader.strDelimiter.Init(";");
+            reader.anyTable = table;
+            return Plc.Execute(reader);
+        }
+
         [Fact]
         public void FileCsvWriteThenReadGivesTheTableBack()
         {
@@ -270,34 +301,32 @@ namespace Tests
                 rows[i].Value = 2.5 * i;
                 rows[i].Name.Init("row " + i);
             }
-            PBCL_FileCsvWrite_1 write = Plc.Init(new PBCL_FileCsvWrite_1());
-            write.strFileName = new PBCL_STR_500(file);
-            write.strDataTypes.Init();
-            write.strDataTypes.s.Init("DINT;INT;BOOL;LREAL;STRING");
-            write.strDelimiter.Init(";");
-            write.udiRowCnt = 3;
-            write.anyTable = Plc.AnyOf(&written);
-            Assert.True(Plc.Execute(write).xDone);
+            Assert.True(CsvWrite(file, "DINT;INT;BOOL;LREAL;STRING", Plc.AnyOf(&written), 3).xDone);
             Assert.Equal("-1000;2;1;2.500000E+000;row 1", File.ReadAllLines(file)[1]);
 
             Table read = new Table();
-            PBCL_FileCsvRead_1 reader = Plc.Init(new PBCL_FileCsvRead_1());
-            reader.strFileName = new PBCL_STR_500(file);
-            reader.strDataTypes.Init();
-            reader.strDataTypes.s.Init("DINT;INT;BOOL;LREAL;STRING");
-            reader.strDelimiter.Init(";");
-            reader.anyTable = Plc.AnyOf(&read);
-            Assert.True(Plc.Execute(reader).xDone);
+            PBCL_FileCsvRead_1 reader = CsvRead(file, "DINT;INT;BOOL;LREAL;STRING", Plc.AnyOf(&read));
+            Assert.True(reader.xDone);
             Assert.Equal(3u, reader.udiRowCnt);
             Assert.Equal(new Span<byte>(&written, sizeof(Table)).ToArray(), new Span<byte>(&read, sizeof(Table)).ToArray());
 
             AssertError(0xC110, 1, Plc.Execute(Plc.Init(new PBCL_FileCsvWrite_1())));
-            reader = Plc.Init(new PBCL_FileCsvRead_1());
-            reader.strFileName = new PBCL_STR_500(Path.Combine(folder, "missing.csv"));
-            reader.strDataTypes.Init();
-            reader.strDataTypes.s.Init("DINT");
-            reader.anyTable = Plc.AnyOf(&read);
-            AssertError(49984, 0, Plc.Execute(reader));
+            AssertError(49984, 0, CsvRead(Path.Combine(folder, "missing.csv"), "DINT", Plc.AnyOf(&read)));
+        }
+
+        [Fact]
+        public void FileCsvWriteThenReadKeepsLtimeNanoseconds()
+        {
+            string file = Path.Combine(folder, "l.csv");
+            LtimeTable written = new LtimeTable();
+            (&written.First)[0] = 90061123456789L; // 1 d 1 h 1 min 1.123456789 s
+            (&written.First)[1] = 5L;
+            Assert.True(CsvWrite(file, "LTIME", Plc.AnyOf(&written), 2).xDone);
+            Assert.Equal(new[] { "1:01:01:01.123456789", "0:00:00:00.000000005" }, File.ReadAllLines(file));
+
+            LtimeTable read = new LtimeTable();
+            Assert.True(CsvRead(file, "LTIME", Plc.AnyOf(&read)).xDone);
+            Assert.Equal((written.First, (&written.First)[1]), (read.First, (&read.First)[1]));
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Iec61131Lib;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Arp.Device.Interface.Services;
@@ -91,7 +94,7 @@ namespace Tests
         public void ConvAnyToArrayCopiesAtOffset()
         {
             uint value = 0x44332211;
-            short offset = 2;
+            sbyte offset = 2;
             byte[] array = new byte[8];
             uint copied = 99;
             fixed (byte* dst = array)
@@ -113,7 +116,8 @@ namespace Tests
         public void ConvArrayToAnyCopiesFromOffset()
         {
             byte[] array = { 1, 2, 3, 4, 0x11, 0x22, 0x33, 0x44 };
-            int offset = 4;
+            byte offset = 4;
+            int negative = -1;
             uint value = 0;
             uint copied = 99;
             fixed (byte* src = array)
@@ -124,7 +128,7 @@ namespace Tests
                 Assert.Equal(0x44332211u, value);
 
                 // A negative offset is refused
-                offset = -1;
+                off = Plc.AnyOf(&negative);
                 PBCL_ConvArrayToAny_1.__Process(ref copied, ref srcAny, ref off, ref dst);
             }
             Assert.Equal(0u, copied);
@@ -257,6 +261,30 @@ namespace Tests
             Assert.True(block.xError);
             Assert.Equal((ushort)PBCL_enDiagPou.BadArgument, block.wDiagCode);
             Assert.Equal((ushort)2, block.wAddDiagCode); // MonthOutOfRange
+        }
+
+        [Fact]
+        public void ShellReplyIsTheCallersOwnAndNoServiceLeavesNone()
+        {
+            Stubs.Runtime.CommandLineService.Start();
+            // An instance of its own, as GetInstance makes one; its version request runs meanwhile
+            ShellInterface shell = (ShellInterface)Activator.CreateInstance(typeof(ShellInterface), true);
+            Assert.True(SpinWait.SpinUntil(() => shell.Version != "N/A", 5000));
+            shell.SyncExecuteCommand("echo one");
+            string version;
+            shell.Execute("version", out version, 1000);
+            Assert.Equal("one\nOK", shell.Response);
+
+            // Nothing listens on the port: the version request ends with N/A, a command with no reply
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            ushort port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            typeof(ShellInterface).GetField("uiServerIniPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, port);
+            typeof(ShellInterface).GetMethod("RequestVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, new object[] { null });
+            shell.SyncExecuteCommand("Version", 1000);
+
+            Assert.Equal(("N/A", ""), (shell.Version, shell.Response));
         }
 
         [Fact]

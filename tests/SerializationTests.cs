@@ -38,11 +38,10 @@ namespace Tests
             Assert.Equal(3, datasets);
         }
 
-        [Fact]
-        public void JsonReaderRaisesEvents()
+        private static List<string> ReadJson(string json)
         {
             List<string> events = new List<string>();
-            JsonReader reader = new JsonReader(new StringReader("{\"a\": {\"b\": [1, -2.5, \"x\"]}, \"c\": [true, false, null]}"));
+            JsonReader reader = new JsonReader(new StringReader(json));
             reader.ObjectStart += (sender, e) => events.Add("{");
             reader.ObjectEnd += (sender, e) => events.Add("}");
             reader.ArrayStart += (sender, e) => events.Add("[");
@@ -51,8 +50,22 @@ namespace Tests
             reader.Key += (sender, key) => events.Add(key + ":");
             reader.Value += (sender, value) => events.Add(value == null ? "null" : string.Format(CultureInfo.InvariantCulture, "{0} {1}", value.GetType().Name, value));
             reader.ReadAll();
+            return events;
+        }
+
+        [Fact]
+        public void JsonReaderRaisesEvents()
+        {
             Assert.Equal(new[] { "{", "a:", "{", "b:", "[", "Int64 1", ",", "Double -2.5", ",", "String x", ",", "]", "}",
-                "c:", "[", "Boolean True", ",", "Boolean False", ",", "null", ",", "]", "}" }, events);
+                "c:", "[", "Boolean True", ",", "Boolean False", ",", "null", ",", "]", "}" },
+                ReadJson("{\"a\": {\"b\": [1, -2.5, \"x\"]}, \"c\": [true, false, null]}"));
+        }
+
+        [Fact]
+        public void JsonReaderReadsEmptyObjectsEscapesAndExponents()
+        {
+            Assert.Equal(new[] { "{", "a:", "{", "}", "b\"q:", "String x\ny\"A/", "c:", "Double 1000", "d:", "Double -0.25", "}" },
+                ReadJson("{\"a\": { }, \"b\\\"q\": \"x\\ny\\\"\\u0041\\/\", \"c\": 1e3, \"d\": -2.5E-1}"));
         }
 
         [Fact]

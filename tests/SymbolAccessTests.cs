@@ -33,6 +33,23 @@ namespace Tests
             public double lrValue;
         }
 
+        [Structure]
+        internal struct Inner
+        {
+            public int iA;
+            public double lrB;
+        }
+
+        /// <summary>
+        /// A structure that holds one; naturally 24 bytes, of which the last 6 are padding
+        /// </summary>
+        [Structure]
+        internal struct Nested
+        {
+            public Inner stInner;
+            public short iTail;
+        }
+
         [StructLayout(LayoutKind.Explicit, Size = 32)]
         [Array(1)]
         [ArrayDimension(0, 0, 31)]
@@ -47,10 +64,12 @@ namespace Tests
             public int daPath;
             public int daValue;
             public Record mapSrc;
+            public Nested mapNested;
             public ArrByte mapDst;
             public int psCount;
             public IecString80 psText;
             public int pbValue;
+            public IecString80 pbText;
         }
 #pragma warning restore CS0649
 
@@ -105,11 +124,11 @@ namespace Tests
             Assert.Equal((ushort)PBCL_enDiagPou.DataAccessSymbolUnknown, block.wDiagCode);
         }
 
-        private static PBCL_ConvDataMap_1 DataMap(PBCL_enDataMapMode mode)
+        private static PBCL_ConvDataMap_1 DataMap(PBCL_enDataMapMode mode, bool nested = false)
         {
             PBCL_ConvDataMap_1 block = Plc.Init(new PBCL_ConvDataMap_1());
             block.enMode = mode;
-            block.anySrc = Plc.AnyOf(&sym->mapSrc);
+            block.anySrc = nested ? Plc.AnyOf(&sym->mapNested) : Plc.AnyOf(&sym->mapSrc);
             block.anyDst = Plc.AnyOf(&sym->mapDst);
             sym->mapDst = default;
             block.xActivate = true;
@@ -133,23 +152,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ConvDataMapRequiredLengthHoldsTheTailPadding()
+        {
+            PBCL_ConvDataMap_1 natural = DataMap(PBCL_enDataMapMode.Naturally, true);
+            PBCL_ConvDataMap_1 packed = DataMap(PBCL_enDataMapMode.Align4, true);
+            sym->mapNested.iTail = 7;
+
+            Plc.RunUntil(natural, () => *(short*)(&sym->mapDst.first + 16) == 7);
+            Plc.RunUntil(packed, () => *(short*)(&sym->mapDst.first + 12) == 7);
+
+            Assert.Equal((24u, 16u), (natural.udiDstLengthRequired, packed.udiDstLengthRequired));
+        }
+
+        [Fact]
         public void ConvDataMapSavesItsMapAndLoadsItFromTheFile()
         {
             IecString80 file = new IecString80();
             file.Init(Path.Combine(folder, "map.json"));
             IecString80 error = new IecString80();
             error.ctor();
-            PBCL_ConvDataMap_1 saver = DataMap(PBCL_enDataMapMode.Align1);
+            PBCL_ConvDataMap_1 saver = DataMap(PBCL_enDataMapMode.Align1, true);
 
             Plc.RunUntil(saver, () => saver.SaveAsync(ref file.s, false) == PBCL_AsyncMethodState.Done);
             Assert.Equal(0u, saver.GetLastError(ref error.s));
             Assert.Equal("", error.ToString());
 
-            PBCL_ConvDataMap_1 loader = DataMap(PBCL_enDataMapMode.MapFile);
+            // The members of the inner structure are saved by their path below the structure
+            PBCL_ConvDataMap_1 loader = DataMap(PBCL_enDataMapMode.MapFile, true);
             loader.strMapFilePath.Init(file.ToString());
-            sym->mapSrc.diCount = 3;
-            Plc.RunUntil(loader, () => *(int*)(&sym->mapDst.first + 1) == 3);
-            Assert.Equal(15u, loader.udiDstLengthRequired);
+            sym->mapNested.stInner.lrB = 2.5;
+            Plc.RunUntil(loader, () => *(double*)(&sym->mapDst.first + 4) == 2.5);
+            Assert.Equal(14u, loader.udiDstLengthRequired);
         }
 
         [Fact]
@@ -197,9 +230,17 @@ namespace Tests
         /// <summary>
         /// Runs cycles of the management block and of the backup block, if any, until done() holds
         /// </summary>
-        private static bool RunBackup(PBCL_ParamBackupMngt_1 mngt, PBCL_ParamBackup_1 backup, Func<bool> done)
+        private static bool RunBackup(PBCL_ParamBackupMngt_1 mngt, Func<bool> done, params PBCL_ParamBackup_1[] backups)
         {
-            return SpinWait.SpinUntil(() => { mngt.__Process(); backup?.__Process(); return done(); }, 10000);
+            return SpinWait.SpinUntil(() =>
+            {
+                mngt.__Process();
+                foreach (PBCL_ParamBackup_1 backup in backups)
+                {
+                    backup.__Process();
+                }
+                return done();
+            }, 10000);
         }
 
         private static PBCL_ParamBackupMngt_1 BackupMngt(string file)
@@ -220,18 +261,27 @@ namespace Tests
             PBCL_ParamBackup_1 backup = new PBCL_ParamBackup_1();
             backup.__Init();
             backup.anyVar = Plc.AnyOf(&sym->pbValue);
+            PBCL_ParamBackup_1 text = new PBCL_ParamBackup_1();
+            text.__Init();
+            sym->pbText.ctor();
+            text.anyVar = Plc.AnyOf(&sym->pbText);
 
-            Assert.True(RunBackup(mngt, backup, () => mngt.xActive));
+            Assert.True(RunBackup(mngt, () => mngt.xActive, backup, text));
             sym->pbValue = 42;
-            Assert.True(RunBackup(mngt, backup, () => mngt.xDoneBackup));
-            Assert.Equal("Sym.pbValue=42", File.ReadAllText(file).Trim());
+            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text));
+            Assert.Equal("Sym.pbValue=42", File.ReadAllLines(file)[0]);
+            // A STRING is written too, once the first write has ended
+            Assert.True(RunBackup(mngt, () => !mngt.xDoneBackup, backup, text));
+            sym->pbText.Init("Hello");
+            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text));
 
             mngt.xActivateBackupOnChange = false;
-            RunBackup(mngt, backup, () => true);
+            RunBackup(mngt, () => true, backup, text);
             sym->pbValue = 0;
+            sym->pbText.Init("");
             mngt.xExecuteRecover = true;
-            Assert.True(RunBackup(mngt, backup, () => mngt.xDoneRecover));
-            Assert.Equal(42, sym->pbValue);
+            Assert.True(RunBackup(mngt, () => mngt.xDoneRecover, backup, text));
+            Assert.Equal((42, "Hello"), (sym->pbValue, sym->pbText.ToString()));
         }
 
         [Fact]
@@ -239,11 +289,24 @@ namespace Tests
         {
             PBCL_ParamBackupMngt_1 mngt = BackupMngt(Path.Combine(folder, "missing.txt"));
 
-            Assert.True(RunBackup(mngt, null, () => mngt.xActive));
+            Assert.True(RunBackup(mngt, () => mngt.xActive));
             mngt.xExecuteRecover = true;
 
-            Assert.True(RunBackup(mngt, null, () => mngt.xDoneRecover));
+            Assert.True(RunBackup(mngt, () => mngt.xDoneRecover));
             Assert.False(mngt.xError);
+        }
+
+        [Fact]
+        public void ParamBackupMngtIsActivatedAgain()
+        {
+            PBCL_ParamBackupMngt_1 mngt = BackupMngt(Path.Combine(folder, "backup.txt"));
+
+            Assert.True(RunBackup(mngt, () => mngt.xActive));
+            mngt.xActivate = false;
+            Assert.True(RunBackup(mngt, () => !mngt.xActive));
+            mngt.xActivate = true;
+
+            Assert.True(RunBackup(mngt, () => mngt.xActive));
         }
 
         /// <summary>

@@ -32,7 +32,8 @@ namespace Eclr
     TYPE_UINT64 = 11,
     Single = 12,
     Double = 13,
-    String = 14,
+    /// <summary>An IEC string: a value type that is no IEC structure (code 17, as ValueType).</summary>
+    String = 17,
     Ptr = 15,
     /// <summary>A value type that is no IEC structure, such as an IEC string.</summary>
     ValueType = 17,

@@ -146,7 +146,8 @@ namespace Stubs.Runtime
         }
 
         /// <summary>
-        /// Read the decimal length up to the space, then exactly that many bytes
+        /// Read the decimal length up to the space, then exactly that many chars (UTF-16, as the
+        /// clients count them) of UTF-8 text
         /// </summary>
         private static string ReadCommand(Stream stream)
         {
@@ -160,9 +161,13 @@ namespace Stubs.Runtime
                 }
                 length = length * 10 + (b - '0');
             }
-            byte[] command = new byte[length];
-            stream.ReadExactly(command, 0, length);
-            return Encoding.UTF8.GetString(command);
+            char[] command = new char[length];
+            StreamReader reader = new StreamReader(stream, Encoding.UTF8, false, 1024, true);
+            if (reader.ReadBlock(command, 0, length) != length)
+            {
+                throw new IOException("Connection closed inside the command");
+            }
+            return new string(command);
         }
 
         private string Answer(string command)

@@ -64,6 +64,12 @@ public static class PBCL_ConvAnyToArray_1
 				Eclr.TypeCode typ = (Eclr.TypeCode)TypeInfo.GetType(anyDstOffset.pRuntimeTypeHandle);
 				switch (typ) 
 				{
+					case Eclr.TypeCode.TYPE_INT8:
+						off = *(sbyte*)anyDstOffset.pValue;
+						break;
+					case Eclr.TypeCode.TYPE_UINT8:
+						off = *(byte*)anyDstOffset.pValue;
+						break;
 					case Eclr.TypeCode.TYPE_INT16:
 						off = *(short*)anyDstOffset.pValue;
 						break;

@@ -60,11 +60,16 @@ public static class PBCL_ConvArrayToAny_1
 			long off = 0;
 
 			unsafe {
-				// Only 16-, 32- and 64-bit integer offsets are read. Any other type means offset
-				// 0.
+				// Only integer offsets are read. Any other type means offset 0.
 				Eclr.TypeCode typ = (Eclr.TypeCode)TypeInfo.GetType(anyiOffset.pRuntimeTypeHandle);
 				switch (typ) 
 				{
+					case Eclr.TypeCode.TYPE_INT8:
+						off = *(sbyte*)anyiOffset.pValue;
+						break;
+					case Eclr.TypeCode.TYPE_UINT8:
+						off = *(byte*)anyiOffset.pValue;
+						break;
 					case Eclr.TypeCode.TYPE_INT16:
 						off = *(short*)anyiOffset.pValue;
 						break;

@@ -454,10 +454,10 @@ namespace PLCnextBase.FileSystem {
                   pointer += DataType[columnIndex].Paddings;
                   long* ltimePtr = (long*) pointer;
                   long ltimeValue = *ltimePtr;
-                  // LTIME is in nanoseconds and a tick is 100 ns, so the value is divided by 100;
-                  // digits below 100 ns are lost.
+                  // LTIME is in nanoseconds and a tick is 100 ns: the whole seconds through the
+                  // TimeSpan, the nine fraction digits from the value itself.
                   TimeSpan ltime = new TimeSpan(ltimeValue / 100L);
-                  string ltimeText = ltime.ToString("d\\:hh\\:mm\\:ss\\.fffffffff");
+                  string ltimeText = ltime.ToString("d\\:hh\\:mm\\:ss") + "." + (ltimeValue % 1000000000L).ToString("D9", (IFormatProvider) CultureInfo.InvariantCulture);
                   this.Line += ltimeText;
                   this.Line += this.Delimiter;
                   pointer += 8;

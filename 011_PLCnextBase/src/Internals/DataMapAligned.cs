@@ -53,15 +53,10 @@ namespace PLCnextBase.Internals
 			maxAlignment = 1;
 			AddMembers(structure, structure);
 
-			if (packing == 0)
-			{
-				// The padding the structure itself has after its last member.
-				datamap.EndPaddingSize = structure.Size > offset ? structure.Size - offset : 0;
-			}
-			else
-			{
-				datamap.EndPaddingSize = Align(offset, maxAlignment) - offset;
-			}
+			// The padding after the end of the data: the structure's own without packing, else up
+			// to a multiple of the largest alignment.
+			uint length = packing == 0 ? structure.Size : Align(offset, maxAlignment);
+			datamap.EndPaddingSize = length > datamap.DataLength ? length - datamap.DataLength : 0;
 		}
 
 		/// <summary>

@@ -363,13 +363,14 @@ namespace PLCnextBase.Internals
 		}
 
 		/// <summary>
-		/// Struct areas are addressed by relative path, flat areas by numeric byte offset.
+		/// Struct areas are addressed by the member's path below the struct (e.g. "stInner.iA"),
+		/// flat areas by numeric byte offset.
 		/// </summary>
 		string getAddressAsJson(SymbolAccess baseSymbol, SymbolAccess symbol)
 		{
 			string retval;
 			if (baseSymbol.IsStruct)
-				retval = "\"" + symbol.RelativePath + "\"";
+				retval = "\"" + symbol.AccessPath.Substring(baseSymbol.AccessPath.Length + 1) + "\"";
 			else
 				retval = symbol.Offset.ToString();
 			return retval;

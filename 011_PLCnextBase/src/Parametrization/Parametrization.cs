@@ -109,8 +109,10 @@ namespace PLCnextBase.Parametrization
                     // stall the cycle; xActive turns true only when that thread sets it.
                     Init = new Thread(init);
                     Init.Priority = ThreadPriority.Lowest;
-                    Init.Start();
+                    // Set before Start, as the reload flag below: the thread clears it when done,
+                    // possibly before Start returns.
                     InitThreadIsRunning = true;
+                    Init.Start();
                 }
             }
             // deactivated

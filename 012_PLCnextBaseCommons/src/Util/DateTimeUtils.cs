@@ -24,19 +24,19 @@ namespace PLCnextBase.Commons.Util
 
         private static string[] TimeFormats = new string[]
         {
-            "hh:mm:ss.ffffff",
-            "hh:mm:ss.ffffff",
-            "hh:mm:ss.fffff",
-            "hh:mm:ss.fffff",
-            "hh:mm:ss.ffff",
-            "hh:mm:ss.ffff",
-            "hh:mm:ss.fff",
-            "hh:mm:ss.fff",
-            "hh:mm:ss.ff",
-            "hh:mm:ss.ff",
-            "hh:mm:ss.f",
-            "hh:mm:ss.f",
-            "hh:mm:ss"
+            "HH:mm:ss.ffffff",
+            "HH:mm:ss.ffffff",
+            "HH:mm:ss.fffff",
+            "HH:mm:ss.fffff",
+            "HH:mm:ss.ffff",
+            "HH:mm:ss.ffff",
+            "HH:mm:ss.fff",
+            "HH:mm:ss.fff",
+            "HH:mm:ss.ff",
+            "HH:mm:ss.ff",
+            "HH:mm:ss.f",
+            "HH:mm:ss.f",
+            "HH:mm:ss"
         };
 
         /// <summary>

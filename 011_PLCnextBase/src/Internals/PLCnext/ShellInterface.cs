@@ -142,10 +142,14 @@ namespace PLCnextBase.Internals.PLCnext {
 		/// </summary>
 		/// <param name="stateInfo">does not contain data</param>
 		private void RequestVersion(object stateInfo) {
-			String sTempVersion;
+			String sTempVersion = "";
 			// "version" is reserved, so it is sent without the timeout wrapper; the 1000 ms limit
 			// still applies to each socket call.
-			this.Execute("version", out sTempVersion, 1000);
+			try {
+				this.Execute("version", out sTempVersion, 1000);
+			} catch (ShellInterfaceException) {
+				// no answer: the version stays N/A
+			}
 			// if the Shell is responding with a non-empty string, convert it into the version
 			if (sTempVersion.Length > 0) {
 				Version = sTempVersion;
@@ -189,8 +193,9 @@ namespace PLCnextBase.Internals.PLCnext {
 		/// <returns>error code [success = 0]</returns>
 		[Obsolete("Please use the new Methods \"_String, _ByteArr and _MemStream\" combined with the new Exception Concept.")]
 		public int SyncExecuteCommand(String Command, int Timeout = 60000) {
-			// set response state to busy
+			// set response state to busy; a call that fails leaves no response
 			this.ResponseState = 1;
+			this.internalResponse = "";
 
 			try {
 				this.Execute(Command, out this.internalResponse, Timeout);
@@ -349,7 +354,6 @@ namespace PLCnextBase.Internals.PLCnext {
 				// read incoming stream
 				try {
 					RcvLength = 1;
-					internalResponse = "";
 
 					// read partial responses from the TCP Stream
 					while (RcvLength != 0) {

@@ -26,6 +26,7 @@ namespace PLCnextBase.Commons.Serialization.Json {
             Undefined,
             ExpectRoot,
             ObjectStart,
+            ObjectFirst,
             ObjectExpectKey,
             ObjectKey,
             ObjectExpectColon,
@@ -156,12 +157,23 @@ namespace PLCnextBase.Commons.Serialization.Json {
 
                             ObjectStart?.Invoke(this, null);
 
-                            state = State.ObjectExpectKey;
+                            state = State.ObjectFirst;
                             // ObjectNext is stored as the state to return to after each member
                             // value.
                             stack[stackPointer++] = State.ObjectNext;
                         } else if (!IsAllowedWhitespace(b[0])) {
                             throw new JsonFormatException(line, column);
+                        }
+                        break;
+
+                    case State.ObjectFirst:
+                        // '{}' is an empty object; any other char is reprocessed as the first key.
+                        if (b[0] == '}') {
+                            jumpFowardLine = false;
+                            state = State.ObjectEnd;
+                        } else if (!IsAllowedWhitespace(b[0])) {
+                            jumpFowardLine = false;
+                            state = State.ObjectExpectKey;
                         }
                         break;
 
@@ -175,7 +187,7 @@ namespace PLCnextBase.Commons.Serialization.Json {
 
                     case State.ObjectKey:
                         if (isEscape) {
-                            AppendToBuffer(b[0], line, column);
+                            AppendToBuffer(Unescape(b[0], line, ref column), line, column);
                             isEscape = false;
                         } else {
                             isEscape = false;
@@ -243,7 +255,6 @@ namespace PLCnextBase.Commons.Serialization.Json {
                         break;
 
                     case State.ArrayFirst:
-                        // An empty object has no such shortcut: '{}' fails in ObjectExpectKey.
                         if (b[0] == ']') {
                             jumpFowardLine = false;
                             state = State.ArrayEnd;
@@ -328,7 +339,7 @@ namespace PLCnextBase.Commons.Serialization.Json {
 
                     case State.ValueString:
                         if (isEscape) {
-                            AppendToBuffer(b[0], line, column);
+                            AppendToBuffer(Unescape(b[0], line, ref column), line, column);
                             isEscape = false;
                         } else {
                             isEscape = false;
@@ -355,16 +366,15 @@ namespace PLCnextBase.Commons.Serialization.Json {
                         break;
 
                     case State.ValueNumber:
-                        // Only the chars of a number are collected; an uppercase 'E' ends the
-                        // number and then fails parsing.
-                        if (b[0] == '-' || b[0] == '+' || (b[0] >= '0' && b[0] <= '9') || b[0] == '.' || b[0] == 'e') {
+                        // Only the chars of a number are collected.
+                        if (b[0] == '-' || b[0] == '+' || (b[0] >= '0' && b[0] <= '9') || b[0] == '.' || b[0] == 'e' || b[0] == 'E') {
                             AppendToBuffer(b[0], line, column);
                         } else {
                             bool success = false;
                             string stringValue = new string(stringBuffer, 0, stringBufferLength);
-                            // The presence of a dot decides the type: "1.5" becomes a double, "15"
-                            // a long, and "1e5" fails as a long.
-                            if (stringValue.Contains(".")) {
+                            // A dot or an exponent decides the type: "1.5" and "1e5" become a
+                            // double, "15" a long.
+                            if (stringValue.IndexOfAny(new char[] { '.', 'e', 'E' }) >= 0) {
                                 // try parse double
                                 double doubleValue;
                                 if (double.TryParse(stringValue, NumberStyles.Any,CultureInfo.InvariantCulture,out doubleValue)) {
@@ -399,6 +409,30 @@ namespace PLCnextBase.Commons.Serialization.Json {
                         }
                         break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Decodes the char after a backslash; \uXXXX reads its four hex digits from the stream.
+        /// </summary>
+        private char Unescape(char c, long line, ref long column) {
+            switch (c) {
+                case 'b': return '\b';
+                case 'f': return '\f';
+                case 'n': return '\n';
+                case 'r': return '\r';
+                case 't': return '\t';
+                case 'u':
+                    char[] hex = new char[4];
+                    int code;
+                    if (reader.ReadBlock(hex, 0, 4) != 4 || !int.TryParse(new string(hex), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out code)) {
+                        throw new JsonFormatException(line, column);
+                    }
+                    column += 4;
+                    return (char)code;
+                default:
+                    // '"', '\\' and '/' stand for themselves
+                    return c;
             }
         }
 
