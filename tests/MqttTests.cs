@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Iec61131Lib;
 using System.Net;
@@ -27,6 +28,7 @@ namespace Tests
         {
             internal readonly string Uri;
             private readonly MqttServer server;
+            private readonly ConcurrentDictionary<string, int> connections = new ConcurrentDictionary<string, int>();
 
             public Broker()
             {
@@ -46,7 +48,34 @@ namespace Tests
                     }
                     return Task.CompletedTask;
                 };
+                server.ClientConnectedAsync += e =>
+                {
+                    connections.AddOrUpdate(e.ClientId, 1, (id, count) => count + 1);
+                    return Task.CompletedTask;
+                };
                 server.StartAsync().GetAwaiter().GetResult();
+            }
+
+            /// <summary>
+            /// How often the client has connected
+            /// </summary>
+            internal int Connections(string clientId)
+            {
+                return connections.GetValueOrDefault(clientId);
+            }
+
+            /// <summary>
+            /// The broker drops the client's connection
+            /// </summary>
+            internal void Drop(string clientId)
+            {
+                foreach (MqttClientStatus client in server.GetClientsAsync().GetAwaiter().GetResult())
+                {
+                    if (client.Id == clientId)
+                    {
+                        client.DisconnectAsync().GetAwaiter().GetResult();
+                    }
+                }
             }
 
             public void Dispose()
@@ -118,12 +147,15 @@ namespace Tests
             return reported;
         }
 
-        private static MQTT_UDT_METHOD_STATUS Connect(IIoT_MqttClient_6 client, string password)
+        private static MQTT_UDT_METHOD_STATUS Connect(IIoT_MqttClient_6 client, string password, bool automaticReconnect = false)
         {
             MQTT_UDT_CONNECT_OPTIONS* options = Plc.Variable<MQTT_UDT_CONNECT_OPTIONS>();
             options->Init();
             options->diConnectTimeout = 5;
             options->xCleanSession = true;
+            options->xAutomaticReconnect = automaticReconnect;
+            options->diMinRetryInterval = 1;
+            options->diMaxRetryInterval = 4;
             MQTT_UDT_METHOD_STATUS* status = Status();
             IecString80* user = Text("plc");
             IecString80* pass = Text(password);
@@ -317,6 +349,18 @@ namespace Tests
             Assert.True(Request(client, status, x => client.StopConsuming(x, ref *status)).xDone);
             Assert.True(Publish(client, "plc/unsub/c", "x", 1).xDone);
             Assert.Null(TryConsume(client, 200, out payload, out info));
+        }
+
+        [Fact]
+        public void AutomaticReconnectAfterTheBrokerDropsTheClient()
+        {
+            IIoT_MqttClient_6 client = Client(broker.Uri);
+            Assert.True(Connect(client, "secret", true).xDone);
+            string id = client.strClientId.s.ToString();
+
+            broker.Drop(id);
+
+            Assert.True(SpinWait.SpinUntil(() => broker.Connections(id) == 2 && IsConnected(client), 15000));
         }
 
         [Fact]

@@ -135,6 +135,11 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         private bool consuming = false;
         /// Received messages waiting for tryConsumeMessage.
         private ConcurrentQueue<MqttApplicationMessage> messages = new ConcurrentQueue<MqttApplicationMessage>();
+        /// xAutomaticReconnect of the last connect; FALSE from the block's own disconnect or destroy on.
+        private bool automaticReconnect = false;
+        /// diMinRetryInterval and diMaxRetryInterval of the last connect, in seconds.
+        private int minRetryInterval;
+        private int maxRetryInterval;
         #endregion
         #region init Method
         [Initialization]
@@ -254,6 +259,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                 serverUri = uri;
                 mqttClient = new MqttClientFactory().CreateMqttClient();
                 mqttClient.ApplicationMessageReceivedAsync += queueMessage;
+                mqttClient.DisconnectedAsync += connectionLost;
                 isClientCreated = true;
                 clientSituation = true;
                 processStatus.xDone = true;
@@ -268,6 +274,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         /// </summary>
         private void destroyClient(Object stateInfo)
         {
+            automaticReconnect = false;
             try
             {
                 mqttClient.DisconnectAsync(new MqttClientDisconnectOptions()).GetAwaiter().GetResult();
@@ -600,6 +607,9 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                 {
                     options.WithTlsOptions(tlsOptions(ref udtOptions.udtSsl));
                 }
+                automaticReconnect = udtOptions.xAutomaticReconnect;
+                minRetryInterval = udtOptions.diMinRetryInterval;
+                maxRetryInterval = udtOptions.diMaxRetryInterval;
                 MqttClientConnectResult result = mqttClient.ConnectAsync(options.Build()).GetAwaiter().GetResult();
                 if (result.ResultCode != MqttClientConnectResultCode.Success)
                 {
@@ -611,6 +621,50 @@ namespace IIoT_Library_5.MqttFunctionBlocks
             catch (Exception e)
             {
                 setError(ref connectedStatus, 0, e.Message);
+            }
+        }
+        /// <summary>
+        /// The client lost its connection. Unless the block asked for it, a connection made with
+        /// xAutomaticReconnect is made again on a pool thread.
+        /// </summary>
+        private Task connectionLost(MqttClientDisconnectedEventArgs e)
+        {
+            if (automaticReconnect && e.ClientWasConnected)
+            {
+                ThreadPool.QueueUserWorkItem(this.AutomaticReconnectThread);
+            }
+            return Task.CompletedTask;
+        }
+        /// <summary>
+        /// Connects again with the options of the last connect: the first try after
+        /// diMinRetryInterval seconds, the wait doubled after each failed try up to
+        /// diMaxRetryInterval. It stops when connected or when the block disconnects.
+        /// </summary>
+        [Managed]
+        public void AutomaticReconnectThread(Object stateInfo)
+        {
+            int interval = Math.Max(0, minRetryInterval);
+            while (true)
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(interval));
+                IMqttClient client = mqttClient;
+                if (!automaticReconnect || client == null || client.IsConnected)
+                {
+                    return;
+                }
+                try
+                {
+                    client.ReconnectAsync().GetAwaiter().GetResult();
+                    if (client.IsConnected)
+                    {
+                        return;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Log.Error("MQTT client not reconnected: {0}", e.Message);
+                }
+                interval = Math.Max(1, Math.Min(interval * 2, maxRetryInterval));
             }
         }
         /// <summary>
@@ -1495,6 +1549,7 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         }
         private void disconnect(int diTimeout)
         {
+            automaticReconnect = false;
             try
             {
                 // The timeout is in milliseconds, as in Paho; 0 waits without limit.
