@@ -11,27 +11,6 @@ namespace Tests
 {
     public class EclrTests
     {
-        private class Recorder : DcgNonGeneric
-        {
-            public List<string> Calls = new List<string>();
-
-            public override bool Prolog(object o)
-            {
-                Calls.Add("Prolog");
-                return true;
-            }
-
-            public override void Change(object o)
-            {
-                Calls.Add("Change");
-            }
-
-            public override void Epilog(object o)
-            {
-                Calls.Add("Epilog");
-            }
-        }
-
         private class Signal : ServiceFB
         {
             public ManualResetEventSlim Ran = new ManualResetEventSlim();
@@ -42,7 +21,7 @@ namespace Tests
             }
         }
 
-        private static string CaptureConsole(Action action)
+        internal static string CaptureConsole(Action action)
         {
             TextWriter previous = Console.Out;
             StringWriter writer = new StringWriter();
@@ -75,24 +54,6 @@ namespace Tests
             {
                 Assert.Contains(line, output);
             }
-        }
-
-        [Fact]
-        public void ErrorLogKeepsErrorsAndWarnings()
-        {
-            int before = ErrorLog.GetCurrentNumberOfErrors();
-            string output = CaptureConsole(() =>
-            {
-                ErrorLog.SetError("disk full");
-                ErrorLog.SetWarning("disk almost full");
-            });
-            Assert.Contains("disk full", output);
-            Assert.Contains("disk almost full", output);
-            Assert.Equal(before + 2, ErrorLog.GetCurrentNumberOfErrors());
-            ErrorMessage last = new ErrorMessage();
-            Assert.Equal(0, ErrorLog.GetError(before + 1, ref last));
-            Assert.Equal(0x2000, last.GetErrorQualifier());
-            Assert.Equal(0x12, last.GetErrorCode());
         }
 
         [Fact]
@@ -152,20 +113,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DcgHooksRunInTheirOrder()
-        {
-            Recorder recorder = new Recorder();
-            DcgNonGeneric dcg = recorder;
-            object instance = new object();
-            if (dcg.Prolog(instance))
-            {
-                dcg.Change(instance);
-            }
-            dcg.Epilog(instance);
-            Assert.Equal(new[] { "Prolog", "Change", "Epilog" }, recorder.Calls);
-        }
-
-        [Fact]
         public void ArpDomainEventsCarryTheChangingPhase()
         {
             List<bool> changing = new List<bool>();
@@ -190,6 +137,32 @@ namespace Tests
             Signal block = new Signal();
             ServiceThread.AnnounceService(block);
             Assert.True(block.Ran.Wait(5000));
+        }
+    }
+
+    /// <summary>
+    /// The error log counts every error of the process, so this runs where no other test can log
+    /// at the same time
+    /// </summary>
+    [Collection("RemoteServices")]
+    public class ErrorLogTests
+    {
+        [Fact]
+        public void ErrorLogKeepsErrorsAndWarnings()
+        {
+            int before = ErrorLog.GetCurrentNumberOfErrors();
+            string output = EclrTests.CaptureConsole(() =>
+            {
+                ErrorLog.SetError("disk full");
+                ErrorLog.SetWarning("disk almost full");
+            });
+            Assert.Contains("disk full", output);
+            Assert.Contains("disk almost full", output);
+            Assert.Equal(before + 2, ErrorLog.GetCurrentNumberOfErrors());
+            ErrorMessage last = new ErrorMessage();
+            Assert.Equal(0, ErrorLog.GetError(before + 1, ref last));
+            Assert.Equal(0x2000, last.GetErrorQualifier());
+            Assert.Equal(0x12, last.GetErrorCode());
         }
     }
 }

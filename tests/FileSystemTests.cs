@@ -268,7 +268,6 @@ namespace Tests
         {
             PBCL_FileCsvWrite_1 write = Plc.Init(new PBCL_FileCsvWrite_1());
             write.strFileName = new PBCL_STR_500(file);
-            write.strDataTypes.Init();
             write.strDataTypes.s.Init(types);
             write.strDelimiter.Init(";");
             write.udiRowCnt = rows;
@@ -280,7 +279,6 @@ namespace Tests
         {
             PBCL_FileCsvRead_1 reader = Plc.Init(new PBCL_FileCsvRead_1());
             reader.strFileName = new PBCL_STR_500(file);
-            reader.strDataTypes.Init();
             reader.strDataTypes.s.Init(types);
             reader.strDelimiter.Init(";");
             reader.anyTable = table;

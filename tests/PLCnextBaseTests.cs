@@ -226,6 +226,12 @@ namespace Tests
             Directory.CreateDirectory(Projects + "Default");
             Directory.CreateDirectory(Projects + "current");
             File.WriteAllText(Projects + "current/PLCnextBase.acf.config", "<stale/>");
+            // What an earlier run wrote goes first, so that what is checked below is this start's
+            string[] written = { "Default/PLCnextBase.acf.config", "PLCnextBase/PLCnextBase.acf.config", "PLCnextBase/Services/NotificationLogger/PLCnextBase.archive.config" };
+            foreach (string file in written)
+            {
+                File.Delete(Projects + file);
+            }
 
             // As the runtime starts: the [Export] static constructor, then the queued start events
             RuntimeHelpers.RunClassConstructor(typeof(StartEvent).TypeHandle);

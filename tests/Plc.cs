@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Iec61131Lib;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using PLCnextBase.Internals.Iec61131;
@@ -41,14 +42,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts the stand-ins (once per test run) and runs the block's __Init
+        /// Starts the stand-ins (once per test run) and runs the block's own __Init, as the runtime
+        /// does: the one its class declares, or else the nearest base class's
         /// </summary>
         internal static T Init<T>(T block) where T : AbstractDiagnosticPou
         {
             Stubs.Runtime.CommandLineService.Start();
             Stubs.Runtime.RscRuntime.Start();
-            block.__Init();
-            return block;
+            for (Type type = block.GetType(); ; type = type.BaseType)
+            {
+                MethodInfo init = type.GetMethod("__Init", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, Type.EmptyTypes);
+                if (init != null)
+                {
+                    init.Invoke(block, null);
+                    return block;
+                }
+            }
         }
 
         /// <summary>

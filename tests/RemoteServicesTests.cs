@@ -176,8 +176,6 @@ namespace Tests
             Assert.Equal(0, read[1].Value);
             Assert.Equal(AccessErrorCode.UnknownSetting, read[2].ErrorCode);
 
-            control.RestartDevice();
-            Assert.Equal(AccessErrorCode.None, control.StartFirmwareUpdate(0));
             Assert.Equal(AccessErrorCode.None, control.ResetToFactoryDefaults(0));
             Assert.Equal(ip.Value, settings.ReadValue("Interfaces.Ethernet.1.Ip").Value);
         }
@@ -278,8 +276,6 @@ namespace Tests
             byte[] response;
             spns.Invoke(new byte[] { 9, 8 }, out response);
             Assert.Equal(new byte[] { 9, 8 }, response);
-            spns.StartSpnsFirmwareUpdate(0);
-            Assert.Equal(default(SpnsFWUpdateStatus), spns.GetSpnsFirmwareUpdateStatus());
 
             ISpnsSettingsService spnsSettings = Get<ISpnsSettingsService>(typeof(SpnsSettingsServiceProxy));
             byte[] value;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Iec61131Lib;
 using System.Linq;
@@ -322,13 +323,20 @@ namespace Tests
             Stubs.Runtime.CommandLineService shell = Stubs.Runtime.CommandLineService.Start();
             string folder = Directory.CreateTempSubdirectory().FullName;
             string workingDirectory = shell.WorkingDirectory;
-            File.WriteAllText(Path.Combine(folder, "update.raucb"), "");
             shell.WorkingDirectory = folder;
+            List<ushort> started = Stubs.Runtime.DeviceControlService.FirmwareUpdates;
+            int before = started.Count;
             try
             {
+                // No update file in the working directory: no update is started
+                Assert.True(Plc.Execute(Plc.Init(new PBCL_SysFirmwareUpdate_1())).xDone);
+                Assert.Equal(before, started.Count);
+
+                File.WriteAllText(Path.Combine(folder, "update.raucb"), "");
                 PBCL_SysFirmwareUpdate_1 block = Plc.Execute(Plc.Init(new PBCL_SysFirmwareUpdate_1()));
                 Assert.True(block.xDone);
                 Assert.False(block.xError);
+                Assert.Equal(new ushort[] { (ushort)PBCL_enUpdateKind.Default }, started.Skip(before));
             }
             finally
             {

@@ -137,7 +137,15 @@ namespace Tests
             Assert.True(PcosDomain.PddGetSym(&tasks->Main.arr.first + 2, dint, symbol));
             Assert.Equal("Main.arr[3]", Encoding.UTF8.GetString(symbol + 4, *(short*)(symbol + 2)));
         }
+    }
 
+    /// <summary>
+    /// The resource's start events, in the collection that runs 011's start-up, so that no other
+    /// test runs the queued start events at the same time
+    /// </summary>
+    [Collection("RemoteServices")]
+    public class ResourceTests
+    {
         [Fact]
         public void ResourceRunsStartEventsOnceAndCountsDownloadChanges()
         {

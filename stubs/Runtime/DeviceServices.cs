@@ -10,8 +10,12 @@ using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using Arp.Device.Interface.Services;
 using Arp.Plc.Domain.Services;
+
+// The tests see what the in-memory device was asked to do (DeviceControlService.FirmwareUpdates)
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace Stubs.Runtime
 {
@@ -234,8 +238,14 @@ namespace Stubs.Runtime
             return AccessErrorCode.None;
         }
 
+        /// <summary>
+        /// The update types of the firmware updates started, in order; nothing is installed
+        /// </summary>
+        internal static readonly List<ushort> FirmwareUpdates = new List<ushort>();
+
         public AccessErrorCode StartFirmwareUpdate(ushort updateType)
         {
+            FirmwareUpdates.Add(updateType);
             return AccessErrorCode.None;
         }
     }
