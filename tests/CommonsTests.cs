@@ -80,6 +80,8 @@ namespace Tests
             DateTime result;
             Assert.True(DateTimeUtils.TryParseDateTime("1997-07-16 19:20:30.45", out result));
             Assert.Equal(new DateTime(1997, 7, 16, 19, 20, 30, 450), result);
+            Assert.True(DateTimeUtils.TryParseDateTime("1997-07-16 19:20:30", out result));
+            Assert.Equal(new DateTime(1997, 7, 16, 19, 20, 30), result);
             Assert.True(DateTimeUtils.TryParseDateTime("13:14:15", out result));
             Assert.Equal(new TimeSpan(13, 14, 15), result.TimeOfDay);
         }

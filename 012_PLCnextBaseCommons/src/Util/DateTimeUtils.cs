@@ -57,6 +57,7 @@ namespace PLCnextBase.Commons.Util
             "dd.MM.yyyy HH:mm:ss.ff",
             "yyyy-MM-dd HH:mm:ss.f",
             "dd.MM.yyyy HH:mm:ss.f",
+            "yyyy-MM-dd HH:mm:ss",
             "dd.MM.yyyy HH:mm:ss"
         };
 
