@@ -230,7 +230,10 @@ namespace Tests
             string[] written = { "Default/PLCnextBase.acf.config", "PLCnextBase/PLCnextBase.acf.config", "PLCnextBase/Services/NotificationLogger/PLCnextBase.archive.config" };
             foreach (string file in written)
             {
-                File.Delete(Projects + file);
+                if (File.Exists(Projects + file))
+                {
+                    File.Delete(Projects + file);
+                }
             }
 
             // As the runtime starts: the [Export] static constructor, then the queued start events
