@@ -82,21 +82,9 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 			{
 				wArrayElementType = 256;
 			}
-			JSON_EN_ERROR error = JSON_EN_ERROR.NoError;
 			string key = strJsonKey.ToString();
-			if (jsonDocument == null)
-			{
-				error = JSON_EN_ERROR.InternalError;
-			}
-			else if (key.Length == 0)
-			{
-				error = JSON_EN_ERROR.Invalid_Key;
-			}
-			else if (!IIoT_JSON_Natives.IsElementary(wArrayElementType))
-			{
-				error = JSON_EN_ERROR.TypeIsNotElementary;
-			}
-			else
+			JSON_EN_ERROR error = IIoT_JSON_Natives.CheckAdd(jsonDocument, key, wArrayElementType);
+			if (error == JSON_EN_ERROR.NoError)
 			{
 				// The elements follow each other in the array's memory, each nLength / count bytes.
 				JsonArray array = new JsonArray();
@@ -167,21 +155,9 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 				return false;
 			}
 			// A key that is already there gets the new value.
-			JSON_EN_ERROR error = JSON_EN_ERROR.NoError;
 			string key = strJsonKey.ToString();
-			if (jsonDocument == null)
-			{
-				error = JSON_EN_ERROR.InternalError;
-			}
-			else if (key.Length == 0)
-			{
-				error = JSON_EN_ERROR.Invalid_Key;
-			}
-			else if (!IIoT_JSON_Natives.IsElementary(jsonType))
-			{
-				error = JSON_EN_ERROR.TypeIsNotElementary;
-			}
-			else
+			JSON_EN_ERROR error = IIoT_JSON_Natives.CheckAdd(jsonDocument, key, jsonType);
+			if (error == JSON_EN_ERROR.NoError)
 			{
 				jsonDocument[key] = IIoT_JSON_Natives.ReadValue((byte*)anyJsonValue.pValue, jsonType);
 			}

@@ -58,6 +58,22 @@ namespace IIoT_Library_5.JsonFunctionBlocks
 		}
 
 		/// <summary>
+		/// Whether a value of the type code can go under key into document: NoError, or why not
+		/// </summary>
+		internal static JSON_EN_ERROR CheckAdd(JsonObject document, string key, UInt16 jsonType)
+		{
+			if (document == null)
+			{
+				return JSON_EN_ERROR.InternalError;
+			}
+			if (key.Length == 0)
+			{
+				return JSON_EN_ERROR.Invalid_Key;
+			}
+			return IsElementary(jsonType) ? JSON_EN_ERROR.NoError : JSON_EN_ERROR.TypeIsNotElementary;
+		}
+
+		/// <summary>
 		/// The value of the given type code at data
 		/// </summary>
 		internal static unsafe JsonNode ReadValue(byte* data, UInt16 jsonType)
