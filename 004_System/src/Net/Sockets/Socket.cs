@@ -669,10 +669,10 @@ namespace System.Net.Sockets
 			else
 			{
 				int startTime = Environment.TickCount;
-				// The wait is rounded down to whole ms: 1500 us gives 1 ms. A nonzero value below
-				// 1000 gives 0 ms, and then the loop has no limit and runs until the poll succeeds
-				// or fails with a critical code.
-				int mSeconds = microSeconds / 1000;
+				// The wait is rounded up to whole ms: 1500 us gives 2 ms. A negative value gives
+				// no limit, and then the loop runs until the poll succeeds or fails with a
+				// critical code.
+				int mSeconds = microSeconds / 1000 + (microSeconds % 1000 > 0 ? 1 : 0);
 
 				while (true)
 				{
@@ -1392,7 +1392,7 @@ namespace System.Net.Sockets
 		}
 
 		/// <summary>
-		/// Only Tcp, Udp and Socket levels pass; every other level, including IP, throws
+		/// Only Tcp, Udp, IP and Socket levels pass; every other level throws
 		/// NotSupportedException. This check runs before every get or set.
 		/// </summary>
 		private void CheckSocketOptionArguments(SocketOptionLevel optionLevel, SocketOptionName optionName)
@@ -1401,6 +1401,7 @@ namespace System.Net.Sockets
 			{
 				case SocketOptionLevel.Tcp:
 				case SocketOptionLevel.Udp:
+				case SocketOptionLevel.IP:
 				case SocketOptionLevel.Socket:
 					switch (optionName)
 					{
@@ -1430,8 +1431,7 @@ namespace System.Net.Sockets
 								throw new SocketException(SocketError.InvalidArgument);
 							break;
 
-						// These names are allowed only at IP or Udp level, and the outer switch
-						// admits only Udp of those two.
+						// These names are allowed only at IP or Udp level.
 						case SocketOptionName.MulticastInterface:
 						case SocketOptionName.MulticastTimeToLive:
 						case SocketOptionName.MulticastLoopback:
@@ -1445,9 +1445,9 @@ namespace System.Net.Sockets
 								throw new SocketException(SocketError.InvalidArgument);
 							break;
 
-						// Linger is accepted only at Tcp level here.
+						// Linger is accepted only at Socket level here.
 						case SocketOptionName.Linger:
-							if (optionLevel != SocketOptionLevel.Tcp)
+							if (optionLevel != SocketOptionLevel.Socket)
 							{
 								throw new SocketException(SocketError.InvalidArgument);
 							}
