@@ -420,7 +420,7 @@ namespace System
             // overflow as it grows.
             int newSize = (count - 1) * separator.Length;
             for (int i = startIndex; i < startIndex + count; i++) {
-                newSize += values[i].m_len;
+                newSize += values[i] == null ? 0 : values[i].m_len;
             }
             if (newSize > MaxLength) {
                 throw new ArgumentOutOfRangeException();
@@ -433,7 +433,7 @@ namespace System
             int totalLength = 0;
 
             for (int i = startIndex; i < startIndex + count; i++) {
-                String value = values[i];
+                String value = values[i] ?? String.Empty;
                 char* src = value.begin();
                 GCInternal.memcpy(dest + totalLength, src, (uint)(value.m_len * sizeof(char)));
                 totalLength += value.m_len;
@@ -459,7 +459,7 @@ namespace System
 
         /// <summary>
         /// The character data starts straight after m_len in the object layout, so the pointer one
-        /// ushort past &amp;m_len is the first char. A negative index is not rejected by this
+        /// ushort past &amp;m_len is the first char. A negative index is also rejected by this
         /// check.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("Chars")]
@@ -467,7 +467,7 @@ namespace System
         {
             get
             {
-                if (charPos >= m_len)
+                if ((uint)charPos >= m_len)
                 {
                     AppDomain.ThrowIndexOutOfRangeException();
                 }
@@ -1167,7 +1167,7 @@ namespace System
 
         public int LastIndexOf(String str, int startIndex)
         {
-            return this.LastIndexOf(str, startIndex, startIndex);
+            return this.LastIndexOf(str, startIndex, Math.Min(startIndex + 1, m_len));
         }
 
         /// <summary>
@@ -1256,12 +1256,12 @@ namespace System
 
         public int LastIndexOf(char c)
         {
-            return this.LastIndexOf(c, m_len, m_len);
+            return this.LastIndexOf(c, Math.Max(m_len - 1, 0), m_len);
         }
 
         public int LastIndexOf(char c, int startIndex)
         {
-            return this.LastIndexOf(c, startIndex, startIndex);
+            return this.LastIndexOf(c, startIndex, startIndex + 1);
         }
 
         /// <summary>
@@ -1709,8 +1709,8 @@ namespace System
         }
 
         /// <summary>
-        /// The mode is not read; whitespace trimming always trims both ends, so TrimStart or
-        /// TrimEnd with no trim chars also trim both ends.
+        /// Trims whitespace only from the ends selected by mode, so TrimStart or TrimEnd with no
+        /// trim chars trim just their own end.
         /// </summary>
         private String TrimInternal(eTrimMode mode)
         {
@@ -1719,15 +1719,24 @@ namespace System
                 return String.Empty;
             }
 
-            int begin = FindNotWhiteSpace(0, m_len, 1);
+            int begin = 0;
+            if ((mode & eTrimMode.FromBegin) == eTrimMode.FromBegin)
+            {
+                begin = FindNotWhiteSpace(0, m_len, 1);
+            }
             if (begin == m_len)
 			{
 				return String.Empty;
 			}
 
-            // The backward scan stops at begin, which is known to be non-whitespace, so end >=
-            // begin and trimLength is at least 1.
-            int end = FindNotWhiteSpace(m_len - 1, begin, -1);
+            // The backward scan stops at or after begin when begin is non-whitespace; when only
+            // the end is trimmed and every char is whitespace it returns begin - 1, so
+            // trimLength is 0.
+            int end = m_len - 1;
+            if ((mode & eTrimMode.FromEnd) == eTrimMode.FromEnd)
+            {
+                end = FindNotWhiteSpace(m_len - 1, begin - 1, -1);
+            }
             int trimLength = (end - begin) + 1;
             
             if (trimLength == m_len)
@@ -1870,7 +1879,7 @@ namespace System
         /// <summary>
         /// Two passes: the first counts matches to get the exact result length, and the second
         /// copies. Matches never overlap, because each search resumes just after the previous
-        /// match. An oldValue longer than this string is an argument error here, not a no-op.
+        /// match. An oldValue longer than this string returns this same instance.
         /// </summary>
         unsafe public String Replace(String oldValue, String newValue)
         {
@@ -1881,9 +1890,13 @@ namespace System
 
             int cOldValue = oldValue.m_len;
 
-            if (cOldValue == 0 || cOldValue > m_len)
+            if (cOldValue == 0)
             {
                 AppDomain.ThrowArgumentException();
+            }
+            if (cOldValue > m_len)
+            {
+                return this;
             }
 
             if (newValue == null)
@@ -3031,7 +3044,7 @@ namespace System
 
         public int LastIndexOfAny(char[] anyOf, int startIndex)
         {
-            return LastIndexOfAny(anyOf, startIndex, m_len - startIndex + 1);
+            return LastIndexOfAny(anyOf, startIndex, startIndex + 1);
         }
 
         /// <summary>
@@ -3044,7 +3057,11 @@ namespace System
             {
                 throw new ArgumentNullException();
             }
-            if (count < 0 || startIndex < 0)
+            if (m_len == 0)
+            {
+                return -1;
+            }
+            if (count < 0 || startIndex < 0 || startIndex >= m_len)
             {
                 throw new ArgumentOutOfRangeException();
             }

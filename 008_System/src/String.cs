@@ -2028,18 +2028,27 @@ Continue:
                 return String.Empty;
             }
 
-            // This finds the first non-whitespace character. Reaching the length means the string
-            // is all whitespace.
-            int start = this.FindNotWhiteSpace(0, this.m_len, 1);
+            // This finds the first non-whitespace character when the start is trimmed. Reaching the
+            // length means the string is all whitespace.
+            int start = 0;
+            if ((mode & eTrimMode.FromBegin) == eTrimMode.FromBegin)
+            {
+                start = this.FindNotWhiteSpace(0, this.m_len, 1);
+            }
             if (start == this.m_len)
             {
                 // This string is empty
                 return String.Empty;
             }
 
-            // This scans back from the last character but never past start, and returns the last
-            // non-whitespace index. For example, "  ab " gives start 2, end 3, len 2.
-            int end = this.FindNotWhiteSpace(this.m_len - 1, start, -1);
+            // When the end is trimmed, this scans back from the last character to start and returns
+            // the last non-whitespace index, or start - 1 if there is none. For example, "  ab "
+            // gives start 2, end 3, len 2.
+            int end = this.m_len - 1;
+            if ((mode & eTrimMode.FromEnd) == eTrimMode.FromEnd)
+            {
+                end = this.FindNotWhiteSpace(this.m_len - 1, start - 1, -1);
+            }
             int len = end - start + 1;
             // A string with nothing to trim is returned as the same instance.
             if (len == Length)
