@@ -286,7 +286,11 @@ namespace System.Text
 				InternalEnsureCapacity(newLength);
 
 			char* target = m_buffer.begin() + m_length;
-			encoding.GetChars(value, length, target, charCount);
+			if (encoding != null)
+				encoding.GetChars(value, length, target, charCount);
+			else
+				for (int i = 0; i < length; i++)
+					target[i] = (char)value[i];
 			m_length = newLength;
 			return this;
 		}
@@ -472,7 +476,7 @@ namespace System.Text
 
 		public StringBuilder Insert(int index, object value)
 		{
-			return Insert(index, value.ToString());
+			return Insert(index, value == null ? null : value.ToString());
 		}
 
 		public StringBuilder Insert(int index, char[] value, int startIndex, int charCount)
