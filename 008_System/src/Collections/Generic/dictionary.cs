@@ -88,13 +88,10 @@ namespace System.Collections.Generic
                 isKeyValueType = true;
             }
             if (dictionary != null) {
-                // The unboxing cast succeeds only if the source hands back a boxed
-                // Dictionary<TKey, TValue>.Enumerator; any other enumerator throws
-                // InvalidCastException. A duplicate key in the source makes Add throw
-                // ArgumentException.
-                Enumerator enumerator = (Enumerator)(object)dictionary.GetEnumerator();
-                while (enumerator.MoveNext()) {
-                    Add(enumerator.Current.Key, enumerator.Current.Value);
+                // The source is read through its generic enumerator, so any implementation works.
+                // A duplicate key in the source makes Add throw ArgumentException.
+                foreach (KeyValuePair<TKey, TValue> pair in dictionary) {
+                    Add(pair.Key, pair.Value);
                 }
             }
         }
@@ -397,14 +394,15 @@ namespace System.Collections.Generic
             else {
                 code = keyComparer.GetHashCode(key);
             }
-            // Negative hash codes are flipped so the remainder is a usable index. For example, -13
-            // with 7 buckets gives 13 % 7 = 6.
+            // The slot depends on buckets.Length, so every entry must be rehashed when the array
+            // is replaced.
+            code %= buckets.Length;
+            // Negative remainders are flipped so they are usable indexes. For example, -13
+            // with 7 buckets gives -13 % 7 = -6, flipped to 6.
             if (code < 0) {
                 code *= -1;
             }
-            // The slot depends on buckets.Length, so every entry must be rehashed when the array
-            // is replaced.
-            return code % buckets.Length;
+            return code;
         }
         /// <summary>
         /// Rebuilds the table at the size HashUtil.GetNextPrime gives for newSize, reinserting
