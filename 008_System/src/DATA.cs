@@ -812,12 +812,9 @@ namespace System {
             if (enumType.IsEnum == false)
                 throw new ArgumentException();
 
-            long literalValue = 0;
-            // Checks membership against the value's own enum type, not against enumType. A value
-            // that is not an enum throws ArgumentException inside the helper.
-            void* data = GetEnumFieldInfo(value, out literalValue);
-
-            if (data != null)
+            // Checks membership against enumType. A value whose type does not match enumType
+            // throws ArgumentException inside GetName.
+            if (GetName(enumType, value).Length > 0)
                 return true;
             else
                 return false;
