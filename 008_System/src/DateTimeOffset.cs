@@ -27,7 +27,7 @@ namespace System {
         public DateTimeOffset(DateTime dateTime)
         {
             m_dateTime = dateTime;
-            m_offset = TimeSpan.Zero;
+            m_offset = dateTime.Kind == DateTimeKind.Local ? TimeZone.CurrentTimeZone.GetUtcOffset(dateTime) : TimeSpan.Zero;
         }
 
         public DateTimeOffset(DateTime dateTime, TimeSpan offset)
@@ -46,7 +46,7 @@ namespace System {
 
         public DateTimeOffset(int year, int month, int day, int hour, int minute, int second, int millisecond, TimeSpan offset)
         {
-            m_dateTime = new DateTime(year, month, day, hour, minute, second);
+            m_dateTime = DateTime.CreateDateTime(new DateTime(year, month, day, hour, minute, second).Ticks + millisecond * TimeSpan.TicksPerMillisecond, DateTimeKind.Unspecified);
             m_offset = offset;
             CheckOffset();
         }
@@ -89,14 +89,14 @@ namespace System {
         {
             get
             {
-                return m_dateTime;
+                return DateTime.CreateDateTime(m_dateTime.Ticks - m_offset.Ticks, DateTimeKind.Utc);
             }
         }
         public System.DateTime LocalDateTime
         {
             get
             {
-                return m_dateTime;
+                return TimeZone.CurrentTimeZone.ToLocalTime(UtcDateTime);
             }
         }
         public System.DateTime DateTime
@@ -110,7 +110,7 @@ namespace System {
         {
             get
             {
-                return m_dateTime;
+                return DateTime.CreateDateTime(m_dateTime.Ticks - m_dateTime.Ticks % TimeSpan.TicksPerDay, m_dateTime.Kind);
             }
         }
         public TimeSpan Offset
@@ -156,7 +156,7 @@ namespace System {
         {
             // The offset follows a space as hh:mm, and the escaped colon is a literal in the
             // custom TimeSpan format. Example: 5h30m gives "05:30".
-            return m_dateTime.ToString() + " " + m_offset.ToString("hh\\:mm");
+            return m_dateTime.ToString() + " " + (m_offset.Ticks < 0 ? "-" : "") + m_offset.ToString("hh\\:mm");
         }
         public string ToString(string format)
         {
