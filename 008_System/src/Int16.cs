@@ -67,7 +67,7 @@ namespace System
 			}
 			value = 0;
 			uint temp;
-			bool success = UInt32.TryParseInteger(input, out temp, out bool overflow, out bool negative);
+			bool success = UInt32.TryParseStyles(input, numberStyle, NumberFormatInfo.GetInstance(provider), out temp, out bool overflow, out bool negative);
 			value = (short)temp;
 			if (negative)
 			{
