@@ -150,7 +150,7 @@ namespace System
             // This scans to the zero terminator, counting bytes and noting any byte above 127.
             for( var p = value; *p != 0; p++ )
             {
-                if( *p > 127 )
+                if( (byte)*p > 127 )
                 {
                     fAllAnsi = false;
                 }
@@ -493,7 +493,7 @@ namespace System
 
             for (int i = startIndex; i < startIndex + count; i++)
             {
-                dstlen += values[i].m_len;
+                dstlen += values[i] == null ? 0 : values[i].m_len;
             }
 
             if (dstlen > UInt16.MaxValue)
@@ -509,7 +509,7 @@ namespace System
             var pos = 0;
             for( int k = startIndex; k < startIndex + count; k++ )
             {
-                var value  = values[k];
+                var value  = values[k] ?? String.Empty;
                 var value2 = value.begin();
 
                 GCInternal.memcpy( dst2 + pos, value2, value.m_len * 2u );
@@ -770,7 +770,7 @@ namespace System
             {
                 result = true;
             }
-            else if (m_len == other.m_len &&
+            else if ((object)other != null && m_len == other.m_len &&
                      (GCInternal.memcmp(this.begin() , other.begin(), this.m_len * 2u) == 0) )
             {
                 result = true;
@@ -1262,7 +1262,7 @@ namespace System
 
         public int LastIndexOf(string str, int startIndex)
         {
-            return this.LastIndexOf(str, startIndex, startIndex);
+            return this.LastIndexOf(str, startIndex, startIndex + 1);
         }
 
         public unsafe int LastIndexOf(string str, int startIndex, int count)
@@ -1356,7 +1356,7 @@ namespace System
         
         public int LastIndexOf(char c, int startIndex)
         {
-            return this.LastIndexOf(c, startIndex, startIndex);
+            return this.LastIndexOf(c, startIndex, startIndex + 1);
         }
 
         public unsafe int LastIndexOf(char c, int startIndex, int count)
@@ -2554,7 +2554,12 @@ Continue:
                 AppDomain.ThrowArgumentNullException();
             }
 
-            if (count < 0 || startIndex < 0)
+            if (this.m_len == 0)
+            {
+                return -1;
+            }
+
+            if (count < 0 || startIndex < 0 || startIndex >= this.m_len)
             {
                 AppDomain.ThrowArgumentOutOfRangeException();
             }
