@@ -327,7 +327,13 @@ namespace System.Text {
             Int32 newLen = m_length + count;
 	    InternalEnsureCapacity(newLen);
             char* cp = m_pBuffer + m_length;
-            encoding.GetChars(value, length, cp, count);
+            if (encoding != null) {
+                encoding.GetChars(value, length, cp, count);
+            } else {
+                for (int i = 0; i < length; i++) {
+                    cp[i] = (char)value[i];
+                }
+            }
             m_length = newLen;
 
             return this;
