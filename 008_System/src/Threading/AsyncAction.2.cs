@@ -80,9 +80,12 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   // Waits only; an exception stored by the operation is not rethrown here, so callers must read
-   // it from the result.
+   // Waits, then rethrows an exception stored by the operation.
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
   }
 
   /// <summary>
@@ -184,6 +187,10 @@ namespace System.Threading
    }
 
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
   }
 
   /// <summary>
@@ -289,6 +296,10 @@ namespace System.Threading
    }
 
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
   }
 
   /// <summary>

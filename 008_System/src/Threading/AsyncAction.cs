@@ -78,8 +78,12 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   // Waits for completion but does not rethrow a stored exception and does not close the handle.
+   // Waits for completion and rethrows a stored exception, but does not close the handle.
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
   }
 
   /// <summary>
