@@ -78,9 +78,12 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   // Blocks until completion; if the function threw, Data is still default(TResult) and the
-   // exception is not rethrown.
+   // Blocks until completion; if the function threw, the exception is rethrown here.
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
    return this.asyncResult.Data;
   }
 
@@ -184,9 +187,12 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
+   // Rethrows the exception when the function threw.
    asyncResult.AsyncWaitHandle.WaitOne();
-   // Returns default(TResult) when the function threw; the exception is only available through the
-   // result object.
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
    return this.asyncResult.Data;
   }
 
@@ -290,6 +296,10 @@ namespace System.Threading
    }
 
    asyncResult.AsyncWaitHandle.WaitOne();
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
    return this.asyncResult.Data;
   }
 
@@ -399,6 +409,10 @@ namespace System.Threading
 
    asyncResult.AsyncWaitHandle.WaitOne();
    // The wait handle is left open here; only AsyncResult.EndInvoke or Dispose closes it.
+   if (this.asyncResult.Exception != null)
+   {
+    throw this.asyncResult.Exception;
+   }
    return this.asyncResult.Data;
   }
 
