@@ -17,6 +17,9 @@ namespace System.Threading
         // This is the ManualResetEvent used to block during Add/Signal phases Remove phase
         private ManualResetEvent m_manualResetEvent;
 
+        // the event of the previous phase, reused for the next phase
+        private ManualResetEvent m_nextPhaseEvent;
+
         // stores the user-supplied Action that is run after each phase
         private Action<Barrier> m_postPhaseAction;
 
@@ -49,6 +52,7 @@ namespace System.Threading
             m_currentCount = m_participantCount;
 
             m_manualResetEvent = new ManualResetEvent(false);
+            m_nextPhaseEvent = new ManualResetEvent(false);
 
             //
             // Action
@@ -109,7 +113,19 @@ namespace System.Threading
             if (m_actionRunning)
                 AppDomain.ThrowInvalidOperationException();
 
-            Interlocked.Add(ref m_participantCount, -participantCount);
+            lock (this)
+            {
+                Interlocked.Add(ref m_participantCount, -participantCount);
+
+                // Removed participants no longer hold up the current phase.
+                m_currentCount -= participantCount;
+                if (participantCount > 0 && m_currentCount <= 0)
+                {
+                    m_postPhaseException = null;
+                    if (ExecutePostPhaseAction())
+                        OpenNextPhase();
+                }
+            }
        
         }
 
@@ -153,8 +169,8 @@ namespace System.Threading
             // local variable that remembers whether this participant has to wait for the phase to complete
             bool waitResult = false;
 
-            // Cleared on each call so only a failure from this phase's action is reported.
-            m_postPhaseException = null;
+            // the event of the phase this participant waits on
+            ManualResetEvent localEvent = null;
 
             // The count and phase change under one lock so only one caller becomes the last
             // participant.
@@ -166,6 +182,7 @@ namespace System.Threading
                 {
                     m_currentCount--;
                     waitResult = true;
+                    localEvent = m_manualResetEvent;
                 }
                 else if (m_currentCount > 0)
                 {
@@ -173,21 +190,13 @@ namespace System.Threading
                     // Action
                     //
 
+                    // Cleared on each run so only a failure from this phase's action is reported.
+                    m_postPhaseException = null;
+
                     // Raise the event for this current phase (sender thread) 
                     if (ExecutePostPhaseAction())
                     {
-                        // Setting up the new count
-                        m_currentCount = m_participantCount;
-
-                        // Change the BarrierState
-                        m_currentPhase++;
-
-                        // Set the event
-                        m_manualResetEvent.Set();
-
-                        // Reset straight after Set, so a waiter not yet blocked may miss this
-                        // pulse.
-                        m_manualResetEvent.Reset();
+                        OpenNextPhase();
                     }
                 }
                 else
@@ -206,13 +215,18 @@ namespace System.Threading
             bool localSenderWakeup = true;
             if (waitResult)
             {
-                if (m_manualResetEvent.WaitOne(millisecondsTimeout))
-                    m_manualResetEvent.Reset();
-                else
+                if (!localEvent.WaitOne(millisecondsTimeout))
                 {
-                    // A timed-out participant gives its arrival back so the phase still needs it.
-                    m_currentCount++;
-                    localSenderWakeup = false;
+                    lock (this)
+                    {
+                        // A timed-out participant gives its arrival back so the phase still needs
+                        // it, unless the phase was released in the meantime.
+                        if (!localEvent.WaitOne(0))
+                        {
+                            m_currentCount++;
+                            localSenderWakeup = false;
+                        }
+                    }
                 }
             }
 
@@ -280,6 +294,7 @@ namespace System.Threading
         {
            
             m_manualResetEvent.Dispose();
+            m_nextPhaseEvent.Dispose();
 
         }
 
@@ -287,6 +302,27 @@ namespace System.Threading
         {
             // Disposal is detected through the event.
             this.m_manualResetEvent.CheckDisposed();
+        }
+
+        /// <summary>
+        /// Resets the count, advances the phase and releases the waiters of the finished phase.
+        /// </summary>
+        private void OpenNextPhase()
+        {
+            // Setting up the new count
+            m_currentCount = m_participantCount;
+
+            // Change the BarrierState
+            m_currentPhase++;
+
+            // Set the event; it stays set until the next phase completes, so no waiter misses it
+            m_manualResetEvent.Set();
+
+            // The other event, unused since the previous phase, serves the next phase
+            ManualResetEvent nextEvent = m_nextPhaseEvent;
+            nextEvent.Reset();
+            m_nextPhaseEvent = m_manualResetEvent;
+            m_manualResetEvent = nextEvent;
         }
 
         /// <summary>
