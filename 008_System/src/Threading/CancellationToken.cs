@@ -26,6 +26,7 @@ public struct CancellationToken
 		/// </summary>
 		internal void Cancel(int delay_ms) {
 			// Once cancelled, further calls do nothing, so callbacks run at most once.
+			lock (this)
 			if (m_isCanceled == false) {
 				if (delay_ms > 0) {
 					m_cancelationStart = Environment.TickCount;
@@ -57,17 +58,23 @@ public struct CancellationToken
 				// an unchecked context.
 				int tmp = (Environment.TickCount - m_cancelationStart);
 				if (tmp > m_cancelationDelay) {
-					// Expiry found here sets only the flag. The event is not signalled and no
-					// callback runs.
+					// Expiry found here cancels as Cancel(0) does, so the event is signalled and
+					// the callbacks run.
 					m_cancelationDelay = 0;
-					m_isCanceled = true;
+					Cancel (0);
 				}
 			}
 			return m_isCanceled;
 		}
 
 		internal void Register(Action callback) {
-			m_action += callback;
+			lock (this) {
+				if (IsCancellationRequested () == false) {
+					m_action += callback;
+					return;
+				}
+			}
+			callback ();
 		}
 
 		/// <summary>
@@ -77,12 +84,14 @@ public struct CancellationToken
 		internal int Register(Action<object> callback, object state) {
 			int index = 0;
 
+			lock (this)
 			if (m_action2 == null) {
 				m_action2 = new Action<object>[4];
 				m_action2State = new Object[4];
 				m_action2[0] = callback;
 				m_action2State[0] = state;
 			} else {
+				index = -1;
 				for (int i = 0; i < m_action2.Length; i ++) {
 					if (m_action2[i] == null) {
 						m_action2[i] = callback;
@@ -90,6 +99,17 @@ public struct CancellationToken
 						index = i;
 						break;
 					}
+				}
+				if (index < 0) {
+					index = m_action2.Length;
+					Action<object>[] actions = new Action<object>[index * 2];
+					object[] states = new object[index * 2];
+					Array.Copy (m_action2, actions, index);
+					Array.Copy (m_action2State, states, index);
+					m_action2 = actions;
+					m_action2State = states;
+					m_action2[index] = callback;
+					m_action2State[index] = state;
 				}
 			}
 			
