@@ -130,7 +130,7 @@ namespace System.Threading
         }
 
         /// <summary>
-        /// Returns true when the decrement succeeded; the event is set only by the call whose
+        /// Returns true when the decrement brought the count to zero; the event is set only by the call whose
         /// decrement lands exactly on zero.
         /// </summary>
         public bool Signal(int signalCount)
@@ -158,7 +158,7 @@ namespace System.Threading
             else if (newCount >= 0)
             {
                 m_currentCount = newCount;
-                ret = true;
+                ret = (newCount == 0);
             }
             else
             {
