@@ -138,12 +138,14 @@ public static class Interlocked {
 		return ret;
 	}
     
-	public static T CompareExchange<T>(ref T location1, T value, T comparand)
+	public unsafe static T CompareExchange<T>(ref T location1, T value, T comparand)
 		where T : class
 	{
-		T ret = location1;
-		if ((object)location1 == (object)comparand)
-			location1 = value;
+		MonitorInternal.FastMutexEnter (AppDomain.GCHeapHandle);
+			T ret = location1;
+			if ((object)location1 == (object)comparand)
+				location1 = value;
+		MonitorInternal.FastMutexLeave (AppDomain.GCHeapHandle);
 
 		return ret;
 	}
