@@ -18,11 +18,12 @@ namespace System.Threading
         }
 
         public  LockRecursionException(String message)
-        
+            : base(message)
         {
         }
 
         public LockRecursionException(String message, Exception innerException)
+            : base(message, innerException)
         {
         }
     }
