@@ -145,10 +145,16 @@ namespace System.Threading
 			if (millisecondsTimeout < -1)
 				AppDomain.ThrowArgumentException();
 
-            // The upgrade takes an upgradeable read lock and is counted as a writer for sequence
-            // purposes.
+            // The upgrade takes an upgradeable read lock, then the write lock, and is counted as a
+            // writer for sequence purposes.
             if(!EnterReadLock(millisecondsTimeout,true))
                 WaitHandle.ThrowApplicationException();
+
+            if (!EnterWriteLock(millisecondsTimeout))
+            {
+                ExitReadLock(true);
+                WaitHandle.ThrowApplicationException();
+            }
 
             m_writerSeqNum++;
 
@@ -164,6 +170,8 @@ namespace System.Threading
 
             if(!ExitWriteLock())
                 WaitHandle.ThrowApplicationException();
+
+            ReleaseUgradeReaderLock();
 		}
 		
         public unsafe LockCookie ReleaseLock()
