@@ -74,10 +74,15 @@ namespace System.Threading
         {
             // Waits on both handles forever; the check below turns a cancellation wake-up into an
             // exception.
-            WaitHandle.WaitAny2(m_waitHandle, cancellationToken.WaitHandle, -1);
+            int waitHandleIndex = WaitHandle.WaitAny2(m_waitHandle, cancellationToken.WaitHandle, -1);
 
             // If the wait was ended by the cancellation, throw OCE.
-            cancellationToken.ThrowIfCancellationRequested();
+            if (cancellationToken.IsCancellationRequested)
+            {
+                if (waitHandleIndex == 0)
+                    m_waitHandle.Add(1);
+                cancellationToken.ThrowIfCancellationRequested();
+            }
         }
 
         public bool Wait(TimeSpan timeout, CancellationToken cancellationToken)
@@ -107,7 +112,12 @@ namespace System.Threading
             }
 
             // Cancellation wins even if the semaphore was also acquired in the same wait.
-            cancellationToken.ThrowIfCancellationRequested();
+            if (cancellationToken.IsCancellationRequested)
+            {
+                if (waitHandleIndex == 0)
+                    m_waitHandle.Add(1);
+                cancellationToken.ThrowIfCancellationRequested();
+            }
 
             return acquired;
         }
