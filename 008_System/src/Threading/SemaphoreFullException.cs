@@ -17,10 +17,12 @@ namespace System.Threading
         }
 
         public SemaphoreFullException(String message)
+            : base(message)
         {
         }
 
         public SemaphoreFullException(String message, Exception innerException)
+            : base(message, innerException)
         {
         }
     }

@@ -18,10 +18,12 @@ namespace System.Threading
         }
 
         public SynchronizationLockException(String message)
+            : base(message)
         {
         }
 
         public SynchronizationLockException(String message, Exception innerException)
+            : base(message, innerException)
         {
         }
     }
