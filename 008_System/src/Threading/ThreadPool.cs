@@ -352,6 +352,11 @@ namespace System.Threading
      // The shared count is refreshed under the queue mutex so it matches the queue after each
      // dequeue.
      ThreadPool.jobQueueCount = (int)ThreadPool.jobQueue.Count;
+     // Cleared under the queue mutex, so a producer that enqueues after this sees the worker idle.
+     if (callback == null)
+     {
+      m_working = false;
+     }
 
      ThreadPool.jobQueue.MutexLeave();
 
