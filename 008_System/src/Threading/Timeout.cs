@@ -4,8 +4,8 @@ namespace System.Threading
  {
   public const int Infinite = -1;
   /// <summary>
-  /// Built from long.MaxValue ticks rather than as -1 milliseconds.
+  /// Built as -1 milliseconds.
   /// </summary>
-  public static readonly TimeSpan InfiniteTimeSpan = new TimeSpan(long.MaxValue);
+  public static readonly TimeSpan InfiniteTimeSpan = new TimeSpan(Timeout.Infinite * TimeSpan.TicksPerMillisecond);
  }
 }
