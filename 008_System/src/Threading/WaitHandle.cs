@@ -484,8 +484,8 @@ namespace System.Threading
         public static class Parallel
         {
             /// <summary>
-            /// Queues each non-null action to the thread pool and returns without waiting for any
-            /// of them; null entries are skipped.
+            /// Runs each non-null action in order on the calling thread and returns after all of
+            /// them have completed; null entries are skipped.
             /// </summary>
             public static void Invoke(params Action[] actions)
             {
@@ -497,7 +497,7 @@ namespace System.Threading
                     Action a = actions[i];
                     if((a != null))
                     {
-                        ThreadPool.QueueUserWorkItem(WaitCallbackWrapper, a);
+                        WaitCallbackWrapper(a);
                     }
                 }
 
