@@ -188,7 +188,7 @@ namespace System {
               // '0'.
               int computedLen = tokenLen;
               if (computedLen > 3) computedLen = 3;
-              cur = DateTimeFormatter.Append4DigitNumber(cur, timeSpan.Milliseconds, computedLen);
+              cur = DateTimeFormatter.Append4DigitNumber(cur, timeSpan.Milliseconds / (int)Math.Pow(10, 3 - computedLen), computedLen);
               while (tokenLen > 3) {
                   if (cur > maxcharbuf) AppDomain.ThrowFormatException();
                   *cur++ = '0';
