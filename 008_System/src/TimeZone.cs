@@ -219,7 +219,8 @@ namespace System {
           InitializeDstRange(m_year + 1);
           localDstBeginTicks = m_dstBeginTicks;
           localDstEndTicks = m_dstEndTicks;
-        } else {          
+        }
+        if (localticks < m_dstYearBeginTicks || localticks > m_dstYearEndTicks) {
           int year = DateTime.GetYear(localticks);
           localDstBeginTicks = m_dstBegin.ToTicks(year);
           localDstEndTicks = m_dstEnd.ToTicks(year);
