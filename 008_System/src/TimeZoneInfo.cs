@@ -170,7 +170,7 @@ namespace System {
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_isLocal.GetHashCode();
         }
         public override string ToString()
         {
