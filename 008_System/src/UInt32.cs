@@ -311,6 +311,7 @@ namespace System {
 				return TryParseHex (pInp, pInpEnd, out value, out ovfl);
 			}
 
+			bool hasDigits = false;
 			while (pInp < pInpEnd) {
 				uint currDigit = *pInp - (uint)'0';
 
@@ -348,8 +349,13 @@ namespace System {
 					value = value * 10 + currDigit;
 				}
 				
+				hasDigits = true;
 				pInp++;
 			} //while
+
+			if (!hasDigits) {
+				return false;
+			}
 
 			if (pInp != pInpEnd) {
 				if ((style & NumberStyles.AllowCurrencySymbol) != 0) {

@@ -309,6 +309,7 @@ namespace System {
 				return TryParseHex (pInp, pInpEnd, out value, out ovfl);
 			}
 
+			bool hasDigits = false;
 			while (pInp < pInpEnd) {
 				uint currDigit = *pInp - (uint)'0';
 
@@ -343,8 +344,13 @@ namespace System {
 					value = value * 10 + currDigit;
 				}
 				
+				hasDigits = true;
 				pInp++;
 			} //while
+
+			if (!hasDigits) {
+				return false;
+			}
 
 			if (pInp != pInpEnd) {
 				if ((style & NumberStyles.AllowCurrencySymbol) != 0) {
