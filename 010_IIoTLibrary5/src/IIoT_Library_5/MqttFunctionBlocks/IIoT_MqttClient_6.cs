@@ -473,18 +473,15 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                     udtOptions.diKeepAliveInterval = 300;
                                     connectedStatus.udtDiag.strDiagMsg.s.Init("The maximum diKeepAliveInterval is 300");
                                 }
-                                // The worker receives the addresses of the caller's user name and
-                                // password variables, not their text, and reads them through
-                                // pointers on a pool thread.
+                                // The worker receives the text of the caller's user name and
+                                // password variables, read now, and uses it on a pool thread.
                                 fixed (IecStringEx* strUser = &strUserName)
                                 {
                                     fixed (IecStringEx* strPass = &strPassword)
                                     {
-                                        var strUserPointer = (IntPtr)strUser;
-                                        var strPassPointer = (IntPtr)strPass;
                                         // The array order must match the unpacking in
-                                        // ConnectThread: user pointer, password pointer, options.
-                                        ThreadPool.QueueUserWorkItem(this.ConnectThread, new object[] { strUserPointer, strPassPointer, udtOptions });
+                                        // ConnectThread: user name, password, options.
+                                        ThreadPool.QueueUserWorkItem(this.ConnectThread, new object[] { strUser->ToString(), strPass->ToString(), udtOptions });
                                     }
                                 }
                                 // The caller sees state 1 while the worker runs.
@@ -555,22 +552,21 @@ namespace IIoT_Library_5.MqttFunctionBlocks
             }
         }
         /// <summary>
-        /// Runs on a pool thread. It unpacks the array in the order Connect packed it and turns the
-        /// IntPtr values back into pointers.
+        /// Runs on a pool thread. It unpacks the array in the order Connect packed it.
         /// </summary>
         [Managed]
         public void ConnectThread(Object state)
         {
             Object[] arguments = (Object[])state;
-            var username = (IecStringEx*)(void*)(IntPtr)arguments[0];
-            var password = (IecStringEx*)(void*)(IntPtr)arguments[1];
+            var username = (string)arguments[0];
+            var password = (string)arguments[1];
             MQTT_UDT_CONNECT_OPTIONS options = (MQTT_UDT_CONNECT_OPTIONS)arguments[2];
             connect(username, password, ref options);
         }
         /// <summary>
         /// Inner method of Connect.
         /// </summary>
-        private void connect(IecStringEx* strUserName, IecStringEx* strPassword, ref MQTT_UDT_CONNECT_OPTIONS udtOptions)
+        private void connect(string strUserName, string strPassword, ref MQTT_UDT_CONNECT_OPTIONS udtOptions)
         {
             try
             {
@@ -592,9 +588,9 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                 {
                     options.WithProtocolVersion((MqttProtocolVersion)udtOptions.diMqttVersion);
                 }
-                if (!strUserName->IsEmpty)
+                if (strUserName.Length > 0)
                 {
-                    options.WithCredentials(strUserName->ToString(), strPassword->ToString());
+                    options.WithCredentials(strUserName, strPassword);
                 }
                 if (udtOptions.xUseWillOptions)
                 {
