@@ -104,9 +104,15 @@ namespace JSON
             }
             finally
             {
-                // Keeps triggered set after the worker ends, so a still-high xProcess does not
-                // start parsing again; only a low xProcess rearms the block.
-                triggered = true;
+                // triggered stays set while xProcess stays high, so parsing does not start again;
+                // if xProcess went low meanwhile, the block is already rearmed and the outputs are cleared.
+                if (triggered == false)
+                {
+                    xError = false;
+                    wErrorCode = 0;
+                    xDone = false;
+                    strErrorMessage.s.Init("");
+                }
                 isRunning = false;
             }
         }

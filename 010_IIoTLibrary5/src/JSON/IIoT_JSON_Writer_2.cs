@@ -112,9 +112,17 @@ namespace JSON
             }
             finally
             {
-                // triggered stays set after the worker ends, so only a low xProcess rearms the
-                // block.
-                triggered = true;
+                // triggered stays set while xProcess stays high, so only a low xProcess rearms the
+                // block; if xProcess went low meanwhile, the block is already rearmed and the
+                // outputs are cleared.
+                if (triggered == false)
+                {
+                    udSize = 0;
+                    xDone = false;
+                    xError = false;
+                    wErrorCode = 0;
+                    strErrorMessage.s.Init("");
+                }
                 isRunning = false;
             }
         }
