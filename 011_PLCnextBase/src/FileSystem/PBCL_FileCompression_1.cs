@@ -33,7 +33,7 @@ namespace PLCnextBase.FileSystem {
 
     private string command;
 
-    public void __Init() {
+    public override void __Init() {
       base.__Init();
       this.strFile.Init();
       this.strOption.ctor();
