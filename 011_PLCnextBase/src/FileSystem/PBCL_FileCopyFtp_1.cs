@@ -47,6 +47,9 @@ namespace PLCnextBase.FileSystem
         string PathLo = "";
         string FilterLo = "";
 
+        static int instanceCounter = 0;
+        readonly int scriptId = System.Threading.Interlocked.Increment(ref instanceCounter);
+
         #region PUBLIC METHODS
 
         /// <summary> 
@@ -76,7 +79,7 @@ namespace PLCnextBase.FileSystem
 
         protected override unsafe void AsyncExecute(object stateInfo)
         {
-            string shellScriptFile = "ftpCommandFile.sh";
+            string shellScriptFile = "ftpCommandFile" + scriptId + ".sh";
 
             //Translate IecString to .net string.
             FtpIp = new string((sbyte*)strFtpHostAddress.s.GetIecString());
