@@ -153,8 +153,8 @@ namespace PLCnextBase.FileSystem
 				ShellInterfaceClient.Local.Execute(command, ref inputStream, ref outputStream, ref errorStream, 60000);
 				StreamReader streamReader = new StreamReader(outputStream, Encoding.Default);
 
-				// The first line is checked only for an error message and is not parsed as an
-				// entry, which drops the "total" line that a directory listing starts with.
+				// The first line is checked for an error message; it is parsed as an entry only
+				// when the path is not a directory, since a directory listing starts with "total".
 				string firstLine = "";
 				if (!streamReader.EndOfStream)
 				{
@@ -164,6 +164,10 @@ namespace PLCnextBase.FileSystem
 				{
 					SetState((ushort)49424, 1);
 					return;
+				}
+				if (!directoryService.Exists(basePath) && !string.IsNullOrEmpty(firstLine.Trim()))
+				{
+					ParseCommandResponseLine(firstLine.Trim(), "");
 				}
 				while (!streamReader.EndOfStream)
 				{
