@@ -107,8 +107,8 @@ namespace PLCnextBase.Internals
 				else
 				{
 					writer.WriteLine("      \"type\": \"{0}\",", TypeInfo.GetTypeFromHandle(type.Elements.Type));
-					writer.WriteLine("      \"size\": {0},", s.Elements.ElementSize);
-					writer.WriteLine("      \"length\": {0},", s.Elements.Count);
+					writer.WriteLine("      \"size\": {0},", type.Elements.ElementSize);
+					writer.WriteLine("      \"length\": {0},", type.Elements.Count);
 				}
 				writer.WriteLine("      \"src\": {0},", getAddressAsJson(src, s));
 				writer.WriteLine("      \"dst\": {0}", getAddressAsJson(dst, d));
