@@ -73,10 +73,10 @@ namespace PLCnextBase.Internals.Iec61131
 						SetState(PBCL_enDiagStatus.Inactive);
 					}
 					break;
-				// An error state is held until xExecute is dropped. That forces a falling edge
+				// An error or warning state is held until xExecute is dropped. That forces a falling edge
 				// before the block can be retried.
 				default:
-					if (this.IsErrorState && !this.xExecute)
+					if (!this.xExecute)
 					{
 						TryReset();
 						SetState(PBCL_enDiagStatus.Inactive);
