@@ -199,6 +199,7 @@ namespace PLCnextBase.Internals.PLCnext {
 
 			try {
 				this.Execute(Command, out this.internalResponse, Timeout);
+				this.ResponseState = 0;
 			} catch (ShellInterfaceException e) {
 				if (e.AddDiagCode == PBCL_enShellErrorCategory.CommandExecutionRunning) {
 					// Leaves ResponseState at 1 (busy).
@@ -349,7 +350,14 @@ namespace PLCnextBase.Internals.PLCnext {
 
 				// convert to byte array and send _complete_ message to stream
 				arrSend = (System.Text.Encoding.ASCII).GetBytes(command);     //  Conversion Success
-				tcpStream.Write(arrSend, 0, arrSend.Length);
+				try {
+					tcpStream.Write(arrSend, 0, arrSend.Length);
+				} catch (Exception) {
+					tcpclnt.Close();
+					// release mutex when leaving the critical section
+					ShellInterface.communicationMutex.ReleaseMutex();
+					throw new ShellInterfaceException(PBCL_enShellErrorCategory.TimeoutError);
+				}
 
 				// read incoming stream
 				try {
