@@ -150,9 +150,9 @@ namespace PLCnextBase.Internals.PLCnext
                 deleteFiles.AddLast(pcweConfig);
             }
               
-            // Any mismatch, including a newer service than library, removes the generated ACF
+            // Only an older service than library removes the generated ACF
             // files so SetupAcfConfig can write them fresh.
-            if (ServiceVersion != LibraryInfo.Version)
+            if (ServiceVersion < LibraryInfo.Version)
             {
                 // This is an update from an older version. Old configuration has to be removed.
                 // Old device components are still loaded. This has been fixed for future updates.
