@@ -378,6 +378,7 @@ namespace PLCnextBase.Internals
 
         public unsafe bool SetValue(SymbolAccess source)
         {
+            source.ensureValidCache();
             return SetValue((byte*)source.dataOffsetPtr, source.DataLength);
         }
 
@@ -400,14 +401,14 @@ namespace PLCnextBase.Internals
         }
 
         /// <summary>
-        /// Copies at most Size bytes, so longer sources are cut short. Returns false only when
+        /// Copies at most DataLength bytes, so longer sources are cut short. Returns false only when
         /// there is nothing to copy.
         /// </summary>
         public unsafe bool SetValue(byte* src, uint size)
         {
             ensureValidCache();
             bool changed = false;
-            uint copySize = (uint)Math.Min(Size, size);
+            uint copySize = (uint)Math.Min(dataLengthCalculated, size);
             if (copySize > 0)
             {
                 MemoryUtils.Memcpy(this.dataOffsetPtr, src, copySize);
