@@ -37,12 +37,11 @@ namespace PLCnextBase.Internals
                 var strSplit2 = strSplit[0].Split(':');
                 if (strSplit2.Length < 5)
                 {
-                    // This loop runs only when i == 0 holds at the start, that is, for a single
-                    // colon-free part, whose value goes into the seconds slot values[0]... the
-                    // milliseconds slot.
-                    for (int i = strSplit2.Length - 1; i == 0; i--)
+                    // Parts are read right to left: the last part goes into the seconds slot
+                    // values[1], and the parts before it into minutes, hours and days.
+                    for (int i = strSplit2.Length - 1; i >= 0; i--)
                     {
-                        if (!int.TryParse(strSplit2[i], out values[i]))
+                        if (!int.TryParse(strSplit2[i], out values[strSplit2.Length - i]))
                         {
                             return false;
                         }
