@@ -65,8 +65,8 @@ namespace PLCnextBase.Internals
                 {
                     int startPos = Dum_str.IndexOf("<?");
                     int stopPos = Dum_str.IndexOf("?>") + 2;
-                    test = AddStringToArray(test, Dum_str.Substring(startPos, stopPos));
-                    Dum_str = Dum_str.Remove(startPos, stopPos);
+                    test = AddStringToArray(test, Dum_str.Substring(startPos, stopPos - startPos));
+                    Dum_str = Dum_str.Remove(startPos, stopPos - startPos);
                 }
                 header = test;
 
@@ -147,7 +147,7 @@ namespace PLCnextBase.Internals
                             node.name = "";
                         }
                         charPos++;
-                        while (!Dum_str.Substring(charPos, 1).Contains(">") && !Dum_str.Substring(charPos, 1).Contains(" "))
+                        while (!Dum_str.Substring(charPos, 1).Contains(">") && !Dum_str.Substring(charPos, 1).Contains(" ") && !Dum_str.Substring(charPos, 2).Contains("/>"))
                         {
                             node.name = node.name + Dum_str.Substring(charPos, 1);
                             charPos++;
@@ -159,6 +159,11 @@ namespace PLCnextBase.Internals
                         nodePathName = nodePathName + node.name + ".";
                         node.layer = layer;
                         layer++;
+                        if (Dum_str.Substring(charPos, 2).Contains("/>"))
+                        {
+                            nodePathName = RemoveLastNodeFromPath(nodePathName);
+                            charPos++;
+                        }
 
                         if (Dum_str.Substring(charPos, 1) == " ")
                         {
@@ -205,6 +210,9 @@ namespace PLCnextBase.Internals
                                     node.propertys = new List<PBCL_udtXmlProperty>();
                                 }
                                 node.propertys.Add(subElement);
+
+                                while (Dum_str.Substring(charPos, 1) == " ")
+                                    charPos++;
 
 
 
@@ -445,7 +453,8 @@ namespace PLCnextBase.Internals
 
                             }
                         }
-                        sw.Write(">");
+                        bool isOpen = run_point + 1 < NodeList.Count && ((NodeList[run_point + 1].tagType == TagType.EndTag && NodeList[run_point + 1].pathName + NodeList[run_point + 1].name == node.pathName) || (NodeList[run_point + 1].pathName != null && NodeList[run_point + 1].pathName.StartsWith(node.pathName + ".", StringComparison.Ordinal)));
+                        sw.Write(isOpen ? ">" : "/>");
                         sw.Write(node.value);
                         if (run_point + 1 < NodeList.Count && NodeList[run_point + 1].tagType == TagType.ShortEndTag) sw.Write(System.Environment.NewLine);
 
