@@ -99,8 +99,8 @@ namespace PLCnextBase.Parametrization
             if (xmlDataPath == "")
             {
                 xmlDataPath = "ParameterInformation.Based.ParameterList.Parameter";
-                subParameterPath = xmlDataPath + ".SubParameter";
             }
+            subParameterPath = xmlDataPath + ".SubParameter";
             if (variableName == "")
             {
                 variableName = "VariableName";
@@ -239,21 +239,24 @@ namespace PLCnextBase.Parametrization
                                 case "USINT":
                                     byte byteVal;
                                      parseRetVal = byte.TryParse(value, out byteVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &byteVal, sizeof(byte), (ushort)PddDataType.UsintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &byteVal, sizeof(byte), (ushort)PddDataType.UsintType);
                                     break;
 
                                 //signed byte (integer from -128 to 127)
                                 case "SINT":
                                     sbyte sbyteVal;
                                     parseRetVal = sbyte.TryParse(value, out sbyteVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &sbyteVal, sizeof(sbyte), (ushort)PddDataType.SintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &sbyteVal, sizeof(sbyte), (ushort)PddDataType.SintType);
                                     break;
 
                                 //signed short (integer from -32768 to 32767))
                                 case "INT":
                                     short shortVal;
                                     parseRetVal = short.TryParse(value, out shortVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &shortVal, sizeof(short), (ushort)PddDataType.IntType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &shortVal, sizeof(short), (ushort)PddDataType.IntType);
                                     break;
 
                                 //unsigned short (integer from 0 to 65535)
@@ -261,14 +264,16 @@ namespace PLCnextBase.Parametrization
                                 case "WORD":
                                     ushort ushortVal;
                                     parseRetVal = ushort.TryParse(value, out ushortVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &ushortVal, sizeof(ushort), (ushort)PddDataType.UintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &ushortVal, sizeof(ushort), (ushort)PddDataType.UintType);
                                     break;
 
                                 //signed integer (4 bytes)
                                 case "DINT":
                                     int intVal;
                                     parseRetVal = int.TryParse(value, out intVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &intVal, sizeof(int), (ushort)PddDataType.DintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &intVal, sizeof(int), (ushort)PddDataType.DintType);
                                     break;
 
                                 //unsigned int (bits 0 to 31)
@@ -276,14 +281,16 @@ namespace PLCnextBase.Parametrization
                                 case "DWORD":
                                     uint uintVal;
                                     parseRetVal = uint.TryParse(value, out uintVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &uintVal, sizeof(uint), (ushort)PddDataType.UdintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &uintVal, sizeof(uint), (ushort)PddDataType.UdintType);
                                     break;
 
                                 //signed INT64
                                 case "LINT":
                                     long longVal;
                                     parseRetVal = long.TryParse(value, out longVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &longVal, sizeof(long), (ushort)PddDataType.LintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &longVal, sizeof(long), (ushort)PddDataType.LintType);
                                     break;
 
                                 //unsigned UINT64
@@ -291,21 +298,24 @@ namespace PLCnextBase.Parametrization
                                 case "ULINT":
                                     ulong ulongVal;
                                     parseRetVal = ulong.TryParse(value, out ulongVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &ulongVal, sizeof(ulong), (ushort)PddDataType.UlintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &ulongVal, sizeof(ulong), (ushort)PddDataType.UlintType);
                                     break;
 
                                 //float
                                 case "REAL":
                                     float floatVal;
                                     parseRetVal = float.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out floatVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &floatVal, sizeof(float), (ushort)PddDataType.RealType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &floatVal, sizeof(float), (ushort)PddDataType.RealType);
                                     break;
 
                                 //double
                                 case "LREAL":
                                     double doubleVal;
                                     parseRetVal = double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out doubleVal);
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &doubleVal, sizeof(double), (ushort)PddDataType.LrealType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &doubleVal, sizeof(double), (ushort)PddDataType.LrealType);
                                     break;
 
                                 case "STRING":
@@ -333,7 +343,8 @@ namespace PLCnextBase.Parametrization
                                         parseRetVal = int.TryParse(value, out millisecond);
                                     }
 
-                                    retval = PcosDomain.PddWrite(structure.s.GetIecString(), &millisecond, sizeof(int), (ushort)PddDataType.DintType);
+                                    if (parseRetVal == true)
+                                        retval = PcosDomain.PddWrite(structure.s.GetIecString(), &millisecond, sizeof(int), (ushort)PddDataType.DintType);
                                     break;
 
                                 default:
