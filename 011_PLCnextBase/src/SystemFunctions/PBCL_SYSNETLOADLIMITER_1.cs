@@ -327,7 +327,7 @@ namespace PLCnextBase.SystemFunctions
                                 networkInterface, settings.ByteLimit, settings.PacketLimit);
 
                     // this function block confirms itself
-                    Done();
+                    if (enExecutionMode == PBCL_enExecutionMode.Write) Done();
                 }
                 else
                 {
