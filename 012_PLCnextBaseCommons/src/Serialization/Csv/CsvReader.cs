@@ -97,12 +97,13 @@ namespace PLCnextBase.Commons.Serialization.Csv
             }
 
             // Copying the handler to a local guards against a subscriber detaching between the
-            // null check and the call. The line is consumed only when a handler is attached, so
-            // with no subscriber the header stays in the stream and is read as data.
+            // null check and the call. The line is consumed whether or not a handler is
+            // attached.
             HeaderLineEventHandler eventHandler = this.HeaderLine;
+            string headerLine = this.reader.ReadLine();
             if (eventHandler != null)
             {
-                eventHandler(this, this.reader.ReadLine());
+                eventHandler(this, headerLine);
             }
 
             return true;
@@ -280,7 +281,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
         public void ReadAll(uint headerLines = 0)
         {
             // Unlike TryReadHeaderLines, this does not use the return values. Headers are read
-            // only when a HeaderLine handler is attached.
+            // whether or not a HeaderLine handler is attached.
             for (int i = 0; i < headerLines; i++)
             {
                 this.TryReadHeaderLine();
