@@ -16,6 +16,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
         private ulong line;
         private ulong column;
         private ulong columnsPerDataset;
+        private bool widthKnown;
 
         /// <summary>
         /// The writer created here is never disposed by this class. Output reaches the file only
@@ -88,8 +89,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
 
             if (shouldQuote)
             {
-                // Counting the embedded LF as a line also makes the record-end width check treat
-                // this record as not the first one.
+                // The embedded LF is counted as a line.
                 this.line++;
             }
         }
@@ -106,7 +106,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
 
         public void WriteDatasetEnd()
         {
-            if (this.line == 0)
+            if (!this.widthKnown)
             {
                 // The width of the first record sets the rule for every later record. An empty
                 // first record would fix the width at 0.
@@ -125,6 +125,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
                 this.writer.WriteLine();
                 this.column = 0;
                 this.line++;
+                this.widthKnown = true;
             }
         }
 
