@@ -308,9 +308,35 @@ namespace PLCnextBase.Commons.Serialization.Json {
         }
 
         public void WriteValue(string value) {
-            // The value is written verbatim between quotes, so embedded quotes or backslashes are
-            // not escaped.
-            WriteRawValue("\"" + value + "\"");
+            // The value is written between quotes with quotes, backslashes and control characters
+            // escaped.
+            WriteRawValue("\"" + EscapeString(value) + "\"");
+        }
+
+        private static string EscapeString(string value) {
+            if (value == null) {
+                return string.Empty;
+            }
+            StringBuilder sb = new StringBuilder(value.Length + 2);
+            foreach (char c in value) {
+                switch (c) {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    case '\b': sb.Append("\\b"); break;
+                    case '\f': sb.Append("\\f"); break;
+                    default:
+                        if (c < 0x20) {
+                            sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+                        } else {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         public void WriteValue(DateTime value) {
