@@ -77,10 +77,11 @@ namespace PLCnextBase.Commons.Util
             bool ret = false;
             try
             {
-                // IPAddress.Parse also accepts IPv6 text, so this returns true for any address
-                // form it can parse.
+                // IPAddress.Parse also accepts IPv6 text and short numeric forms, so the address
+                // family and the four dotted parts are checked as well.
                 IPAddress uselessAddr = IPAddress.Parse(address.ToString());
-                ret = true;
+                ret = uselessAddr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork &&
+                      address.Split('.').Length == 4;
             }
             catch (Exception e)
             {
