@@ -18,6 +18,13 @@ namespace PLCnextBase.Services.CommandLine
         public Int32 WriteTimeout;
 
         /// <summary>
+        /// Timeout Registers with the default of 60000 ms each
+        /// </summary>
+        public ShellInterfaceClientOptions() : this(60000, 60000)
+        {
+        }
+
+        /// <summary>
         /// Timeout Registers
         /// </summary>
         /// <param name="readTimeout">Read timeout for message</param>
