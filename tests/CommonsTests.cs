@@ -72,6 +72,9 @@ namespace Tests
             Assert.True(NetworkUtils.IsValidIPv4SubnetMask("255.255.255.0"));
             Assert.True(NetworkUtils.IsValidIPv4SubnetMask("255.255.255.255"));
             Assert.False(NetworkUtils.IsValidIPv4SubnetMask("255.0.255.0"));
+            Assert.True(NetworkUtils.IsValidIPv4Address("192.168.1.10"));
+            Assert.False(NetworkUtils.IsValidIPv4Address("10"));
+            Assert.False(NetworkUtils.IsValidIPv4Address("::1"));
         }
 
         [Fact]

@@ -166,6 +166,13 @@ namespace Tests
             block.__Process();
             Assert.Equal(PBCL_enPathType.Directory, block.udtPathInformation.enPathType);
 
+            PBCL_FileList_1 single = Plc.Init(new PBCL_FileList_1());
+            single.strPath = new PBCL_STR_500(nested);
+            single.udiElement = 1;
+            Plc.Execute(single).__Process();
+            Assert.Equal(1, single.uiFileCount);
+            Assert.Equal(nested, single.udtPathInformation.strPath.ToString());
+
             PBCL_FileList_1 missing = Plc.Init(new PBCL_FileList_1());
             missing.strPath = new PBCL_STR_500(Path.Combine(folder, "missing"));
             AssertError(0xC110, 1, Plc.Execute(missing));

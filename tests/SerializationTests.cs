@@ -36,6 +36,21 @@ namespace Tests
             reader.ReadAll();
             Assert.Equal(rows.SelectMany(row => row), cells);
             Assert.Equal(3, datasets);
+
+            // A line break in the first record, and a header line read with no handler attached
+            text = new StringWriter();
+            writer = new CsvWriter(text);
+            writer.WriteHeaderLine("head");
+            writer.Write("two\nlines");
+            writer.WriteDatasetEnd();
+            writer.Write("1");
+            writer.WriteDatasetEnd();
+            writer.Flush();
+            cells.Clear();
+            reader = new CsvReader(new StringReader(text.ToString()));
+            reader.CellData += (sender, value) => cells.Add(value);
+            reader.ReadAll(1);
+            Assert.Equal(new[] { "two\nlines", "1" }, cells);
         }
 
         private static List<string> ReadJson(string json)

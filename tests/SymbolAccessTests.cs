@@ -68,6 +68,7 @@ namespace Tests
             public ArrByte mapDst;
             public int psCount;
             public IecString80 psText;
+            public int psTime;
             public int pbValue;
             public IecString80 pbText;
         }
@@ -207,16 +208,24 @@ namespace Tests
         public void ParamSetWritesTheValuesOfAParameterFileIntoVariables()
         {
             string file = Path.Combine(folder, "parameters.xml");
-            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ParameterInformation><Based><ParameterList>\n" +
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ParameterInformation><Based><Info/><ParameterList>\n" +
                 "<Parameter VariableName=\"Sym.psCount\" Value=\"DINT#42\" DataType=\"DINT\"/>\n" +
                 "<Parameter VariableName=\"Sym.psText\" Value=\"Hello\" DataType=\"STRING\"/>\n" +
+                "<Parameter VariableName=\"Sym.psTime\" Value=\"0:01:30.500\" DataType=\"TIME\"/>\n" +
                 "</ParameterList></Based></ParameterInformation>");
             sym->psText.ctor();
 
             PBCL_ParamSet_1 block = ParamSet(file);
 
             Assert.True(block.xDone);
-            Assert.Equal((42, "Hello"), (sym->psCount, sym->psText.ToString()));
+            Assert.Equal((42, "Hello", 90500), (sym->psCount, sym->psText.ToString(), sym->psTime));
+
+            // A value that does not parse leaves the variable as it is
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<ParameterInformation><Based><ParameterList>\n" +
+                "<Parameter VariableName=\"Sym.psCount\" Value=\"forty\" DataType=\"DINT\"/>\n" +
+                "</ParameterList></Based></ParameterInformation>");
+            block = ParamSet(file);
+            Assert.Equal((true, 42), (block.xDone, sym->psCount));
         }
 
         [Fact]
