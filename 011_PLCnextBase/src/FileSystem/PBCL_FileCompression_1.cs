@@ -46,12 +46,12 @@ namespace PLCnextBase.FileSystem {
         // Options are passed to gzip unquoted, so only letters, digits, '-', ' ', '.' and '=' are
         // allowed.
         if (!IsValidOption(this.strOptionLo)) {
-          this.SetState((ushort) 49424U, (ushort) 2U);
+          this.SetState(PBCL_enDiagPou.InvalidParameter, 2);
           return;
         }
         // Only a path that is a directory and not a file is archived with tar first.
         if (RscServiceProvider.DirectoryService.Exists(this.strPathLo) && !RscServiceProvider.FileService.Exists(this.strPathLo)) {
-          this.command = string.Format("tar -cf {0}.tar {0}", (object)QuoteArgument(this.strPathLo));
+          this.command = string.Format("tar -cf {0}.tar {0}", QuoteArgument(this.strPathLo));
           Stream output = (Stream) new MemoryStream();
           Stream error = (Stream) new MemoryStream();
           Stream input = (Stream) new MemoryStream();
@@ -70,11 +70,11 @@ namespace PLCnextBase.FileSystem {
         if (str.StartsWith("OK"))
           this.Done();
         else if (str.IndexOf("invalid option") > 0)
-          this.SetState((ushort) 49424U, (ushort) 2U);
+          this.SetState(PBCL_enDiagPou.InvalidParameter, 2);
         else if (str.IndexOf("No such file or directory") > 0)
-          this.SetState((ushort) 49424U, (ushort) 1U);
+          this.SetState(PBCL_enDiagPou.InvalidParameter, 1);
         else
-          this.SetState((ushort) 49681U, (ushort) 0U);
+          this.SetState(49681, 0);
       }
     }
 

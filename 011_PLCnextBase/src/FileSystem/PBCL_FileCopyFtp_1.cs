@@ -151,7 +151,7 @@ namespace PLCnextBase.FileSystem
                 }
 
                 //transfer failed due to an unknown error
-                SetState(FtpTransferErrorCode, (ushort)1);
+                SetState(FtpTransferErrorCode, 1);
                 return;
             }
 
@@ -162,7 +162,7 @@ namespace PLCnextBase.FileSystem
             }
 
             //transfer failed due to an unknown error
-            SetState(FtpCommunicationErrorCode, (ushort)1);
+            SetState(FtpCommunicationErrorCode, 1);
             return;
         }
 

@@ -172,22 +172,22 @@ namespace PLCnextBase.FileSystem
 			}
 			if (command_out.Contains("Permission denied"))
 			{
-				SetState((ushort)49994, 0);
+				SetState(49994, 0);
 				return;
 			}
 			if (command_out.Contains("No such file or directory"))
 			{
-				SetState((ushort)49994, 1);
+				SetState(49994, 1);
 				return;
 			}
 			if (command_out.Contains("Not a directory"))
 			{
-				SetState((ushort)49994, 2);
+				SetState(49994, 2);
 				return;
 			}
 			
 			// This state is the fallback for any output not matched above.
-			SetState((ushort)51456, 0);
+			SetState(51456, 0);
 			return;
 		}
 

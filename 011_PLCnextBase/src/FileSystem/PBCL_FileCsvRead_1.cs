@@ -127,7 +127,7 @@ namespace PLCnextBase.FileSystem
 			if (this.showConnectedDatatypeWarning && !Eclr.Pcos.TypeInfo.GetIecArrayProperty(this.anyTable.pRuntimeTypeHandle, out size, out TypeSize, out Arrays))
 			{
 				string name = new string((sbyte*)Eclr.TypeInfo.GetName(this.anyTable.pRuntimeTypeHandle));
-				string text = string.Format("PBCL_FileCsvRead_1: Connected datatype {0} is not an array", (object)name);
+				string text = string.Format("PBCL_FileCsvRead_1: Connected datatype {0} is not an array", name);
 				Eclr.Log.Warning(text, new object[0]);
 				Eclr.ErrorLog.SetWarning(text);
 				this.showConnectedDatatypeWarning = false;
@@ -144,13 +144,13 @@ namespace PLCnextBase.FileSystem
 			if (this.anyTable.nLength == 0)
 			{
 				this.ErrorInformation.errors = Errors.anyTableNc;
-				SetState((ushort)49424u, (ushort)1);
+				SetState(PBCL_enDiagPou.InvalidParameter, 1);
 				return;
 			}
 			if (!CheckTypes(this.Types, this.delimiter))
 			{
 				this.ErrorInformation.errors = Errors.TypeNotSupported;
-				SetState((ushort)49424u, (ushort)5);
+				SetState(PBCL_enDiagPou.InvalidParameter, 5);
 				return;
 			}
 
@@ -163,7 +163,7 @@ namespace PLCnextBase.FileSystem
 				{
 					// The additional code is the 1-based column number.
 					this.ErrorInformation.errors = Errors.TypeNotSupported;
-					SetState((ushort)51458u, (ushort)(index + 1));
+					SetState(51458, (ushort)(index + 1));
 					return;
 				}
 				structSize = PBCL_FileCsvWrite_1.NewPos(DataType[index].Length, structSize, ref DataType[index].Paddings) + typeLength - DataType[index].Length;
@@ -435,7 +435,7 @@ namespace PLCnextBase.FileSystem
 			// table, so an element must fit entirely before pValue + nLength.
 			if (myBytePoint + TypeSize - 1 >= (byte*)anyTable.pValue + anyTable.nLength)
 			{
-				SetState((ushort)49424u, (ushort)2);
+				SetState(PBCL_enDiagPou.InvalidParameter, 2);
 				return false;
 			}
 			return true;
@@ -443,7 +443,7 @@ namespace PLCnextBase.FileSystem
 
 		private void TryParsError(int RowPos, ref UdtErrors ErrorInformation)
 		{
-			SetState((ushort)51457u, (ushort)RowPos);
+			SetState(51457, (ushort)RowPos);
 		}
 
 		/// <summary>

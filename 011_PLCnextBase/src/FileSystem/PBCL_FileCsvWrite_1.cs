@@ -118,8 +118,8 @@ namespace PLCnextBase.FileSystem {
     }
     private void PBCL_FileCsvWrite_1_SetDone(object sender, EventArgs e) {
       this.xDone = true;
-      this.wDiagCode = (ushort) 32768U;
-      this.wAddDiagCode = (ushort) 0U;
+      this.wDiagCode = (ushort)PBCL_enDiagStatus.Active;
+      this.wAddDiagCode = 0;
     }
     protected override unsafe void AsyncExecute(object stateInfo) {
       // Largest field alignment; the row size is rounded up to it, as a struct in an array would
@@ -134,7 +134,7 @@ namespace PLCnextBase.FileSystem {
       int Arrays = 0;
       if (this.showConnectedDatatypeWarning && !Eclr.Pcos.TypeInfo.GetIecArrayProperty(this.anyTable.pRuntimeTypeHandle, out size, out TypeSize, out Arrays)) {
         string name = new string((sbyte*) Eclr.TypeInfo.GetName(this.anyTable.pRuntimeTypeHandle));
-        string text = string.Format("PBCL_FileCsvRead_1: Connected datatype {0} is not an array", (object) name);
+        string text = string.Format("PBCL_FileCsvRead_1: Connected datatype {0} is not an array", name);
         Log.Warning(text, new object[0]);
         ErrorLog.SetWarning(text);
         this.showConnectedDatatypeWarning = false;
@@ -262,7 +262,7 @@ namespace PLCnextBase.FileSystem {
               default:
                 // An unknown type name stops the block; the additional code is the 1-based column
                 // number, e.g. 3 for the third entry.
-                this.SetState((ushort) 51458, (ushort) (index + 1));
+                this.SetState(51458, (ushort) (index + 1));
                 if (this.myWriter != null) {
                   this.myWriter.Close();
                   this.myWriter.Dispose();
@@ -302,7 +302,7 @@ namespace PLCnextBase.FileSystem {
             }
           } catch (System.Exception ex) {
             // Any failure to open, read or create the file ends the block without writing rows.
-            this.SetState((ushort) 49924U, (ushort) 2U);
+            this.SetState(49924, 2);
             Log.Error(ex.Message, new object[0]);
             return;
           }
@@ -327,7 +327,7 @@ namespace PLCnextBase.FileSystem {
                     break;
                   }
                   pointer += DataType[columnIndex].Paddings;
-                  bool boolValue = *pointer > (byte) 0;
+                  bool boolValue = *pointer > 0;
                   if (boolValue)
                     this.Line += "1";
                   else
@@ -531,13 +531,13 @@ namespace PLCnextBase.FileSystem {
           this.myWriter.Dispose();
         }
         else {
-          SetState(49424, 5);
+          SetState(PBCL_enDiagPou.InvalidParameter, 5);
           return;
         }
       }
       else {
         // A zero-length table writes nothing, and the file is not opened.
-        this.SetState((ushort) 49424U, (ushort) 1U);
+        this.SetState(PBCL_enDiagPou.InvalidParameter, 1);
       }
     }
     private unsafe bool CheckBufferSize(byte* myBytePoint, int TypeSize) {
@@ -545,14 +545,14 @@ namespace PLCnextBase.FileSystem {
       // nLength - 1.
       uint lastByte = (uint)(myBytePoint + TypeSize - 1);
       if (lastByte >= (uint)this.anyTable.pValue + this.anyTable.nLength) {
-        this.SetState((ushort) 49424U, (ushort) 2U);
+        this.SetState(PBCL_enDiagPou.InvalidParameter, 2);
         return false;
       }
       else
         return true;
     }
     private void TryParsError(int RowPos) {
-      this.SetState((ushort) 51457U, (ushort) RowPos);
+      this.SetState(51457, (ushort) RowPos);
     }
 
     public static bool CheckTypeCode(TypeCode eclrTypeCode) {

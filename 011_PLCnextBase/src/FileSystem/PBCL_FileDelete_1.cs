@@ -38,7 +38,7 @@ namespace PLCnextBase.FileSystem
 			
 			if (path == "")
 			{
-				SetState((ushort)49424, 1);
+				SetState(PBCL_enDiagPou.InvalidParameter, 1);
 				return;
 			}
 			
@@ -112,7 +112,7 @@ namespace PLCnextBase.FileSystem
 						break;
 		
 					default	:
-						SetState((ushort)49424, (ushort)2);
+						SetState(PBCL_enDiagPou.InvalidParameter, 2);
 						return;
 					}
 			}
@@ -147,22 +147,22 @@ namespace PLCnextBase.FileSystem
 			
 			if (cmd_out.Contains("Operation not permitted"))
 			{
-				SetState((ushort)49968, (ushort)1);
+				SetState(49968, 1);
 				return;
 			}
 			if (cmd_out.Contains("Permission denied"))
 			{
-				SetState((ushort)49968, (ushort)1);
+				SetState(49968, 1);
 				return;
 			}
 			if (cmd_out.Contains("No such file or directory"))
 			{
-				SetState((ushort)49424, (ushort)1);
+				SetState(PBCL_enDiagPou.InvalidParameter, 1);
 				return;
 			}
 			
 			// The 4096 bit is combined into the additional code for unmatched output.
-			SetState((ushort)49968, (ushort)(0 | 4096));
+			SetState(49968, (ushort)(0 | 4096));
 			return;
 		}
 

@@ -72,7 +72,7 @@ namespace PLCnextBase.FileSystem
 			{
 				enPathType = PBCL_enPathType.Unknown;
 				xExists = false;
-				SetState((ushort)50016, (ushort)(0 | 4096));
+				SetState(50016, (ushort)(0 | 4096));
 				return;
 			}
 		}

@@ -127,7 +127,7 @@ namespace PLCnextBase.FileSystem
 			// services accepts "".
 			if (!fileService.Exists(basePath) && !directoryService.Exists(basePath))
 			{
-				SetState((ushort)49424, 1);
+				SetState(PBCL_enDiagPou.InvalidParameter, 1);
 				return;
 			}
 			try
@@ -162,7 +162,7 @@ namespace PLCnextBase.FileSystem
 				}
 				if (firstLine.Contains("No such file or directory"))
 				{
-					SetState((ushort)49424, 1);
+					SetState(PBCL_enDiagPou.InvalidParameter, 1);
 					return;
 				}
 				if (!directoryService.Exists(basePath) && !string.IsNullOrEmpty(firstLine.Trim()))

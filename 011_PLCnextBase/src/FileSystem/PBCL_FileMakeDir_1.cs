@@ -34,7 +34,7 @@ namespace PLCnextBase.FileSystem {
       string path = this.strPath.ToString();
       // An empty path is rejected before the directory service is called.
       if (string.IsNullOrEmpty(path)) {
-        throw new PouException("PBCL_FileMakeDir_1: Empty path", (ushort)49424, 1);
+        throw new PouException("PBCL_FileMakeDir_1: Empty path", 49424, 1);
       }
       // Directory creation goes through the Arp RSC directory service, not System.IO.
       FileSystemError fileSystemError = ((IDirectoryService)PLCnextBase.Internals.PLCnext.RscServiceProvider.GetService(typeof(IDirectoryService), "Arp")).Create(path);
@@ -44,13 +44,13 @@ namespace PLCnextBase.FileSystem {
           break;
         }
         case FileSystemError.Unknown: {
-          throw new PouException("PBCL_FileMakeDir_1: Unknown error", (ushort)49968, 1);
+          throw new PouException("PBCL_FileMakeDir_1: Unknown error", 49968, 1);
         }
         case FileSystemError.InvalidArgument: {
-          throw new PouException(string.Format("PBCL_FileMakeDir_1: Invalid path `{0}`", (object)path), (ushort)49424, 1);
+          throw new PouException(string.Format("PBCL_FileMakeDir_1: Invalid path `{0}`", path), 49424, 1);
         }
         case FileSystemError.PathNotFound: {
-          throw new PouException(string.Format("PBCL_FileMakeDir_1: Path does not exist `{0}`", (object)path), (ushort)49424, 2);
+          throw new PouException(string.Format("PBCL_FileMakeDir_1: Path does not exist `{0}`", path), 49424, 2);
         }
         // An existing directory counts as success, so repeated calls are harmless.
         case FileSystemError.AlreadyExists: {
@@ -58,10 +58,10 @@ namespace PLCnextBase.FileSystem {
           break;
         }
         case FileSystemError.AccessDenied: {
-          throw new PouException(string.Format("PBCL_FileMakeDir_1: Access denied to create `{0}`", (object)path), (ushort)49968, 2);
+          throw new PouException(string.Format("PBCL_FileMakeDir_1: Access denied to create `{0}`", path), 49968, 2);
         }
         case FileSystemError.OutOfMemory: {
-          throw new PouException(string.Format("PBCL_FileMakeDir_1: Out of memory to create `{0}`", (object)path), (ushort)49968, 3);
+          throw new PouException(string.Format("PBCL_FileMakeDir_1: Out of memory to create `{0}`", path), 49968, 3);
         }
       }
     }

@@ -74,7 +74,7 @@ namespace PLCnextBase.FileSystem {
           return;
       }
       else {
-          this.SetState((ushort)49408, 2);
+          this.SetState(49408, 2);
       }
     }
   }

@@ -88,13 +88,13 @@ namespace PLCnextBase.FileSystem
 				case Arp.System.Commons.Services.Io.FileSystemError.ReplaceOrInsertNotAllowed:
 					throw new PouException(string.Format("Destination path `{0}` already exists", dstPath), 49408, 3);
 				case Arp.System.Commons.Services.Io.FileSystemError.NoAccess:
-					SetState((ushort)50176, 5);
+					SetState(50176, 5);
 					return;
 				case Arp.System.Commons.Services.Io.FileSystemError.Exists:
-					SetState((ushort)50176, 6);
+					SetState(50176, 6);
 					return;
 				default:
-					SetState((ushort)50176, 0);
+					SetState(50176, 0);
 					return;
 			}
 		}

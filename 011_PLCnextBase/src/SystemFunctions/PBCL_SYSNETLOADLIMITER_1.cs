@@ -119,7 +119,7 @@ namespace PLCnextBase.SystemFunctions
             // above 255 would not fit the byte cast below.
             if (uiAdapterNumber == 0 || uiAdapterNumber > 255)
             {
-                SetState(0xC110, 1);
+                SetState(PBCL_enDiagPou.InvalidParameter, 1);
                 return;
             }
 
@@ -282,7 +282,7 @@ namespace PLCnextBase.SystemFunctions
                 // A byte parameter can never be above 255, so this branch cannot run.
                 if (networkInterface > 255)
                 {
-                    SetState(0xC110, 0);
+                    SetState(PBCL_enDiagPou.InvalidParameter, 0);
                     return;
                 }
 

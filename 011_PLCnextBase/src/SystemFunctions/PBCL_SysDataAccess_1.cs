@@ -74,18 +74,18 @@ namespace PLCnextBase.SystemFunctions
                 // sizes must match, so a value of another type with the same size is accepted.
                 if (function.xTypeCheck && Eclr.TypeInfo.GetTypeCode(function.anyValue.pRuntimeTypeHandle) != (int)function.pathDataPort.TypeCode)
 				{
-					function.SetState(PBCL_enDiagPou.DataAccessDataTypeError, (ushort)0);
+					function.SetState(PBCL_enDiagPou.DataAccessDataTypeError, 0);
 					return;
 				}
                 if (!function.xTypeCheck && function.anyValue.nLength != function.pathDataPort.Size)
                 {
-                    function.SetState(PBCL_enDiagPou.DataAccesDataLengthError, (ushort)0);
+                    function.SetState(PBCL_enDiagPou.DataAccesDataLengthError, 0);
                     return;
                 }
 			}
 			else
 			{
-                function.SetState(PBCL_enDiagPou.DataAccessSymbolUnknown, (ushort) 0);
+                function.SetState(PBCL_enDiagPou.DataAccessSymbolUnknown, 0);
             }
 			
 		}

@@ -41,7 +41,7 @@ namespace PLCnextBase.SystemFunctions
 
 			if (ident == "")
 			{
-				SetState((ushort)49424, 0);
+				SetState(PBCL_enDiagPou.InvalidParameter, 0);
 				return;
 			}
 			
@@ -49,7 +49,7 @@ namespace PLCnextBase.SystemFunctions
 			
 			if (device == null)
 			{
-				SetState((ushort)49424, 0);
+				SetState(PBCL_enDiagPou.InvalidParameter, 0);
 				return;
 			}
 			
@@ -57,7 +57,7 @@ namespace PLCnextBase.SystemFunctions
 			// success the method returns without calling Done.
 			if (!AnyUtils.TrySetAny(device, anyResult))
 			{
-				SetState((ushort)49424, 1);
+				SetState(PBCL_enDiagPou.InvalidParameter, 1);
 				return;
 			}
 			return;
