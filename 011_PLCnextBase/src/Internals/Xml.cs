@@ -53,22 +53,22 @@ namespace PLCnextBase.Internals
                 return Status.Error;
             }
 
-            string Dum_str = "";
+            string fileText = "";
             while (!sr.EndOfStream)
-                Dum_str = Dum_str + sr.ReadLine();
+                fileText = fileText + sr.ReadLine();
             sr.Close();
             sr.Dispose();
-            string[] test = new string[0];
-            if (Dum_str.Contains("<?"))
+            string[] declarations = new string[0];
+            if (fileText.Contains("<?"))
             {
-                while (Dum_str.Contains("<?"))
+                while (fileText.Contains("<?"))
                 {
-                    int startPos = Dum_str.IndexOf("<?");
-                    int stopPos = Dum_str.IndexOf("?>") + 2;
-                    test = AddStringToArray(test, Dum_str.Substring(startPos, stopPos - startPos));
-                    Dum_str = Dum_str.Remove(startPos, stopPos - startPos);
+                    int startPos = fileText.IndexOf("<?");
+                    int stopPos = fileText.IndexOf("?>") + 2;
+                    declarations = AddStringToArray(declarations, fileText.Substring(startPos, stopPos - startPos));
+                    fileText = fileText.Remove(startPos, stopPos - startPos);
                 }
-                header = test;
+                header = declarations;
 
             }
             else
@@ -82,7 +82,7 @@ namespace PLCnextBase.Internals
             string nodePathName = "";
             int layer = 0;
             int charPos = 0;
-            while (charPos < Dum_str.Length)
+            while (charPos < fileText.Length)
             {
                 // Sleeps 1 ms per character, so large files take a long time to parse.
                 Thread.Sleep(1);
@@ -90,9 +90,9 @@ namespace PLCnextBase.Internals
                 {
                     // A comment is skipped up to its closing "-->"; charPos then points at its
                     // final '>'.
-                    if (Dum_str.Substring(charPos, 4).Contains("<!--"))
+                    if (fileText.Substring(charPos, 4).Contains("<!--"))
                     {
-                        while (Dum_str.Substring(charPos, 3) != "-->")
+                        while (fileText.Substring(charPos, 3) != "-->")
                         {
                             charPos++;
                         }
@@ -101,21 +101,21 @@ namespace PLCnextBase.Internals
                     }
                     // A closing tag "</name>" or the tail of a self-closing "/>" ends the current
                     // element and drops its last segment from nodePathName.
-                    if (Dum_str.Substring(charPos, 2).Contains("</") || Dum_str.Substring(charPos, 2).Contains("/>"))
+                    if (fileText.Substring(charPos, 2).Contains("</") || fileText.Substring(charPos, 2).Contains("/>"))
                     {
                         Node node = new Node();
                         if (node.propertys == null)
                         {
                             node.propertys = new List<PBCL_udtXmlProperty>();
                         }
-                        if (Dum_str.Substring(charPos, 2).Contains("</"))
+                        if (fileText.Substring(charPos, 2).Contains("</"))
                         {
                             charPos++;
                             charPos++;
 
-                            while (Dum_str.Substring(charPos, 1) != ">")
+                            while (fileText.Substring(charPos, 1) != ">")
                             {
-                                node.name = node.name + Dum_str.Substring(charPos, 1);
+                                node.name = node.name + fileText.Substring(charPos, 1);
                                 charPos++;
                             }
                             charPos++;
@@ -134,7 +134,7 @@ namespace PLCnextBase.Internals
                         NodeList.Add(node);
 
                     }
-                    else if (Dum_str.Substring(charPos, 1) == "<")
+                    else if (fileText.Substring(charPos, 1) == "<")
                     {
                         Node node = new Node();
                         if (node.propertys == null)
@@ -143,13 +143,12 @@ namespace PLCnextBase.Internals
                         }
                         if (node.name == null)
                         {
-                            node.name = new string(' ', 1);
                             node.name = "";
                         }
                         charPos++;
-                        while (!Dum_str.Substring(charPos, 1).Contains(">") && !Dum_str.Substring(charPos, 1).Contains(" ") && !Dum_str.Substring(charPos, 2).Contains("/>"))
+                        while (!fileText.Substring(charPos, 1).Contains(">") && !fileText.Substring(charPos, 1).Contains(" ") && !fileText.Substring(charPos, 2).Contains("/>"))
                         {
-                            node.name = node.name + Dum_str.Substring(charPos, 1);
+                            node.name = node.name + fileText.Substring(charPos, 1);
                             charPos++;
                         }
                         // The node's pathName is the dotted path of its ancestors plus its own
@@ -159,13 +158,13 @@ namespace PLCnextBase.Internals
                         nodePathName = nodePathName + node.name + ".";
                         node.layer = layer;
                         layer++;
-                        if (Dum_str.Substring(charPos, 2).Contains("/>"))
+                        if (fileText.Substring(charPos, 2).Contains("/>"))
                         {
                             nodePathName = RemoveLastNodeFromPath(nodePathName);
                             charPos++;
                         }
 
-                        if (Dum_str.Substring(charPos, 1) == " ")
+                        if (fileText.Substring(charPos, 1) == " ")
                         {
                             // Attributes are read as name="value" pairs; the two increments step
                             // over '=' and the opening quote. Single quotes or spaces around '='
@@ -174,31 +173,29 @@ namespace PLCnextBase.Internals
                             {
                                 PBCL_udtXmlProperty subElement = new PBCL_udtXmlProperty();
 
-                                while (Dum_str.Substring(charPos, 1) == " ")
+                                while (fileText.Substring(charPos, 1) == " ")
                                     charPos++;
 
-                                while (Dum_str.Substring(charPos, 1) != "=")
+                                while (fileText.Substring(charPos, 1) != "=")
                                 {
                                     if (subElement.name == null)
                                     {
-                                        subElement.name = new string(' ', 1);
                                         subElement.name = "";
                                     }
 
-                                    subElement.name = subElement.name + Dum_str.Substring(charPos, 1);
+                                    subElement.name = subElement.name + fileText.Substring(charPos, 1);
                                     charPos++;
                                 }
                                 charPos++;
                                 charPos++;
 
-                                while (Dum_str.Substring(charPos, 1) != "\"")
+                                while (fileText.Substring(charPos, 1) != "\"")
                                 {
                                     if (subElement.value == null)
                                     {
-                                        subElement.value = new string(' ', 1);
                                         subElement.value = "";
                                     }
-                                    subElement.value = subElement.value + Dum_str.Substring(charPos, 1);
+                                    subElement.value = subElement.value + fileText.Substring(charPos, 1);
                                     charPos++;
                                 }
 
@@ -211,16 +208,16 @@ namespace PLCnextBase.Internals
                                 }
                                 node.propertys.Add(subElement);
 
-                                while (Dum_str.Substring(charPos, 1) == " ")
+                                while (fileText.Substring(charPos, 1) == " ")
                                     charPos++;
 
 
 
-                                if (Dum_str.Substring(charPos, 1).Contains(">"))
+                                if (fileText.Substring(charPos, 1).Contains(">"))
                                 {
                                     break;
                                 }
-                                else if (Dum_str.Substring(charPos, 2).Contains("/>"))
+                                else if (fileText.Substring(charPos, 2).Contains("/>"))
                                 {
                                     nodePathName = RemoveLastNodeFromPath(nodePathName);
                                     charPos++;
@@ -231,14 +228,14 @@ namespace PLCnextBase.Internals
                         }
 
 
-                        if (Dum_str.Substring(charPos, 1).Contains(">"))
+                        if (fileText.Substring(charPos, 1).Contains(">"))
                         {
                             charPos++;
 
                             // Text up to the next '<' becomes the node's value.
-                            while (!Dum_str.Substring(charPos, 1).Contains("<"))
+                            while (!fileText.Substring(charPos, 1).Contains("<"))
                             {
-                                node.value = node.value + Dum_str.Substring(charPos, 1);
+                                node.value = node.value + fileText.Substring(charPos, 1);
                                 charPos++;
                             }
 

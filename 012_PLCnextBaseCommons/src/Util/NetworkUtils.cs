@@ -79,8 +79,8 @@ namespace PLCnextBase.Commons.Util
             {
                 // IPAddress.Parse also accepts IPv6 text and short numeric forms, so the address
                 // family and the four dotted parts are checked as well.
-                IPAddress uselessAddr = IPAddress.Parse(address.ToString());
-                ret = uselessAddr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork &&
+                IPAddress parsedAddress = IPAddress.Parse(address);
+                ret = parsedAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork &&
                       address.Split('.').Length == 4;
             }
             catch (Exception e)
