@@ -81,11 +81,7 @@ namespace System.Threading
    }
 
    // Waits, then rethrows an exception stored by the operation.
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
   }
 
   /// <summary>
@@ -186,11 +182,7 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
   }
 
   /// <summary>
@@ -295,11 +287,7 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
   }
 
   /// <summary>

@@ -79,11 +79,7 @@ namespace System.Threading
    }
 
    // Waits for completion and rethrows a stored exception, but does not close the handle.
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
   }
 
   /// <summary>

@@ -79,11 +79,7 @@ namespace System.Threading
    }
 
    // Blocks until completion; if the function threw, the exception is rethrown here.
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
    return this.asyncResult.Data;
   }
 
@@ -188,11 +184,7 @@ namespace System.Threading
    }
 
    // Rethrows the exception when the function threw.
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
    return this.asyncResult.Data;
   }
 
@@ -295,11 +287,7 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   asyncResult.AsyncWaitHandle.WaitOne();
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
    return this.asyncResult.Data;
   }
 
@@ -407,12 +395,8 @@ namespace System.Threading
     throw new ArgumentException();
    }
 
-   asyncResult.AsyncWaitHandle.WaitOne();
    // The wait handle is left open here; only AsyncResult.EndInvoke or Dispose closes it.
-   if (this.asyncResult.Exception != null)
-   {
-    throw this.asyncResult.Exception;
-   }
+   this.asyncResult.WaitAndRethrow();
    return this.asyncResult.Data;
   }
 

@@ -197,6 +197,19 @@ namespace System.Threading
   }
 
   /// <summary>
+  /// Waits for completion and rethrows the operation's exception; unlike EndInvoke, the handle
+  /// stays open.
+  /// </summary>
+  internal void WaitAndRethrow()
+  {
+   this.asyncWaitHandle.WaitOne();
+   if (this.exception != null)
+   {
+    throw this.exception;
+   }
+  }
+
+  /// <summary>
   /// Ends the invoke.
   /// </summary>
   internal void EndInvoke()
