@@ -765,9 +765,9 @@ namespace System {
 		/// <param name="count">The count.</param>
 		/// <returns>The index value, -1 if not found.</returns>
 		public static unsafe int IndexOf(Array ary, object obj, int startIndex, int count) {
-			// Check arguments.
+			// Check arguments. A reference array is searched for null like any other value.
 			//
-			if (ary == null || obj ==  null) {
+			if (ary == null || (obj == null && !ary.IsObjectArray())) {
 				AppDomain.ThrowArgumentNullException();
 			}
 			if (startIndex < 0 || count < 0) {
@@ -787,8 +787,11 @@ namespace System {
 			// Element types at this point should be valuetypes.
 			int size = TypeInternal.GetSize(elementType);
 			byte *buf1 = ary.Begin();
-			// Value types are compared byte for byte against the boxed value, so obj must be a box
-			// of exactly the element type; Equals overrides are not used.
+			// Value types are compared byte for byte against the boxed value; Equals overrides are
+			// not used. A box of another type equals no element.
+			if (obj.m_rttHandle != elementType) {
+				return -1;
+			}
 			void *boxed = obj.Unbox();
 			for (int c = startIndex; c < endIndex; c++) {
 				byte *buf2 = buf1 + size * c;
@@ -857,14 +860,14 @@ namespace System {
 		/// <param name="count">The count.</param>
 		/// <returns>The index.</returns>
 		public static unsafe int LastIndexOf(Array ary, object obj, int startIndex, int count) {
-			// Check arguments.
+			// Check arguments. A reference array is searched for null like any other value.
 			//
-			if (ary == null || obj ==  null) {
+			if (ary == null || (obj == null && !ary.IsObjectArray())) {
 				throw new ArgumentNullException();
 			}
-			// startIndex is not checked against the array length; the object branch relies on
-			// array bounds checking and the value branch reads memory directly.
-			if (startIndex < 0 || count < 0) {
+			// startIndex must lie inside a non-empty array, since the value branch reads memory
+			// directly.
+			if (startIndex < 0 || count < 0 || (ary.Length != 0 && startIndex >= ary.Length)) {
 				throw new ArgumentOutOfRangeException();
 			}
 			// The searched range is startIndex - count + 1 through startIndex, so count cannot
@@ -897,6 +900,10 @@ namespace System {
 			else {
 				void *elementType = TypeInternal.GetElementTypeInfo(ary.m_rttHandle);
 				int size = TypeInternal.GetSize(elementType);
+				// A box of another type equals no element.
+				if (obj.m_rttHandle != elementType) {
+					return -1;
+				}
 				for (int i = startIndex; i > endIndex; i--)
 				{
 					byte *buf2 = ary.Begin() + size * i;
@@ -958,9 +965,8 @@ namespace System {
 				throw new ArgumentException();
 			}
 
-			// The test uses the whole array's length, not length, so ranges of 0 or 1 elements in
-			// a larger array still enter the sort.
-			if (items.Length > 1) {
+			// Ranges of 0 or 1 elements are already sorted.
+			if (length > 1) {
 				// Using integers as our offset parameters.
 				int low = index;
 				// Inclusive upper index; a length of 0 makes high less than low.
