@@ -131,10 +131,11 @@ namespace System.Threading
                 {
                     if (m_threadIds[i] == 0)
                     {
-                        m_threadIds[i] = threadId;
                         // The factory runs inside the lock, so a factory that touches this
-                        // instance from another thread would block.
+                        // instance from another thread would block. The slot is claimed only
+                        // once it returns, so a factory that throws runs again on the next read.
                         T value2 = m_valueFactory.Invoke();
+                        m_threadIds[i] = threadId;
                         m_values[i] = value2;
                         value = value2;
                         gotValue = true;
