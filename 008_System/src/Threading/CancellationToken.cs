@@ -136,6 +136,18 @@ public struct CancellationToken
 	private CancellationTokenBase m_base;
 
 	/// <summary>
+	/// A default token, such as an optional parameter left at default, ran no constructor: it
+	/// gets a base of its own that is never cancelled.
+	/// </summary>
+	private CancellationTokenBase Base {
+		get {
+			if (m_base == null)
+				this = new CancellationToken (false);
+			return m_base;
+		}
+	}
+
+	/// <summary>
 	/// This constructor sets no source, so CanBeCanceled is false.
 	/// </summary>
 	public CancellationToken(bool canceled) {
@@ -158,13 +170,13 @@ public struct CancellationToken
 
 	public bool CanBeCanceled {
 		get {
-			return m_base.m_source != null;
+			return Base.m_source != null;
 		}
 	}
     
 	public bool IsCancellationRequested {
 		get {
-			return m_base.IsCancellationRequested();
+			return Base.IsCancellationRequested();
 		}
 	}
 
@@ -177,7 +189,7 @@ public struct CancellationToken
 	public WaitHandle WaitHandle {
 		get {
 			CheckDisposed ();
-			return m_base.m_kernelEvent;
+			return Base.m_kernelEvent;
 		}
 	}
  
@@ -187,7 +199,7 @@ public struct CancellationToken
 			AppDomain.ThrowArgumentNullException ();
 		}
 
-		m_base.Register (callback);
+		Base.Register (callback);
 
 		// index stays 0. The non-null callback makes disposal take the Action-chain path.
 		return new CancellationTokenRegistration(this, callback);
@@ -199,7 +211,7 @@ public struct CancellationToken
 			AppDomain.ThrowArgumentNullException ();
 		}
 
-		int index = m_base.Register (callback, state);
+		int index = Base.Register (callback, state);
 
 		return new CancellationTokenRegistration(this, null, index);
 	}
@@ -239,24 +251,24 @@ public struct CancellationToken
 
 	internal CancellationTokenSource Source {
 		get {
-			return m_base.m_source;
+			return Base.m_source;
 		}
 	}
 
 	internal void Deregister(Action callback, int index) {
-		m_base.Deregister (callback, index);
+		Base.Deregister (callback, index);
 	}
 
 	internal void Cancel(int delay_ms) {
-		m_base.Cancel (delay_ms);
+		Base.Cancel (delay_ms);
 	}
 
 	internal void Dispose() {
-		m_base.m_kernelEvent.Dispose ();
+		Base.m_kernelEvent.Dispose ();
 	}
 
 	internal bool IsDisposed() {
-		return m_base.m_kernelEvent.IsDisposed();
+		return Base.m_kernelEvent.IsDisposed();
 	}
 
 	/// <summary>
@@ -264,7 +276,7 @@ public struct CancellationToken
 	/// </summary>
 	private void CheckDisposed()
 	{
-		if (m_base.m_kernelEvent.IsDisposed())
+		if (Base.m_kernelEvent.IsDisposed())
 			AppDomain.ThrowObjectDisposedException ();
 	}
 	private void ThrowOperationCanceledException()
