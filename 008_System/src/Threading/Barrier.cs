@@ -358,10 +358,11 @@ namespace System.Threading
             {
                 this.m_postPhaseException = exception;
 
-                // here we are notifying all participants of the failure of post phase action
-                m_manualResetEvent.Set();
+                // here we are notifying all participants of the failure of post phase action; the
+                // phase still ends, so the count is reset and the next phase opens
+                OpenNextPhase();
 
-                // the caller does not need to finish the phase as we have just released the participants here
+                // the caller does not need to finish the phase as we have just finished it here
                 setEventsNeeded = false;
             }
 
