@@ -127,6 +127,8 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         private MQTT_UDT_METHOD_STATUS processStatus;
         //Storage message information.
         private MQTT_UDT_MESSAGE_INFO tryComsumeMessageInfo;
+        /// Topic of the message the tryConsumeMessage worker took, written to the caller at completion.
+        private string tryConsumeMessageTopic;
         /// The client made by createClient; null while there is none.
         private IMqttClient mqttClient;
         /// strServerUri as createClient read it, Paho's ssl:// given as mqtts://.
@@ -1133,13 +1135,8 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                                 // earlier poll cannot be reported for this one.
                                 existMessage = false;
                                 newMessage = false;
-                                fixed (IecStringEx* strTop = &strTopic)
-                                {
-                                    var strTopPointer = (IntPtr)strTop;
-                                    // The array order must match TryConsumeMessageThread: topic
-                                    // pointer, then payload.
-                                    ThreadPool.QueueUserWorkItem(this.TryConsumeMessageThread, new object[] { strTopPointer, anyPayload });
-                                }
+                                // The worker keeps the topic; it reaches strTopic at completion.
+                                ThreadPool.QueueUserWorkItem(this.TryConsumeMessageThread, new object[] { anyPayload });
                                 tryConsumeMessageStatus.iState = 1;
                             }
                         }
@@ -1155,9 +1152,11 @@ namespace IIoT_Library_5.MqttFunctionBlocks
                             tryConsumeMessageStatus.xBusy = false;
                             udtStatus.xDone = tryConsumeMessageStatus.xDone;
                             udtStatus.xError = tryConsumeMessageStatus.xError;
-                            // udtInfo is written only here, at completion. On every other call the
-                            // caller's udtInfo is left unchanged.
+                            // udtInfo and the topic are written only here, at completion. On every
+                            // other call the caller's udtInfo and strTopic are left unchanged.
                             udtInfo = tryComsumeMessageInfo;
+                            if (newMessage)
+                                strTopic.Init(tryConsumeMessageTopic);
                             existMessage = newMessage;
                             tryConsumeMessageStatus.iState = 2;
                         }
@@ -1188,17 +1187,16 @@ namespace IIoT_Library_5.MqttFunctionBlocks
         public void TryConsumeMessageThread(Object state)
         {
             Object[] arguments = (Object[])state;
-            var strTop = (IecStringEx*)(void*)(IntPtr)arguments[0];
-            var anyPayload = (Any)arguments[1];
-            tryConsumeMessage(strTop, ref anyPayload);
+            var anyPayload = (Any)arguments[0];
+            tryConsumeMessage(ref anyPayload);
         }
-        private void tryConsumeMessage(IecStringEx* strTopic, ref Any anyPayload)
+        private void tryConsumeMessage(ref Any anyPayload)
         {
             MqttApplicationMessage message;
             if (messages.TryDequeue(out message))
             {
                 byte[] payload = message.Payload.ToArray();
-                strTopic->Init(message.Topic);
+                tryConsumeMessageTopic = message.Topic;
                 // A STRING gets the payload as its text, any other variable its bytes, each cut
                 // to its size.
                 if (Eclr.Pcos.TypeInfo.IsIecString(anyPayload.pRuntimeTypeHandle))
