@@ -116,6 +116,11 @@ namespace Tests
             Assert.Equal("hello\nOK", text.ToString());
             Assert.Equal(8, toText.uiResultLength);
             Assert.Equal("hello\nOK", new string((sbyte*)&bytes, 0, toBytes.uiResultLength));
+
+            // A byte array gets the output's raw bytes, a multi-byte character included
+            command.s.Init("printf '\\303\\251'");
+            toBytes = Plc.Execute(Plc.Init(new PBCL_SysLinuxShell_1 { anyCommand = Plc.AnyOf(&command), anyResult = Plc.AnyOf(&bytes) }));
+            Assert.Equal(new byte[] { 0xC3, 0xA9, (byte)'O', (byte)'K' }, new Span<byte>(&bytes, toBytes.uiResultLength).ToArray());
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace PLCnextBase.SystemFunctions
                 if (num_bytes != 0) {
                     byte* pResult = (byte*) anyResult.pValue;
                     for (int i = 0; i < num_bytes; ++i) {
-                        *pResult = (byte) result.Read();
+                        *pResult = (byte) result.BaseStream.ReadByte();
                         pResult++;
                     }
 
