@@ -291,6 +291,30 @@ namespace Tests
             mngt.xExecuteRecover = true;
             Assert.True(RunBackup(mngt, () => mngt.xDoneRecover, backup, text));
             Assert.Equal((42, "Hello"), (sym->pbValue, sym->pbText.ToString()));
+
+            // A value that does not parse ends the recovery in error, with no done pulse
+            string hex = Convert.ToHexString(new ReadOnlySpan<byte>(&sym->pbText, sizeof(IecString80)));
+            File.WriteAllText(file, "Sym.pbText=" + hex.Substring(0, hex.Length - 2) + "ZZ\n");
+            mngt.xExecuteRecover = false;
+            RunBackup(mngt, () => true, backup, text);
+            mngt.xExecuteRecover = true;
+            bool done = false;
+            Assert.True(RunBackup(mngt, () => (done |= mngt.xDoneRecover) || (mngt.xError && mngt.enStatus != PBCL_enParamBackupDiag_1.Busy), backup, text));
+            Assert.False(done);
+            Assert.Equal(PBCL_enParamBackupDiag_1.ErrorLoadValue, mngt.enStatus);
+
+            // A file in a missing folder is written once the folder is there
+            file = Path.Combine(folder, "new", "backup.txt");
+            mngt = BackupMngt(file);
+            mngt.xActivateBackupOnChange = true;
+            Assert.True(RunBackup(mngt, () => mngt.xActive, backup, text));
+            sym->pbValue = 43;
+            RunBackup(mngt, () => true, backup, text);
+            Thread.Sleep(500);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            sym->pbValue = 44;
+            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text));
+            Assert.Equal("Sym.pbValue=44", File.ReadAllLines(file)[0]);
         }
 
         [Fact]

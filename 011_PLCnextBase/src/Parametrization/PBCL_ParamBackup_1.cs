@@ -287,6 +287,8 @@ namespace PLCnextBase.Parametrization
             //// write data into file
             if (xExecute && !ThreadIsRunning)
             {
+                // Set before Start, so another instance in the same cycle starts no second writer.
+                ThreadIsRunning = true;
                 this.Backup = new Thread(new ThreadStart(BackupThread));
                 this.Backup.Priority = ThreadPriority.Lowest;
                 this.Backup.Start();
@@ -318,8 +320,20 @@ namespace PLCnextBase.Parametrization
             ThreadIsRunning = true;
             string str_2;
             str_2 = "";
-            // open streamwriter at the beginig
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(Path, false);
+            System.IO.StreamWriter sw;
+            try
+            {
+                // open streamwriter at the beginig
+                sw = new System.IO.StreamWriter(Path, false);
+            }
+            catch (System.Exception ex)
+            {
+                // A file that cannot be created, e.g. in a missing folder, ends this write with an
+                // error logged; the next change starts a new one.
+                ErrorLog.SetError("Open backup file error: " + ex.Message);
+                ThreadIsRunning = false;
+                return;
+            }
             // write data to files, from a copy, since the cycles change the list meanwhile
             foreach (PBCL_PbBackupData d in arrData.ToArray())
             {
@@ -415,12 +429,11 @@ namespace PLCnextBase.Parametrization
             // reload data from file
             if (xExecute == true && this.reloadExecute == false && ReloadThreadIsRunning == false)
             {
+                // Set before Start: the thread clears it when done, possibly before Start returns.
+                ReloadThreadIsRunning = true;
                 this.ReloadBackup = new Thread(new ThreadStart(ReloadBackupThread));
                 this.ReloadBackup.Priority = ThreadPriority.Lowest;
                 this.ReloadBackup.Start();
-                // Set after Start, while the thread also clears it when done. This order is what
-                // decides the Busy result.
-                ReloadThreadIsRunning = true;
             }
             this.reloadExecute = xExecute;
             if (ReloadThreadError == true)

@@ -185,8 +185,9 @@ namespace PLCnextBase.Parametrization
             }
             else if (ReloadThreadIsRunning & !PBCL_ParamBackup_1.ReloadThreadIsRunning)
             {
-                this.enStatus = PBCL_enParamBackupDiag_1.Active;
-                xDoneRecover = true;
+                // A recovery that ended in error keeps the error status and gives no done pulse.
+                this.enStatus = xError ? PBCL_enParamBackupDiag_1.ErrorLoadValue : PBCL_enParamBackupDiag_1.Active;
+                xDoneRecover = !xError;
             }
             ReloadThreadIsRunning = PBCL_ParamBackup_1.ReloadThreadIsRunning;
             #endregion
