@@ -21,8 +21,8 @@ namespace PLCnextBase.Internals
 		/// </summary>
 		PointerLink[] pointerMap;
 
-		int dcgCounter = 0;
-		bool updating;
+		volatile int dcgCounter = 0;
+		volatile bool updating;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="PLCnextBase.Internals.PointerMap"/> class.
@@ -40,21 +40,29 @@ namespace PLCnextBase.Internals
 		/// <param name="sender">Sender.</param>
 		protected virtual unsafe void Update(object sender)
 		{
-			// The flag makes Copy skip while the array is being rebuilt.
-			updating = true;
-
-			pointerMap = new PointerLink[dataMap.Count];
-			int i = 0;
-			foreach (DataMapEntry entry in dataMap)
+			// Rebuilds run one at a time, each into an array of its own that Copy sees only when
+			// complete.
+			lock (this)
 			{
-				// Each link points at the value start plus the view offset and copies the smaller
-				// of the two lengths.
-				pointerMap[i++] = new PointerLink((byte*)entry.Source.GetValueReference() + entry.Source.Offset,
-				                                  (byte*)entry.Destination.GetValueReference() + entry.Destination.Offset,
-				                                  (uint)Math.Min(entry.Source.DataLength, entry.Destination.DataLength));
-			}
+				// The flag makes Copy skip while the array is being rebuilt.
+				updating = true;
+				int builtFor = dcgCounter;
 
-			updating = false;
+				PointerLink[] links = new PointerLink[dataMap.Count];
+				int i = 0;
+				foreach (DataMapEntry entry in dataMap)
+				{
+					// Each link points at the value start plus the view offset and copies the
+					// smaller of the two lengths.
+					links[i++] = new PointerLink((byte*)entry.Source.GetValueReference() + entry.Source.Offset,
+					                             (byte*)entry.Destination.GetValueReference() + entry.Destination.Offset,
+					                             (uint)Math.Min(entry.Source.DataLength, entry.Destination.DataLength));
+				}
+				pointerMap = links;
+
+				// A change seen meanwhile has queued another rebuild, which clears the flag.
+				updating = builtFor != dcgCounter;
+			}
 		}
 
 		private void EnsureValidPointers()
