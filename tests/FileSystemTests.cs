@@ -317,6 +317,12 @@ namespace Tests
 
             AssertError(0xC110, 1, Plc.Execute(Plc.Init(new PBCL_FileCsvWrite_1())));
             AssertError(49984, 0, CsvRead(Path.Combine(folder, "missing.csv"), "DINT", Plc.AnyOf(&read)));
+
+            // Rows that cannot be written, on a full device, end in an error and not in Done
+            double* values = stackalloc double[1000];
+            PBCL_FileCsvWrite_1 full = CsvWrite("/dev/full", "LREAL", Plc.AnyOf(values, 1000), 1000);
+            Assert.True(SpinWait.SpinUntil(() => { full.__Process(); return full.xError; }, 10000));
+            Assert.False(full.xDone);
         }
 
         [Fact]

@@ -515,14 +515,18 @@ namespace PLCnextBase.FileSystem {
               this.myWriter.WriteLine(this.Line);
             } catch (System.Exception ex) {
               Log.Error(ex.Message, new object[0]);
+              // A row that cannot be written ends the block with an error instead of Done.
+              this.SetState(PBCL_enDiagFirmware.FileWrite, 0);
+              bufferExceeded = true;
+              break;
             }
             ++rowIndex;
             // Skips the trailing alignment bytes to the next array element.
             pointer += rowPadding;
             System.Threading.Thread.Sleep(1);
           }
-          // Done is not signalled when the table ran out, leaving the out-of-range state set by
-          // CheckBufferSize.
+          // Done is not signalled when the table ran out or a row could not be written, leaving the
+          // state set by CheckBufferSize or the write.
           if (!bufferExceeded)
             this.Done();
           if (this.myWriter == null)
