@@ -51,6 +51,16 @@ namespace Tests
             reader.CellData += (sender, value) => cells.Add(value);
             reader.ReadAll(1);
             Assert.Equal(new[] { "two\nlines", "1" }, cells);
+
+            // Written to a file, the records are there and the file closed once disposed
+            string file = Path.GetTempFileName();
+            writer = new CsvWriter(file);
+            writer.Write("1");
+            writer.WriteDatasetEnd();
+            writer.Dispose();
+            Assert.Equal("1\n", File.ReadAllText(file));
+            Assert.DoesNotContain(new DirectoryInfo("/proc/self/fd").GetFileSystemInfos(), fd => fd.LinkTarget == file);
+            File.Delete(file);
         }
 
         private static List<string> ReadJson(string json)
@@ -92,6 +102,7 @@ namespace Tests
             writer.WriteStartElement("Root", "urn:test");
             writer.WriteAttributeString("a", "1 < 2");
             writer.WriteStartElement("Child");
+            writer.WriteString("a & b");
             writer.WriteEndDocument();
 
             stream.Position = 0;
@@ -99,6 +110,7 @@ namespace Tests
             Assert.Equal("{urn:test}Root", root.Name.ToString());
             Assert.Equal("1 < 2", (string)root.Attribute("a"));
             Assert.Equal("{urn:test}Child", root.Elements().Single().Name.ToString());
+            Assert.Equal("a & b", (string)root.Elements().Single());
         }
     }
 }

@@ -9,7 +9,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
     /// Writes delimited records and throws if any record's cell count differs from the first
     /// record's count.
     /// </summary>
-    public class CsvWriter
+    public class CsvWriter : IDisposable
     {
         private char delimiter;
         private TextWriter writer;
@@ -19,8 +19,7 @@ namespace PLCnextBase.Commons.Serialization.Csv
         private bool widthKnown;
 
         /// <summary>
-        /// The writer created here is never disposed by this class. Output reaches the file only
-        /// through Flush.
+        /// Output reaches the file through Flush or Dispose, which also closes the file.
         /// </summary>
         public CsvWriter(string path, char delimiter = ';', bool append = false)
             : this(new StreamWriter(path, append, Encoding.UTF8), delimiter)
@@ -132,6 +131,12 @@ namespace PLCnextBase.Commons.Serialization.Csv
         public void Flush()
         {
             this.writer.Flush();
+        }
+
+        public void Dispose()
+        {
+            // Disposing the writer also closes the file or writer passed to the constructor.
+            this.writer.Dispose();
         }
     }
 }

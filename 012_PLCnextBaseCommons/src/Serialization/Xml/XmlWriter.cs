@@ -19,6 +19,7 @@ namespace PLCnextBase.Commons.Serialization.Xml
         private Dictionary<string, string> namespaces = new Dictionary<string, string>();
         private int indentLevel;
         private bool elementOpen;
+        private bool textWritten;
 
         public XmlWriter(Stream stream)
         {
@@ -70,8 +71,13 @@ namespace PLCnextBase.Commons.Serialization.Xml
             }
             else
             {
-                this.WriteIndent();
+                // After text the end tag follows it directly, so the text reads back unchanged.
+                if (!this.textWritten)
+                {
+                    this.WriteIndent();
+                }
                 this.writer.WriteLine("</" + name + ">");
+                this.textWritten = false;
             }
         }
 
@@ -104,9 +110,14 @@ namespace PLCnextBase.Commons.Serialization.Xml
 
         public void WriteString(string text)
         {
-            this.CloseStartElement();
-            // Text is written inline with no indent or newline.
+            // Text is written inline with no indent or newline, right after the start tag.
+            if (this.elementOpen)
+            {
+                this.writer.Write(">");
+                this.elementOpen = false;
+            }
             this.writer.Write(EscapeXml(text, false));
+            this.textWritten = true;
         }
 
         public void WriteComment(string text)
