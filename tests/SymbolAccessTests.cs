@@ -274,10 +274,13 @@ namespace Tests
             text.__Init();
             sym->pbText.ctor();
             text.anyVar = Plc.AnyOf(&sym->pbText);
+            // An instance whose variable is not there holds no value and is left out of the file
+            PBCL_ParamBackup_1 unbound = new PBCL_ParamBackup_1();
+            unbound.anyVar = new Any { pRuntimeTypeHandle = Eclr.TypeInfo.GetHandleFromType(typeof(int)) };
 
-            Assert.True(RunBackup(mngt, () => mngt.xActive, backup, text));
+            Assert.True(RunBackup(mngt, () => mngt.xActive, backup, text, unbound));
             sym->pbValue = 42;
-            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text));
+            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text, unbound));
             Assert.Equal("Sym.pbValue=42", File.ReadAllLines(file)[0]);
             // A STRING is written too, once the first write has ended
             Assert.True(RunBackup(mngt, () => !mngt.xDoneBackup, backup, text));
@@ -294,7 +297,7 @@ namespace Tests
 
             // A value that does not parse ends the recovery in error, with no done pulse
             string hex = Convert.ToHexString(new ReadOnlySpan<byte>(&sym->pbText, sizeof(IecString80)));
-            File.WriteAllText(file, "Sym.pbText=" + hex.Substring(0, hex.Length - 2) + "ZZ\n");
+            File.WriteAllText(file, "Sym.pbText=" + hex.Substring(0, hex.Length - 2) + "ZZ\nSym.pbValue=forty\n");
             mngt.xExecuteRecover = false;
             RunBackup(mngt, () => true, backup, text);
             mngt.xExecuteRecover = true;
@@ -302,6 +305,18 @@ namespace Tests
             Assert.True(RunBackup(mngt, () => (done |= mngt.xDoneRecover) || (mngt.xError && mngt.enStatus != PBCL_enParamBackupDiag_1.Busy), backup, text));
             Assert.False(done);
             Assert.Equal(PBCL_enParamBackupDiag_1.ErrorLoadValue, mngt.enStatus);
+            Assert.Equal(42, sym->pbValue);
+
+            // A STRING of another length is not restored, and its changes are written after that
+            File.WriteAllText(file, "Sym.pbText=4100\n");
+            mngt = BackupMngt(file);
+            Assert.True(RunBackup(mngt, () => mngt.xActive, backup, text));
+            mngt.xExecuteRecover = true;
+            Assert.True(RunBackup(mngt, () => mngt.xDoneRecover, backup, text));
+            mngt.xActivateBackupOnChange = true;
+            sym->pbText.Init("Again");
+            Assert.True(RunBackup(mngt, () => mngt.xDoneBackup, backup, text));
+            Assert.Contains("Sym.pbText=" + Convert.ToHexString(new ReadOnlySpan<byte>(&sym->pbText, sizeof(IecString80))), File.ReadAllText(file));
 
             // A file in a missing folder is written once the folder is there
             file = Path.Combine(folder, "new", "backup.txt");

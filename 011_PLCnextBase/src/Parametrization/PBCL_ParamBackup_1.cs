@@ -46,9 +46,11 @@ namespace PLCnextBase.Parametrization
         private Thread ReloadBackup;
         /// <summary>
         /// Static, so one write thread covers all instances. While it runs, ExecuteWriteBackup
-        /// starts no further thread.
+        /// starts no further thread but sets WritePending, and the thread writes once more.
         /// </summary>
         internal static bool ThreadIsRunning = false;
+        internal static bool WritePending = false;
+        private static readonly object WriteLock = new object();
         internal static bool ReloadThreadIsRunning = false;
         internal static bool ReloadThreadError = false;
         internal static string ReloadThreadErrorMessage;
@@ -216,17 +218,18 @@ namespace PLCnextBase.Parametrization
                     {
                         // copy value from Any to byte[] to backup
                         byte* pnt = (byte*)(this.anyVar.pValue);
+                        // If the reloaded byte count differs from the variable length, nothing is
+                        // copied: the entry goes back to this instance's own snapshot, which
+                        // clears NewValue.
+                        if(((byte[])arrData[this.myPos].varValue).Length != this.anyVar.nLength)
+                        {
+                            arrData[this.myPos] = this.myDataSet;
+                            break;
+                        }
                         // Takes the entry from the list, because the reload thread replaced
                         // varValue with a new array.
                         this.myDataSet = arrData[this.myPos];
                         this.myByteArr = (byte[])this.myDataSet.varValue;
-                        // If the reloaded byte count differs from the variable length, nothing is
-                        // copied and NewValue stays set. The same check then repeats on every
-                        // cycle.
-                        if(this.myByteArr.Length != this.anyVar.nLength)
-                        {
-                            break;
-                        }
                         for (int i = 0; i < this.anyVar.nLength; i++)// copy value from Any to Internatl var
                         {
 
@@ -285,13 +288,21 @@ namespace PLCnextBase.Parametrization
         internal PBCL_enParamBackupDiag_1 ExecuteWriteBackup(bool xExecute)
         {
             //// write data into file
-            if (xExecute && !ThreadIsRunning)
+            lock (WriteLock)
             {
-                // Set before Start, so another instance in the same cycle starts no second writer.
-                ThreadIsRunning = true;
-                this.Backup = new Thread(new ThreadStart(BackupThread));
-                this.Backup.Priority = ThreadPriority.Lowest;
-                this.Backup.Start();
+                if (xExecute && ThreadIsRunning)
+                {
+                    // The running write may have passed this change: it writes again when done.
+                    WritePending = true;
+                }
+                else if (xExecute)
+                {
+                    // Set before Start, so another instance in the same cycle starts no second writer.
+                    ThreadIsRunning = true;
+                    this.Backup = new Thread(new ThreadStart(BackupThread));
+                    this.Backup.Priority = ThreadPriority.Lowest;
+                    this.Backup.Start();
+                }
             }
             if (ThreadIsRunning == true)
             {
@@ -337,7 +348,8 @@ namespace PLCnextBase.Parametrization
             // write data to files, from a copy, since the cycles change the list meanwhile
             foreach (PBCL_PbBackupData d in arrData.ToArray())
             {
-                if (d.isUsed == true)
+                // An entry whose instance has no bound variable holds no value yet and is skipped.
+                if (d.isUsed == true && d.varValue != null)
                 {// starts writing with objectname
                     // The object name is the key that ReloadBackupThread matches with
                     // StartsWith(name + "=").
@@ -415,9 +427,22 @@ namespace PLCnextBase.Parametrization
             }
             sw.Close();//close stream
             sw.Dispose();
-            ThreadIsRunning = false;
+            bool again;
+            lock (WriteLock)
+            {
+                again = WritePending;
+                WritePending = false;
+                ThreadIsRunning = again;
+            }
             // Signals completion to the management singleton once the file is closed.
             PBCL_ParamBackupMngt_1.GetInstance().xDoneBackup = true;
+            if (again)
+            {
+                // A change came in while this write ran: write the file once more.
+                Thread next = new Thread(new ThreadStart(BackupThread));
+                next.Priority = ThreadPriority.Lowest;
+                next.Start();
+            }
         }
 
         /// <summary>
@@ -502,16 +527,16 @@ namespace PLCnextBase.Parametrization
                                 break;
                             }
                             bufData.ObjectName = bufSTrings[0];
+                            bufData.NewValue = false;
                             TypeCode type = arrData[i].typeCode;
                             switch (type)
                             {
                                 case TypeCode.Boolean:// convert bool
                                     try
                                     {
-                                        // TryParse does not throw on bad text. It yields false or
-                                        // 0, which is still stored as a new value, so these catch
-                                        // blocks rarely fire.
-                                        bool.TryParse(bufSTrings[1], out bool res);
+                                        // Bad text throws, so the entry is not stored and the
+                                        // error is reported.
+                                        bool res = bool.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -525,7 +550,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.UInt8:
                                     try
                                     {
-                                        byte.TryParse(bufSTrings[1], out byte res);
+                                        byte res = byte.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -539,7 +564,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.Int8:
                                     try
                                     {
-                                        sbyte.TryParse(bufSTrings[1], out sbyte res);
+                                        sbyte res = sbyte.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -553,7 +578,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.Int16:
                                     try
                                     {
-                                        Int16.TryParse(bufSTrings[1], out Int16 res);
+                                        Int16 res = Int16.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -567,7 +592,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.Int32:
                                     try
                                     {
-                                        Int32.TryParse(bufSTrings[1], out Int32 res);
+                                        Int32 res = Int32.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -581,7 +606,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.Int64:
                                     try
                                     {
-                                        Int64.TryParse(bufSTrings[1], out Int64 res);
+                                        Int64 res = Int64.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -595,7 +620,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.UInt16:
                                     try
                                     {
-                                        UInt16.TryParse(bufSTrings[1], out UInt16 res);
+                                        UInt16 res = UInt16.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -609,7 +634,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.UInt32:
                                     try
                                     {
-                                        UInt32.TryParse(bufSTrings[1], out UInt32 res);
+                                        UInt32 res = UInt32.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -623,7 +648,7 @@ namespace PLCnextBase.Parametrization
                                 case TypeCode.UInt64:
                                     try
                                     {
-                                        UInt64.TryParse(bufSTrings[1], out UInt64 res);
+                                        UInt64 res = UInt64.Parse(bufSTrings[1]);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -639,7 +664,7 @@ namespace PLCnextBase.Parametrization
                                     {
                                         // NumberStyles.Any with the invariant culture accepts the
                                         // exponent format that BackupThread writes.
-                                        Single.TryParse(bufSTrings[1], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out Single res);
+                                        Single res = Single.Parse(bufSTrings[1], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
@@ -655,7 +680,7 @@ namespace PLCnextBase.Parametrization
 
                                     try
                                     {
-                                        Double.TryParse(bufSTrings[1], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out Double res);
+                                        Double res = Double.Parse(bufSTrings[1], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
                                         bufData.varValue = res;
                                         bufData.NewValue = true;
                                     }
