@@ -317,6 +317,9 @@ namespace Tests
 
             AssertError(0xC110, 1, Plc.Execute(Plc.Init(new PBCL_FileCsvWrite_1())));
             AssertError(49984, 0, CsvRead(Path.Combine(folder, "missing.csv"), "DINT", Plc.AnyOf(&read)));
+            // A field whose alignment padding takes it past the table's end is not read
+            byte* cells = stackalloc byte[5];
+            AssertError(0xC110, 2, CsvWrite(Path.Combine(folder, "p.csv"), "BYTE;DINT", Plc.AnyOf(cells, 5), 1));
 
             // Rows that cannot be written, on a full device, end in an error and not in Done
             double* values = stackalloc double[1000];

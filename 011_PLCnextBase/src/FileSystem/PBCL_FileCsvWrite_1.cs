@@ -318,9 +318,8 @@ namespace PLCnextBase.FileSystem {
                 case TypeCode.Char:
                   continue;
                 case TypeCode.Boolean:
-                  // The bounds check runs before the field's padding is added, so it covers the
-                  // position before alignment.
-                  if (!this.CheckBufferSize(pointer, 1)) {
+                  // The bounds check covers the field at its aligned position, after its padding.
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 1)) {
                     bufferExceeded = true;
                     // This break only leaves the switch; the checks below also leave the column
                     // and row loops.
@@ -336,7 +335,7 @@ namespace PLCnextBase.FileSystem {
                   ++pointer;
                   continue;
                 case TypeCode.Byte:
-                  if (!this.CheckBufferSize(pointer, 1)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 1)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -347,7 +346,7 @@ namespace PLCnextBase.FileSystem {
                   ++pointer;
                   continue;
                 case TypeCode.SByte:
-                  if (!this.CheckBufferSize(pointer, 1)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 1)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -359,7 +358,7 @@ namespace PLCnextBase.FileSystem {
                   ++pointer;
                   continue;
                 case TypeCode.Int16:
-                  if (!this.CheckBufferSize(pointer, 2)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 2)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -371,7 +370,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 2;
                   continue;
                 case TypeCode.UInt16:
-                  if (!this.CheckBufferSize(pointer, 2)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 2)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -383,7 +382,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 2;
                   continue;
                 case TypeCode.Int32:
-                  if (!this.CheckBufferSize(pointer, 4)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 4)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -395,7 +394,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 4;
                   continue;
                 case TypeCode.UInt32:
-                  if (!this.CheckBufferSize(pointer, 4)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 4)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -407,7 +406,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 4;
                   continue;
                 case TypeCode.Int64:
-                  if (!this.CheckBufferSize(pointer, 8)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 8)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -419,7 +418,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 8;
                   continue;
                 case TypeCode.UInt64:
-                  if (!this.CheckBufferSize(pointer, 8)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 8)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -431,7 +430,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 8;
                   continue;
                 case TypeCode.Time:
-                  if (!this.CheckBufferSize(pointer, 4)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 4)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -447,7 +446,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 4;
                   continue;
                 case TypeCode.LTime:
-                  if (!this.CheckBufferSize(pointer, 8)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 8)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -463,7 +462,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 8;
                   continue;
                 case TypeCode.Single:
-                  if (!this.CheckBufferSize(pointer, 4)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 4)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -477,7 +476,7 @@ namespace PLCnextBase.FileSystem {
                   pointer += 4;
                   continue;
                 case TypeCode.Double:
-                  if (!this.CheckBufferSize(pointer, 8)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 8)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -490,7 +489,7 @@ namespace PLCnextBase.FileSystem {
                   continue;
                 case TypeCode.String:
                   // Checks the whole 86-byte string slot before reading it.
-                  if (!this.CheckBufferSize(pointer, 86)) {
+                  if (!this.CheckBufferSize(pointer + DataType[columnIndex].Paddings, 86)) {
                     bufferExceeded = true;
                     break;
                   }
@@ -525,14 +524,15 @@ namespace PLCnextBase.FileSystem {
             pointer += rowPadding;
             System.Threading.Thread.Sleep(1);
           }
-          // Done is not signalled when the table ran out or a row could not be written, leaving the
-          // state set by CheckBufferSize or the write.
-          if (!bufferExceeded)
-            this.Done();
           if (this.myWriter == null)
             return;
           this.myWriter.Close();
           this.myWriter.Dispose();
+          // Done follows the close, so a caller that sees it reads the whole file. It is not
+          // signalled when the table ran out or a row could not be written, leaving the state set
+          // by CheckBufferSize or the write.
+          if (!bufferExceeded)
+            this.Done();
         }
         else {
           SetState(PBCL_enDiagPou.InvalidParameter, 5);
