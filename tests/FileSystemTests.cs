@@ -176,6 +176,20 @@ namespace Tests
             PBCL_FileList_1 missing = Plc.Init(new PBCL_FileList_1());
             missing.strPath = new PBCL_STR_500(Path.Combine(folder, "missing"));
             AssertError(0xC110, 1, Plc.Execute(missing));
+
+            // With no command-line service the listing fails, and the block says so
+            PBCL_FileList_1 noShell = Plc.Init(new PBCL_FileList_1());
+            noShell.strPath = new PBCL_STR_500(folder);
+            Stubs.Runtime.CommandLineService shell = Stubs.Runtime.CommandLineService.Start();
+            shell.Stop();
+            try
+            {
+                Assert.True(Plc.Execute(noShell).xError);
+            }
+            finally
+            {
+                Stubs.Runtime.CommandLineService.Start(shell.Port, shell.WorkingDirectory);
+            }
         }
 
         private static PBCL_FileGetPermissions_1 GetPermissions(string path)

@@ -218,6 +218,8 @@ namespace PLCnextBase.FileSystem
 			{
 				Log.Error("EXCEPTION: " + ex.Message);
 				Log.Error("EXCEPTION: " + ex.ToString());
+				// Handed on, so the base class reports the error instead of Done.
+				throw;
 			}
 		}
 
