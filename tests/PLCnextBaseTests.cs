@@ -294,6 +294,11 @@ namespace Tests
             shell.SyncExecuteCommand("Version", 1000);
 
             Assert.Equal(("N/A", ""), (shell.Version, shell.Response));
+            Assert.Equal((ushort)49969, shell.DiagCode[0]);
+            // A later command that succeeds clears the diagnosis
+            typeof(ShellInterface).GetField("uiServerIniPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, (ushort)8888);
+            shell.SyncExecuteCommand("echo one");
+            Assert.Equal(new ushort[] { 0, 0 }, shell.DiagCode);
         }
 
         [Fact]

@@ -80,11 +80,15 @@ namespace PLCnextBase.Internals.PLCnext {
 
 		public ushort[] DiagCode {
 			get {
-				// ResponseState holds the negated error category. A value that matches no case
-				// leaves the array as last set, and the same array instance is returned on every
-				// call.
+				// ResponseState holds the negated error category; a command that succeeded clears
+				// the array. A value that matches no case (busy) leaves the array as last set, and
+				// the same array instance is returned on every call.
 				shellErrors = (PBCL_enShellErrorCategory)(-1 * this.ResponseState);
 				switch (this.shellErrors) {
+					case PBCL_enShellErrorCategory.None:
+						this.diagCode[0] = 0;
+						this.diagCode[1] = 0;
+						break;
 					case PBCL_enShellErrorCategory.NoConnection:
 						this.diagCode[0] = 49969;
 						this.diagCode[1] = 1;
