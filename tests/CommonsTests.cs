@@ -50,6 +50,8 @@ namespace Tests
             Assert.Equal(-42, dint);
             Assert.True(IecConvert.TryParse("9000000000", out lint));
             Assert.Equal(9000000000L, lint);
+            Assert.True(IecConvert.TryParse("1:02:03.0000015", out lint, IecTypeCode.LTIME));
+            Assert.Equal(3723000001500L, lint);
             Assert.True(IecConvert.TryParse("1:02:03.5", out time, IecTypeCode.TIME));
             Assert.Equal(3723500, time);
         }

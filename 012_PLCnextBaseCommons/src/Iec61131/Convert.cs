@@ -98,15 +98,14 @@ namespace PLCnextBase.Commons.Iec61131
             ulong ns;
             if (ulong.TryParse(value, out ns))
             {
-                // A raw number is taken as nanoseconds, while parsed text is converted from whole
-                // milliseconds. For example, 1.5 ms of text yields 1000000 because the .5 is lost
-                // before scaling.
+                // A raw number is taken as nanoseconds, while parsed text is converted from its
+                // ticks of 100 ns, so a fraction keeps seven digits.
                 result = (long)ns;
                 success = true;
             }
             else if (DateTimeUtils.TryParseTime(value, out timeSpan))
             {
-                result = (long)timeSpan.TotalMilliseconds * 1000000L;
+                result = timeSpan.Ticks * 100L;
                 success = true;
             }
             else
