@@ -61,6 +61,8 @@ namespace Tests
         {
             IecTypeCode code;
             Assert.Equal(IecTypeCode.TIME_OF_DAY, IecTypeInfo.GetDataType("TOD"));
+            // Each name gives the code of its own size, a bit string that of the unsigned integer
+            Assert.Equal(new[] { "INT", "UINT", "UINT", "SINT" }, Array.ConvertAll(new[] { "INT", "UINT", "WORD", "SINT" }, name => IecTypeInfo.GetDataType(name).ToString()));
             Assert.False(IecTypeInfo.TryGetDataType("dint", out code));
         }
 

@@ -11,9 +11,10 @@ namespace PLCnextBase.Commons.Iec61131
     {
         Empty = 0,
         BOOL = 2,
-        BYTE = 4,
-        SINT = 6,
-        USINT = 7,
+        SINT = 4,
+        USINT = 5,
+        INT = 6,
+        UINT = 7,
         DINT = 8,
         UDINT = 9,
         LINT = 10,
@@ -38,20 +39,20 @@ namespace PLCnextBase.Commons.Iec61131
     public static class TypeInfo
     {
         /// <summary>
-        /// Keys are case-sensitive exact IEC names. Several names map to the code of a different
-        /// type, for example INT maps to SINT and SINT maps to BYTE.
+        /// Keys are case-sensitive exact IEC names. A bit-string name maps to the code of the
+        /// unsigned integer of its size, for example WORD maps to UINT.
         /// </summary>
         private static Dictionary<string, TypeCode> types = new Dictionary<string, TypeCode>()
         {
             {"BOOL", TypeCode.BOOL},
-            {"BYTE", TypeCode.BYTE},
-            {"WORD", TypeCode.USINT},
+            {"BYTE", TypeCode.USINT},
+            {"WORD", TypeCode.UINT},
             {"DWORD", TypeCode.UDINT},
             {"LWORD", TypeCode.ULINT},
-            {"SINT", TypeCode.BYTE},
+            {"SINT", TypeCode.SINT},
             {"USINT", TypeCode.USINT},
-            {"INT", TypeCode.SINT},
-            {"UINT", TypeCode.USINT},
+            {"INT", TypeCode.INT},
+            {"UINT", TypeCode.UINT},
             {"DINT", TypeCode.DINT},
             {"UDINT", TypeCode.UDINT},
             {"LINT", TypeCode.LINT},
