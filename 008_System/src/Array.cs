@@ -1062,9 +1062,7 @@ namespace System {
 			if (ary == null) {
 				throw new ArgumentNullException();
 			}
-			// A count of 0 is rejected, so an empty array passed through Reverse(ary) throws
-			// ArgumentOutOfRangeException.
-			if (index < 0 || count < 1) {
+			if (index < 0 || count < 0) {
 				throw new ArgumentOutOfRangeException();
 			}
 			if (index + count > ary.Length) {
