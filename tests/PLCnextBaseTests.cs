@@ -289,14 +289,15 @@ namespace Tests
             probe.Start();
             ushort port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            typeof(ShellInterface).GetField("uiServerIniPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, port);
+            System.Reflection.FieldInfo serverPort = typeof(ShellInterface).GetField("uiServerIniPort", BindingFlags.NonPublic | BindingFlags.Instance);
+            serverPort.SetValue(shell, port);
             typeof(ShellInterface).GetMethod("RequestVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, new object[] { null });
             shell.SyncExecuteCommand("Version", 1000);
 
             Assert.Equal(("N/A", ""), (shell.Version, shell.Response));
             Assert.Equal((ushort)49969, shell.DiagCode[0]);
             // A later command that succeeds clears the diagnosis
-            typeof(ShellInterface).GetField("uiServerIniPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, (ushort)8888);
+            serverPort.SetValue(shell, (ushort)8888);
             shell.SyncExecuteCommand("echo one");
             Assert.Equal(new ushort[] { 0, 0 }, shell.DiagCode);
         }

@@ -218,17 +218,18 @@ namespace PLCnextBase.Parametrization
                     {
                         // copy value from Any to byte[] to backup
                         byte* pnt = (byte*)(this.anyVar.pValue);
+                        // Takes the entry from the list once, because the reload thread replaced
+                        // varValue with a new array.
+                        PBCL_PbBackupData reloaded = arrData[this.myPos];
                         // If the reloaded byte count differs from the variable length, nothing is
                         // copied: the entry goes back to this instance's own snapshot, which
                         // clears NewValue.
-                        if(((byte[])arrData[this.myPos].varValue).Length != this.anyVar.nLength)
+                        if(((byte[])reloaded.varValue).Length != this.anyVar.nLength)
                         {
                             arrData[this.myPos] = this.myDataSet;
                             break;
                         }
-                        // Takes the entry from the list, because the reload thread replaced
-                        // varValue with a new array.
-                        this.myDataSet = arrData[this.myPos];
+                        this.myDataSet = reloaded;
                         this.myByteArr = (byte[])this.myDataSet.varValue;
                         for (int i = 0; i < this.anyVar.nLength; i++)// copy value from Any to Internatl var
                         {
